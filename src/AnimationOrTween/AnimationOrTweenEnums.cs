@@ -1,0 +1,43 @@
+namespace AnimationOrTween
+{
+	public enum ClipEvent
+	{
+		Value0 = 0,
+		Value1 = 1,
+		Value2 = 2,
+		Value3 = 3,
+		Value4 = 4,
+		Value5 = 5,
+		Value6 = 6,
+		Value7 = 7,
+		Value8 = 8,
+		Value9 = 9,
+		Value10 = 10,
+		Value11 = 11,
+		Value12 = 12,
+		Value13 = 13,
+	}
+
+	public enum PlayDirection
+	{
+		Value0 = 0,
+		Value1 = 1,
+	}
+
+	/// <summary>
+	/// Inside this namespace, WrapMode means this enum rather than UnityEngine.WrapMode.
+	/// </summary>
+	public enum WrapMode
+	{
+		Negative1 = -1,
+		Value0 = 0,
+		Value1 = 1,
+	}
+
+	public enum LoopMode
+	{
+		Negative1 = -1,
+		Value0 = 0,
+		Value1 = 1,
+	}
+}

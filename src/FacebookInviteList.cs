@@ -1,0 +1,22 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class FacebookInviteList : ViewList {
+
+    public UIToggle                     SelectAllToggle;
+
+    /// <summary>
+    /// New data clears the select-all toggle, since selections in the new list start from each
+    /// friend's own IsChecked flag.
+    /// </summary>
+    public override void DataProvider (List<CollectionItemBase> data, float offset, float ratio) {
+        base.DataProvider (data, offset, ratio);
+        SelectAllToggle.PGKFCILHKEF = false;
+    }
+
+
+    protected override void AddEvent() {
+        base.AddEvent ();
+        GameObjectHelper.MakeEventDelegate (this, SelectAllToggle, "OnChangeSelectAllInviteHandler", SelectAllToggle.BHPEEKGDBCL);
+    }
+}

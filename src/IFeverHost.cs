@@ -1,0 +1,6 @@
+public interface IFeverHost
+{
+	void CacheRollbackInfo();
+	void Rollback();
+	void ResetCacheData();
+}

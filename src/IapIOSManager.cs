@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+
+public class IapIOSManager : EventDispatcher
+{
+    public static String CompleteEventName = "completeIapManagerEvent";
+	private static IapIOSManager instance;
+}
