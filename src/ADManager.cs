@@ -338,7 +338,7 @@ public class ADManager : EventDispatcher
         if (MainPanelScript.Instance.State == GameStateEvent.GameState.Play)
         {
             MainPanelScript.Instance.GamePause(false);
-            if (MainPanelScript.Instance.Pause.IsOpenedPopup)
+            if (MainPanelScript.Instance.Pause.IsOpen)
                 PopupListManager.GetInstance().PopList(MainPanelScript.Instance.Pause.ClosePopupPanelFromPopupListManager, false);
         }
     }

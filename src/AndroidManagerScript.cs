@@ -148,7 +148,7 @@ public class AndroidManagerScript : EventDispatcher
     IEnumerator GetWindowVersion()
     {
         DebugLogUI.GetInstnace().AddLogMsg("AndroidManagerScript>GetWindowVersion ! ", true, false);
-        string s_serverVersionURL = "http://updates.example/game/Win_exe/";
+        string s_serverVersionURL = GlobalConfig.ServerBaseUrl + "/game/Win_exe/";
         string s_downloadAPKURL = s_serverVersionURL + "game_winVer.zip";
         string s_txtURL = s_serverVersionURL + "game_winVerChk.txt";
 
@@ -229,7 +229,7 @@ public class AndroidManagerScript : EventDispatcher
     IEnumerator GetIOSVersion()
     {
         DebugLogUI.GetInstnace().AddLogMsg("AndroidManagerScript>GetIOSVersion ! ", true, false);
-        string s_serverVersionURL = "http://updates.example/game/IOS/";
+        string s_serverVersionURL = GlobalConfig.ServerBaseUrl + "/game/IOS/";
         string s_txtURL = s_serverVersionURL + "game_iosVerChk.txt";
 
         WWW www = new WWW(s_txtURL);

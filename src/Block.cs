@@ -14,6 +14,9 @@ public class Block : MonoBehaviour {
 	public Transform						BlockTransform;
 	public BlockInfo						Info;
 	public Block							SelfBlock;
+	public Block.GameMode MAAEEFDLILP { get { return Mode; } }
+	public Block CIBNHHMAJHP { get { return SelfBlock; } }
+	public BlockInfo MDNOJOFAHCG { get { return Info; } }
 	[HideInInspector]
 	public BoxCollider						BlockCollider;
 	[HideInInspector]

@@ -105,7 +105,7 @@ public class BlockCustomer : MonoBehaviour
 				webClient.Dispose();
 			}
 			
-			if(m_Connection == null || m_Connection.State == ConnectionState.Closed)
+			if(m_Connection == null || m_Connection.State == System.Data.ConnectionState.Closed)
 			{
 				m_Connection = new MySqlConnection(m_s_connectionString);
             

@@ -733,14 +733,14 @@ public class BlockDebugManager : MonoBehaviour {
 				// The jewel step is taken from an easing of the current score, then rounded to an
 				// int by Convert.ToInt32.
 				var convertScore=System.Convert.ToInt32( GARRONIX.Easing.ReturenEquation(1f,3f,30f,10f,
-				UITopPanel.Instance.CurrentWeight.NowScore) );
+				UITopPanel.Instance.CurrentWeight.Count) );
 				
 				UITopPanel.Instance.AddJewelObj(convertScore);
 			}
 			else if(btnObj==SubtractJewelButton)
 			{
 				var convertScore=System.Convert.ToInt32( GARRONIX.Easing.ReturenEquation(1f,3f,30f,10f,
-				UITopPanel.Instance.CurrentWeight.NowScore) );
+				UITopPanel.Instance.CurrentWeight.Count) );
 	
 				UITopPanel.Instance.AddJewelObj(-convertScore);
 			}

@@ -325,20 +325,20 @@ public partial class BlockItemManager : EventDispatcher, IFeverHost
         {
             case DisturbBlockType.Lock:
                 {
-                    isMade = BlockManager.Instance.MakeLockBlock(ref targetBlock);
+                    isMade = BlockManager.Instance.MakeLockBlock(ref targetBlock, false);
                 }
                 break;
 
             case DisturbBlockType.Shield:
             case DisturbBlockType.DoubleShield:
                 {
-                    isMade = BlockManager.Instance.MakeShieldBlock(disturbType, ref targetBlock);
+                    isMade = BlockManager.Instance.MakeShieldBlock(disturbType, ref targetBlock, false);
                 }
                 break;
 
             case DisturbBlockType.Buckler:
                 {
-                    isMade = BlockManager.Instance.MakeBucklerBlock(ref targetBlock);
+                    isMade = BlockManager.Instance.MakeBucklerBlock(ref targetBlock, false);
                 }
                 break;
         }
@@ -898,7 +898,7 @@ public partial class BlockItemManager : EventDispatcher, IFeverHost
     public void UpdateItemPriceFromGameMode()
     {
         // Tutorial and practice use four zero prices, so every item is free.
-        if (MainPanelScript.Instance.IsTutorial == true || JellyGoMode.IsPractice == true)
+        if (MainPanelScript.Instance.IsTutorial == true || JellyGoMode.IsStageActive == true)
         {
             itemPrices = new int[4];
         }

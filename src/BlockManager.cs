@@ -64,7 +64,7 @@ public class BlockManager : EventDispatcher, IFeverHost
 		}
 
 		public bool IsOnlineOwnerMode {
-				get { return isOnlineMode && !JellyGoMode.IsPractice; }
+				get { return isOnlineMode && !JellyGoMode.IsStageActive; }
 		}
 
 		public float ElectricWait {

@@ -8,6 +8,7 @@ public class BlockOtherUI : MonoBehaviour ,IFeverHost{
 
 	public static float PreviewBlockSpacing  = 0;
 	public GameObject PreviewRoot;
+	public Transform t_hitAlert;
 	private int rollbacklastidx = 0;
 	private Vector3 eulerAnglestemp;
 	private BlockInfo[] previewBlockObjs;

@@ -628,6 +628,55 @@ public class BlockTouchControl : EventDispatcher
 		StartCoroutine( "StartTilt" );
 	}
 	
+	// The device's tilt from the way it was held at ResetTiltProp turns the board as a drag does,
+	// 100 degrees per unit of acceleration within the angle limits; 35 degrees fixes the direction.
+	// The tilt must come back under the threshold before it can fire again.
+	IEnumerator	StartTilt()
+	{
+		Vector3	baseAccel	= new Vector3( baseAcceleration.x, Mathf.Max(minAccelY, Mathf.Min(maxAccelY, baseAcceleration.y)) );
+		bool	isArmed		= true;
+		
+		while( true )
+		{
+			Vector3	delta	= AdjustAccelometer() - baseAccel;
+			Vector3	target	= new Vector3( ClampAngle(delta.y*100f, minAngleX, maxAngleX), ClampAngle(-delta.x*100f, minAngleY, maxAngleY), 0 );
+			if( lockSingleAxis )
+			{
+				if( Mathf.Abs(target.y) > Mathf.Abs(target.x) )	{target.x = 0;}
+				else											{target.y = 0;}
+			}
+			
+			if( !isArmed )
+			{
+				isArmed	= (Mathf.Abs(target.x) < dragThresholdAngle) && (Mathf.Abs(target.y) < dragThresholdAngle);
+			}
+			else if( !isDragging && !isResetting && blockManager.IsDragPossible( false ) )
+			{
+				tiltVelocity	= Vector3.MoveTowards( tiltOffset, target, 5f ) - tiltOffset;
+				tiltOffset		+= tiltVelocity;
+				BlockPivot.localRotation	= Quaternion.Euler( tiltOffset.x, tiltOffset.y, 0 );
+				
+				if( (Mathf.Abs(tiltOffset.x) >= 35f) || (Mathf.Abs(tiltOffset.y) >= 35f) )
+				{
+					if( Mathf.Abs(tiltOffset.y) > Mathf.Abs(tiltOffset.x) )
+					{
+						touchDirection	= (tiltOffset.y < 0) ? TouchDirection.Left : TouchDirection.Right;
+					}
+					else
+					{
+						touchDirection	= (tiltOffset.x < 0) ? TouchDirection.Down : TouchDirection.Up;
+					}
+					canApplyDrag		= true;
+					enableTouchDispatch	= true;
+					tiltOffset			= Vector3.zero;
+					isArmed				= false;
+					CameraResetRotation( true );
+				}
+			}
+			yield return null;
+		}
+	}
+	
 	Vector3		AdjustAccelometer()
 	{
 		Vector3	acceleration	= Input.acceleration;

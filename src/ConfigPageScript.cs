@@ -198,7 +198,7 @@ public class ConfigPageScript : EventDispatcher {
 	void Update() {        
         // Escape closes the page only while it is shown; otherwise a held left mouse button is
         // tested against the debug buttons.
-        if(Input.GetKeyDown(KeyCode.Escape) && b_showPanel) {          
+        if(Input.GetKeyDown(UnityEngine.KeyCode.Escape) && b_showPanel) {          
 			LaunchPage(false);
 			SoundCenter.GetInstance().PlaySound("Sounds/Common/NormalClickSnd");
 		}

@@ -49,7 +49,7 @@ public class DispFPSUI : MonoBehaviour {
 	}	
 
 	void Update () {
-		if(Input.GetKeyDown (KeyCode.F5)){
+		if(Input.GetKeyDown (UnityEngine.KeyCode.F5)){
 			this.isVisible = !this.isVisible;
 		}
 	}

@@ -19,4 +19,19 @@ public class FacebookInviteList : ViewList {
         base.AddEvent ();
         GameObjectHelper.MakeEventDelegate (this, SelectAllToggle, "OnChangeSelectAllInviteHandler", SelectAllToggle.BHPEEKGDBCL);
     }
+
+    /// <summary>
+    /// A touch on the select-all toggle checks or clears every friend and reloads the cells in
+    /// place. The reset in DataProvider changes the toggle by code and leaves the friends as they
+    /// are.
+    /// </summary>
+    private void OnChangeSelectAllInviteHandler (UIWidgetContainer sender) {
+        if (UICamera.OCIIEPIAGPC != sender.gameObject) {
+            return;
+        }
+        foreach (CollectionItemBase item in Data) {
+            ((FriendScore) item).IsChecked = SelectAllToggle.PGKFCILHKEF;
+        }
+        Refresh (CurrentCuePoint, CurrentCuePoint);
+    }
 }

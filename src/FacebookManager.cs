@@ -195,18 +195,18 @@ public class FacebookManager : MonoBehaviour {
             _status = "Response is Null";
             MessageBox.GetInstance().ShowMessage("FacebookManager>OnCompleteLoginHandler Exception result is null ! ");
             return;
-        } else if( !string.IsNullOrEmpty(result.Error) ) {
-            _status = "Error :" + result.Error;
-            MessageBox.GetInstance().ShowMessage("FacebookManager>OnCompleteLoginHandler Error:" + result.Error);
+        } else if( !string.IsNullOrEmpty(result.ErrorText) ) {
+            _status = "Error :" + result.ErrorText;
+            MessageBox.GetInstance().ShowMessage("FacebookManager>OnCompleteLoginHandler Error:" + result.ErrorText);
             return;
 
-        } else if( result.Cancelled ) {
+        } else if( result.IsCancelled ) {
             _status = "Cancelled";
-        } else if( !string.IsNullOrEmpty(result.RawResult) ) {
+        } else if( !string.IsNullOrEmpty(result.RawText) ) {
             _status = "Success - Check log for details";
             try {
                 JsonTextParser parser = new JsonTextParser();
-                JsonObjectCollection parsingData = (JsonObjectCollection) parser.Parse(result.RawResult);
+                JsonObjectCollection parsingData = (JsonObjectCollection) parser.Parse(result.RawText);
 
                 // If parsing fails, userId stays unset and the button state is not updated, but
                 // the panel still opens.

@@ -509,7 +509,7 @@ public String OwnId { get { return ownId; } }
   /// <returns><c>true</c> valid ,<c>false</c> valid.</returns>
   /// <param name="result">result class.</param>
   private bool IsValidResult(IResult result) {
-    return (string.IsNullOrEmpty(result.Error) && !result.Cancelled);
+    return (string.IsNullOrEmpty(result.ErrorText) && !result.IsCancelled);
   }
 
   /// <summary>
@@ -607,14 +607,14 @@ public String OwnId { get { return ownId; } }
       ProgressLoading.GetInstance().HideProgress();
 
       if(IsValidResult(result)) {
-        Dictionary<string, object> response = (Dictionary<string, object>)Json.Deserialize(result.RawResult);
+        Dictionary<string, object> response = (Dictionary<string, object>)Json.Deserialize(result.RawText);
 
         ownName = (string)response["name"];
         ownId = (string)response["id"];
         Dictionary<string, object> picture = (Dictionary<string, object>)response["picture"];
         string pictureUrl = (string)((picture["data"] as Dictionary<string, object>)["url"]);
 
-        OwnPlayerEntry = new FriendScore(ownId, ownName, pictureUrl);
+        OwnPlayerEntry = new FriendScore(ownId, ownName, pictureUrl, -1);
 
         backupFriends.Clear();
 
@@ -649,11 +649,11 @@ public String OwnId { get { return ownId; } }
         RankedFriends = new List<CollectionItemBase>(backupFriends);
         RankedFriends.Add(OwnPlayerEntry);
         CallOwnNFriendRedisInfo();
-      }else if(result.Error != null) {
+      }else if(result.ErrorText != null) {
         string errorMessage = LocalizeModule.GetValue("CommonErrMsg", "FacebookPanel>OnCompleteOwnNFriendsDataCallback exception :%");
 				if(errorMessage.IndexOf("%") == -1)
 					errorMessage += "   %";
-				errorMessage = errorMessage.Replace("%", result.Error);
+				errorMessage = errorMessage.Replace("%", result.ErrorText);
         Debug.Log(errorMessage);
       }
     } catch(System.Exception ke) {
@@ -661,7 +661,7 @@ public String OwnId { get { return ownId; } }
 
       var messageBox = MessageBox.GetInstance();
       messageBox.ShowMessage(string.Format("FacebookPanel>OnCompleteOwnNFriendsDataCallback Exception :{0}", exceptionMessage));
-        Debug.Log(string.Format("FacebookPanel>OnCompleteOwnNFriendsDataCallback s_ownName:{0} s_ownID:{1} \ns_err:{2} result:{3}", ownName, ownId, ke.Message+"  "+ke.StackTrace, result == null ? string.Empty : result.RawResult));
+        Debug.Log(string.Format("FacebookPanel>OnCompleteOwnNFriendsDataCallback s_ownName:{0} s_ownID:{1} \ns_err:{2} result:{3}", ownName, ownId, ke.Message+"  "+ke.StackTrace, result == null ? string.Empty : result.RawText));
     }
   }
 
@@ -672,7 +672,7 @@ public String OwnId { get { return ownId; } }
   private void OnCompleteFriendDataCallback(IResult result) {
     if(IsValidResult(result)) {
       backupFriends.Clear();
-      Dictionary<string, object> response = (Dictionary<string, object>)Json.Deserialize(result.RawResult);
+      Dictionary<string, object> response = (Dictionary<string, object>)Json.Deserialize(result.RawText);
       object dataObject = null;
 
       try {
@@ -696,7 +696,7 @@ public String OwnId { get { return ownId; } }
 
         var messageBox = MessageBox.GetInstance();
         messageBox.ShowMessage(string.Format("FacebookPanel>OnCompleteFriendDataCallback Exception :{0}", exceptionMessage));
-        Debug.Log(string.Format("FacebookPanel>OnCompleteFriendDataCallback Exception :{0} retult.RawResult:{1}", exceptionMessage, result.RawResult));
+        Debug.Log(string.Format("FacebookPanel>OnCompleteFriendDataCallback Exception :{0} retult.RawResult:{1}", exceptionMessage, result.RawText));
       }
 
 
@@ -707,8 +707,8 @@ public String OwnId { get { return ownId; } }
       formFields.Add("requestType", "getFriends");
       formFields.Add("friendsInfo", friendIds);
       SendRedisData(formFields);
-    } else if(result.Error != null) {
-      MessageBox.GetInstance().ShowMessage("FacebookPanel>OnCompleteFriendDataCallback exception :" + result.Error);
+    } else if(result.ErrorText != null) {
+      MessageBox.GetInstance().ShowMessage("FacebookPanel>OnCompleteFriendDataCallback exception :" + result.ErrorText);
     }
   }
 

@@ -17,6 +17,11 @@ public enum DisturbBlockType
 	Value1 = 1,
 	Value2 = 2,
 	Value3 = 3,
+	None = Negative1,
+	Lock = Value0,
+	Shield = Value1, Once = Shield, OnceShield = Shield, JOHHCOPMJLN = Shield,
+	DoubleShield = Value2, Twice = DoubleShield, TwinceShield = DoubleShield,
+	Buckler = Value3,
 }
 
 public enum BlockMakeType
@@ -24,6 +29,9 @@ public enum BlockMakeType
 	Value0 = 0,
 	Value1 = 1,
 	Value2 = 2,
+	Normal = Value0, OKHDAGNGBHJ = Normal,
+	Fail = Value1, BIIMMFEGJNP = Fail,
+	Preview = Value2, PreviewBlock = Preview,
 }
 
 public enum ParticleKind
@@ -41,6 +49,8 @@ public enum ParticleKind
 	Value10 = 10,
 	Value11 = 11,
 	Value12 = 12,
+	GameStart = Value0, Fail = Value1, Warn = Value2, Tension = Value3, JNIIBCJDOOH = Value4, Hayate = Value5,
+	CNLBCJJLHBG = Value6, JKIFLHIBJAI = Value7, EJJNJOHBIKG = Value8, IHKEPILCOEE = Value9, MEGLFBIEPFJ = Value10, FFEHPCIJAGL = Value11,
 }
 
 public enum AlignmentMode
@@ -117,6 +127,7 @@ public enum ListMode
 {
 	Value0 = 0,
 	Value1 = 1,
+	Normal = Value0,
 }
 
 public enum AnalyticsScreen
@@ -130,6 +141,8 @@ public enum AnalyticsScreen
 	Value6 = 6,
 	Value7 = 7,
 	Value8 = 8,
+	GFGMDKEMLIK = Value0, GNCEJEBABHJ = Value1, CCIEHHCALGG = Value2, LGFFHDJKHEB = Value3, NOEEKLPOAAB = Value4,
+	Tutorial = Value5, GachaPanel = Value6, COLLECTIONPAGE = Value7,
 }
 
 public enum ScreenMode
@@ -187,6 +200,13 @@ public enum SpecialItemType
 	Value2 = 2,
 	Value3 = 3,
 	Value4 = 4,
+	None = Negative1, NONE = None, enumNone = None, normal = None, EMPTY = None, JKGKGBGBMFJ = None,
+	Joker = Value0, Angel = Joker, AJNGFBGDHHA = Joker, JOKER_EFFECT = Joker, enumCrashRowSquare = Joker,
+	Gift = Value1, Plus = Gift, Cross = Gift, ITEM_LIMIT_RELEASE = Gift, enumCrashColSquare = Gift,
+	Bomb = Value2, enumSquareImage = Bomb,
+	SameColor = Value3, SamecolorBomb = SameColor, RemoveSameColor = SameColor, enumArrowImage = SameColor, ITEM_BOM_LINE = SameColor, BAR = SameColor,
+	RemoveDisturb = Value4, enumRainbow = RemoveDisturb, Line = RemoveDisturb, ITEM_BOM = RemoveDisturb, NUMBER = RemoveDisturb,
+	EFJJCKLLELH = 5, ONMFOMNHNBC = 6, ITEM_CHAIN_EXPLORER = 7,
 }
 
 public enum CameraMode
@@ -209,6 +229,7 @@ public enum ListState
 	Value1 = 1,
 	Value2 = 2,
 	Value3 = 3,
+	Idle = Value0, InitSliding = Value1, ExitSliding = Value2, DragEnd = Value3,
 }
 
 public enum MenuState
@@ -239,6 +260,7 @@ public enum ListOrientation
 {
 	Value0 = 0,
 	Value1 = 1,
+	Vertical = Value0, Row = Vertical, Horizontal = Value1,
 }
 
 public enum BlockItemKind
@@ -248,6 +270,11 @@ public enum BlockItemKind
 	Value2 = 2,
 	Value3 = 3,
 	Value4 = 4,
+	SlotUndoItem = Value0, REMOVE_PARALYZE = SlotUndoItem, Rearrange = SlotUndoItem,
+	RemoveDistrubItem = Value1, TOUR_REMOVE_DISTURB = RemoveDistrubItem,
+	RemoveTwolineItem = Value2, RemoveTwoLine = RemoveTwolineItem, REMOVE_CROSS = RemoveTwolineItem,
+	ShuffleItem = Value3, Shuffle = ShuffleItem, REMOVE_1COLOR = ShuffleItem,
+	None = Value4,
 }
 
 public enum GameDifficulty
@@ -290,6 +317,9 @@ public enum ShieldState
 	Value0 = 0,
 	Value1 = 1,
 	Value2 = 2,
+	NONE = Value0, None = NONE, GFGMDKEMLIK = NONE,
+	SHIELD = Value1, Once = SHIELD, OOAGCMGFCNK = SHIELD,
+	ICE = Value2, NIKHIDBHGCD = ICE,
 }
 
 public enum LevelStage

@@ -348,7 +348,7 @@ public class GameOverBonusCount : MonoBehaviour {
             // Only the first entry of the ratio table is read here.
             int[] i_ratio5 = PlayerSettings.GetInstance().ConfData.GetCreateCubePatternDiferentRatio(BlockTouchControl.Instance.RollbackCount);
             int i_heightRandCube = i_ratio5[0];
-            Block newBlock = iptBlockManager.OtherUI.logicReprocationBlock[0].block;
+            Block newBlock = iptBlockManager.OtherUI.PreviewBlocks[0].block;
             for (int i = 0; i < ipt_emptyBlockArr.Length; i++) {
                 // Refills every empty cell. Only the last call is flagged as final, so the
                 // follow-up runs once.

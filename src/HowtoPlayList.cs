@@ -2,6 +2,8 @@ using UnityEngine;
 using System;
 
 public class HowtoPlayList : ViewList {
+	public bool JCEPPOIAOAP { get { return IsInitialized; } }
+	public float FHPHOLBJKMM { get { return CuePoint; } }
 	protected override void OnMouseUpHandler(MouseEvent roEvent) {
 		Dispatcher.RemoveEventListener(MouseEvent.MouseUp,gameObject,"OnMouseUpHandler");
 		Dispatcher.RemoveEventListener(MouseEvent.MouseMove,gameObject,"OnMouseMoveHandler");

@@ -142,7 +142,7 @@ public class JellyGoMode : MonoBehaviour
 		}
 	IEnumerator ExecStartTurntimeCount()
 		{
-			int turnTimeSeconds = BlockManager.Instance.TimeGage.GetTurnTimePerDragCount(VSManager.Instance.touchControl.RollbackCount);
+			int turnTimeSeconds = BlockManager.Instance.TimeGage.GetTurnTimePerDragCount(VSManager.Instance.touchControl.DragCount);
 			yield return new WaitForSeconds(turnTimeSeconds);
 			AfterTurntimeCount();
 		}
@@ -305,7 +305,7 @@ public class JellyGoMode : MonoBehaviour
 		}
 	void OnCrashBlockHandlerAtVSJellygo(BlockCrashEvent crashEvent)
 		{
-			int crashScore = GlobalConfig.GetInstance().ConfigData.GetScore(crashEvent.CrashCount, crashEvent.ComboCount, crashEvent.ChainCount);
+			int crashScore = GlobalConfig.GetInstance().ConfigData.GetScore(crashEvent.ComboCount, crashEvent.BlockGroups, crashEvent.Kind);
 			AddScore(crashScore);
 			VSBlockManager.Instance.ItemManager.OnCrashBlockHandlerFromVSJellygo(crashEvent);
 		}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using GARRONIX;
 
 /// <summary>
 /// Stacked modal popup. The first instance becomes a persistent singleton that is only deactivated

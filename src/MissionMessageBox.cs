@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using GARRONIX;
 
 public class MissionMessageBox : MonoBehaviour {
 

@@ -46,6 +46,12 @@ public class MultiplayModule : SimpleEventDispatcher, RealTimeMultiplayerListene
         Setup, Connected, ConnectFailed, Left, PeersLost, ParticipantLeft
     }
 
+    // the packet numbers above, by the name a sender gives its message
+    public enum PacketType
+    {
+        TouchDirection = PacketDragTouchpanel
+    }
+
     public static string ChangeVsStateEventName = "changeVSStateEvent";
     public static string ReceiveRealtimeMsgEventName = "receiveRealtimeMsg";
 
@@ -159,7 +165,7 @@ public class MultiplayModule : SimpleEventDispatcher, RealTimeMultiplayerListene
 	/// </summary>
 	/// <param name="updateType">Update type.</param>
 	/// <param name="participant">Participant.</param>
-	private void ChangeVSState(VsState updateType  , Participant participant = null)
+	private void ChangeVSState(VsState updateType  , GooglePlayGames.BasicApi.Multiplayer.Participant participant = null)
 	{
 
 		m_vsState = updateType;
@@ -332,7 +338,7 @@ public class MultiplayModule : SimpleEventDispatcher, RealTimeMultiplayerListene
 	/// 로그인 사용자 반환
 	/// </summary>
 	/// <returns>The self.</returns>
-	public Participant GetSelf()
+	public GooglePlayGames.BasicApi.Multiplayer.Participant GetSelf()
 	{
 		return PlayGamesPlatform.Instance.RealTime.GetSelf();
 	}
@@ -342,7 +348,7 @@ public class MultiplayModule : SimpleEventDispatcher, RealTimeMultiplayerListene
 	/// </summary>
 	/// <returns>The participant.</returns>
 	/// <param name="participantId">Participant identifier.</param>
-	Participant GetParticipant(string participantId)
+	GooglePlayGames.BasicApi.Multiplayer.Participant GetParticipant(string participantId)
 	{
 		return PlayGamesPlatform.Instance.RealTime.GetParticipant(participantId);
 	}
@@ -351,7 +357,7 @@ public class MultiplayModule : SimpleEventDispatcher, RealTimeMultiplayerListene
 	/// 연결된 모든 라이브 사용자 반환 
 	/// </summary>
 	/// <returns>The all connected participant.</returns>
-	List<Participant> GetAllConnectedParticipant()
+	List<GooglePlayGames.BasicApi.Multiplayer.Participant> GetAllConnectedParticipant()
 	{
 		return PlayGamesPlatform.Instance.RealTime.GetConnectedParticipants();
 	}
@@ -513,12 +519,12 @@ public class MultiplayModule : SimpleEventDispatcher, RealTimeMultiplayerListene
 	/// 사용자의 연결상태를 반환한다.
 	/// </summary>
 	/// <returns>The participnat status.</returns>
-	public Participant.ParticipantStatus GetParticipnatStatus()
+	public GooglePlayGames.BasicApi.Multiplayer.Participant.ParticipantStatus GetParticipnatStatus()
 	{
-		Participant participant = PlayGamesPlatform.Instance.RealTime.GetSelf();
+		GooglePlayGames.BasicApi.Multiplayer.Participant participant = PlayGamesPlatform.Instance.RealTime.GetSelf();
 		if (participant == null)
 		{
-			return Participant.ParticipantStatus.Unknown;
+			return GooglePlayGames.BasicApi.Multiplayer.Participant.ParticipantStatus.Unknown;
 		}
 		return participant.Status;
 	}
@@ -544,7 +550,7 @@ public class MultiplayModule : SimpleEventDispatcher, RealTimeMultiplayerListene
 			if(!Application.isEditor)
 			{
 				string mPlayerId = ( GetSelf() ).ParticipantId;
-				List<Participant> participants = PlayGamesPlatform.Instance.RealTime.GetConnectedParticipants();
+				List<GooglePlayGames.BasicApi.Multiplayer.Participant> participants = PlayGamesPlatform.Instance.RealTime.GetConnectedParticipants();
 				for (int i = 0, size = participants.Count; i < size; i++)
 				{
 					if (!participants[i].ParticipantId.Equals(mPlayerId))
@@ -576,7 +582,7 @@ public class MultiplayModule : SimpleEventDispatcher, RealTimeMultiplayerListene
 	/// </summary>
 	/// <param name="participant">Participant.</param>
 
-	public void OnParticipantLeft(Participant participant)
+	public void OnParticipantLeft(GooglePlayGames.BasicApi.Multiplayer.Participant participant)
 	{
 		Debug.Log("[[MultiplayModule>OnParticipantLeft]] participant :" + participant+ "   participant.status :" + GetParticipnatStatus());
 		ChangeVSState(VsState.ParticipantLeft , participant);

@@ -2,7 +2,7 @@ using UnityEngine;
 using GooglePlayGames.BasicApi.Multiplayer;
 
 public class ParticipantTypedEvent : TypedEvent {
-	public Participant Subject;
+	public GooglePlayGames.BasicApi.Multiplayer.Participant Subject;
 
 	/// <summary>
 	/// Same as TypedEvent, plus the participant the state change concerns.
@@ -10,7 +10,7 @@ public class ParticipantTypedEvent : TypedEvent {
 	public ParticipantTypedEvent(
 		string 			type,
 		MultiplayModule.VsState 	kind,
-		Participant sender
+		GooglePlayGames.BasicApi.Multiplayer.Participant sender
 	) : base(type, kind)
 	{
 		Subject = sender;

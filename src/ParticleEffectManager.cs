@@ -54,7 +54,7 @@ public class ParticleEffectManager : MonoBehaviour
 		ParticleKind category
 		, ParticleObj_Garronix particleObj
 		, Vector3 position
-		, Vector3 localScale
+		, Vector3? localScale = null
 		, bool isActiveParticle = true
 		, Transform parentTran = null
 		, int index = 0
@@ -100,9 +100,9 @@ public class ParticleEffectManager : MonoBehaviour
 		// localScale is meant as world scale: under a parent scaled 2, (1,1,1) becomes
 		// (0.5,0.5,0.5).
 		if(targetTran.parent == null)
-			targetTran.localScale = localScale;
+			targetTran.localScale = localScale ?? Vector3.one;
 		else
-			targetTran.localScale = targetTran.parent.InverseTransformVector(localScale);
+			targetTran.localScale = targetTran.parent.InverseTransformVector(localScale ?? Vector3.one);
 		
 		if(isMaxParticle)
 			targetParticleObj.ShowParticle();

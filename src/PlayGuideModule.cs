@@ -440,7 +440,7 @@ public class PlayGuideModule : MonoBehaviour
 			
 			for(int i=0, iLen=assigned.Count; i<iLen; i++)
 			{
-				assigned[i].MakeNewBlock(newBlockTypes[i],i);
+				assigned[i].MakeNewBlock(newBlockTypes[i],i,false,null,true);
 			}
 			
 			ChkDragMatch(boardBlocks,null,blocks);

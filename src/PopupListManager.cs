@@ -72,7 +72,7 @@ public class PopupListManager : MonoBehaviour
 	}
 	private void Update()
 	{
-		if(Input.GetKeyDown(KeyCode.Escape))
+		if(Input.GetKeyDown(UnityEngine.KeyCode.Escape))
 		{
 			if(closeCallbacks.Count > 0)
 			{

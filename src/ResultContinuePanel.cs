@@ -60,6 +60,7 @@ public class ResultContinuePanel : MonoBehaviour {
 	private bool alwaysShow = false;
 	public ResultContinuePanel.ContinueState CurrentContinueState{get{return this.adsType;}}
 	public bool ContinueUsed {get{return isContinueGamePlayed;}}
+	public bool EKEPALBIKAG {get{return isContinueGamePlayed;}}
 	private bool isContinueGamePlayed = false;
 	private TipState loadHistoryType;
 	private int needCoin = 0;

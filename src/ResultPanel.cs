@@ -213,8 +213,8 @@ public class ResultPanel : EventDispatcher
             this.OkButton, "OnClickBtnHandler",
             this.OkButton.onClick);
         GameObjectHelper.MakeEventDelegate (this,
-            this.RewardAdButton.AdButton, "OnClickBtnHandler",
-            this.RewardAdButton.AdButton.onClick);
+            this.RewardAdButton.rewardButton, "OnClickBtnHandler",
+            this.RewardAdButton.rewardButton.onClick);
         GameObjectHelper.MakeEventDelegate (this,
             this.BuyCoinButton, "OnClickBtnBuyCoinHandler",
             this.BuyCoinButton.onClick);
@@ -266,7 +266,7 @@ public class ResultPanel : EventDispatcher
         if (sender == this.OkButton) {
             ADManager.GetInstance().SetVisibleFullBanner(false);
             MainPanelScript.Instance.GotoIntroPanel();
-        } else if (sender == this.RewardAdButton.AdButton) {
+        } else if (sender == this.RewardAdButton.rewardButton) {
             // The listener is added only if missing, so pressing the ad button again does not pay
             // the reward twice for one video.
             if (!ADManager.GetInstance().HasEventListener(ADManager.MediaCompleteEvent, base.gameObject, "OnCompleteUnityADSHandlerAtResultPanel")) {
@@ -339,7 +339,7 @@ public class ResultPanel : EventDispatcher
         int incentive = Random.Range(80, 99);
         GlobalConfig.GetInstance().RewardCoin(incentive, false);
         Vector3 target = CoinDisplay.GetCoinIconPos();
-        Transform mediatPosOne = RewardAdButton.CoinIcon.transform;
+        Transform mediatPosOne = RewardAdButton.coinTargetSprite.transform;
         // The second path point sits 200 units toward the camera from the ad button's coin icon,
         // in this panel's scale, so the coins arc outward before flying to the coin display.
         Vector3 mediatPosTwo = mediatPosOne.position + transform.TransformVector (Vector3.back * 200f);

@@ -53,7 +53,7 @@ public class RubberEffect_garronix_specialBlock : RubberEffect_garronix
             // blockInfo and its partner must not be null.
             isVisible = isSpecial && (
                 !blockInfo.e_itemIndex.Equals( SpecialItemType.None ) ||
-                !blockInfo.combineOtherBlock.OtherBlock.e_itemIndex.Equals( SpecialItemType.None )
+                !blockInfo.combineOtherBlock.Info.e_itemIndex.Equals( SpecialItemType.None )
             );
         }
         else {
@@ -84,7 +84,7 @@ public class RubberEffect_garronix_specialBlock : RubberEffect_garronix
             // Reads materials back after assigning them, since Unity hands out per-renderer
             // instances and the shine must change those.
             Material[] _materials = gameObject.GetComponent<Renderer>().materials;
-            BlockInfo _otherBlock = blockInfo.combineOtherBlock.OtherBlock;
+            BlockInfo _otherBlock = blockInfo.combineOtherBlock.Info;
             bool _hasOther = !_otherBlock.e_itemIndex.Equals( SpecialItemType.None );
             // Material slot 0 shows the partner block's item and slot 1 this block's item; each
             // falls back to the shield texture when empty.

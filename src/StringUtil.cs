@@ -144,7 +144,7 @@ public class StringUtil
 	public static string ReplaceIncreasePattern(string p_sound_info, string p_pattern, int p_start_idx = 0, string[] p_color_ary = null, string[] p_formatAry = null)
 	{		
 		Regex pattern = new Regex(p_pattern);
-		Match match = pattern.Match(p_sound_info);
+		System.Text.RegularExpressions.Match match = pattern.Match(p_sound_info);
 		
 		int idx = p_start_idx;
 		string ruleSeq = string.Empty;
@@ -178,7 +178,7 @@ public class StringUtil
 	{		
 		int idx = p_start_idx;
 		Regex pattern = new Regex(idx + p_pattern);
-		Match match = pattern.Match(p_sound_info);
+		System.Text.RegularExpressions.Match match = pattern.Match(p_sound_info);
 		
 		string ruleSeq = string.Empty;
 		while (match.Success) 

@@ -65,14 +65,14 @@ public class TCP2_Demo_View : MonoBehaviour
 			pan.y += Mathf.Clamp(-mouse.y * PanSpeed, -MaxPanSpeed, MaxPanSpeed);
 
 		//Key rotation
-		orbit.y += Input.GetKey(KeyCode.LeftArrow) ? 15f : 
-						(Input.GetKey(KeyCode.RightArrow) ? -15f : 0);
+		orbit.y += Input.GetKey(UnityEngine.KeyCode.LeftArrow) ? 15f : 
+						(Input.GetKey(UnityEngine.KeyCode.RightArrow) ? -15f : 0);
 
 		//Key zoom
-		zoom += Input.GetKey(KeyCode.UpArrow) ? 1f :
-				  Input.GetKey(KeyCode.DownArrow) ? -1f : 0;
+		zoom += Input.GetKey(UnityEngine.KeyCode.UpArrow) ? 1f :
+				  Input.GetKey(UnityEngine.KeyCode.DownArrow) ? -1f : 0;
 
-		if (Input.GetKeyDown(KeyCode.R))
+		if (Input.GetKeyDown(UnityEngine.KeyCode.R))
 		{
 			ResetView();
 		}

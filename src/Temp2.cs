@@ -208,7 +208,7 @@ public class Temp2 : MonoBehaviour
             return;
         }
 
-        if (Input.GetKeyDown(KeyCode.A))
+        if (Input.GetKeyDown(UnityEngine.KeyCode.A))
         {
             Debug.Log("A");
             // A and B share one handle, so starting either stops the other's loop; only one of
@@ -219,7 +219,7 @@ public class Temp2 : MonoBehaviour
             StartCoroutine(_InfiniteMoveUpCoroutine);
             return;
         }
-        if (Input.GetKeyDown(KeyCode.B))
+        if (Input.GetKeyDown(UnityEngine.KeyCode.B))
         {
             Debug.Log("B");
             if (_InfiniteMoveUpCoroutine != null)
@@ -231,7 +231,7 @@ public class Temp2 : MonoBehaviour
 
         // S stops every coroutine on this behaviour but leaves the handle set; the next A or B
         // then calls StopCoroutine on an already stopped routine before starting a new one.
-        if (Input.GetKeyDown(KeyCode.S))
+        if (Input.GetKeyDown(UnityEngine.KeyCode.S))
         {
             Debug.Log("Stop Coroutine ! ");
             StopAllCoroutines();

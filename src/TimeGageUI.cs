@@ -543,6 +543,8 @@ public class TimeGageUI : EventDispatcher, IFeverHost
         }
     }
 
+	public int GAJDEJONACE{ get{ return ElapsedSeconds; } }
+	public bool CIKMKBAIIGA{ get{ return _bTimePause; } }
 	public bool IsTimeOver{
 		get{
 			return _bOverTime;

@@ -193,7 +193,7 @@ public class TutorialManager : MonoBehaviour {
 			DrawDotLine(a_dotlinePosInfo, a_blockInfo);
 			break;
 		case "newBlockIndicate":
-			BlockInfo[] makeNewBlockAry = BlockManager.Instance.OtherUI.NewBlockArray;
+			BlockInfo[] makeNewBlockAry = BlockManager.Instance.OtherUI.PreviewBlocks;
 			List<Vector3[]> dotlinePosInfo = new List<Vector3[]>();
 			
 			for(int i=0, i_lenth=makeNewBlockAry.Length; i<i_lenth; ++i) {

@@ -104,7 +104,7 @@ public class UpdateModule : MonoBehaviour {
     private void SetInit() {
         updateInfoFileName = "UpdateInfo_renewal2_android.xml";
     	confCacheFileName       = "cacheBuiltInConfCrypt2_android";
-        versionCheckUrl = "http://version.example/QuaviZo/quavizo_verchk_android.txt";
+        versionCheckUrl = GlobalConfig.ServerBaseUrl + "/QuaviZo/quavizo_verchk_android.txt";
         this.updateInfoUrl   = GlobalConfig.ServerBaseUrl + "/QuaviZo/data/" + updateInfoFileName;
         this.tutorialUrlTemplate = string.Format("{0}/{1}", GlobalConfig.ServerBaseUrl, "QuaviZo/data/tutorial/TutorialInfo_XXX.xml");
         this.completeListeners = new List<Action<bool>>();
@@ -158,7 +158,7 @@ public class UpdateModule : MonoBehaviour {
     /// </summary>
     public void ChkUpdateAPKVersion() {
         if( isPlayStore == true ) {
-            this.apkVersionUrl = "https://play.google.com/store/apps/details?id=" + GlobalConfig.GetInstance().SessionToken;
+            this.apkVersionUrl = GlobalConfig.ServerBaseUrl + "/store/apps/details?id=" + GlobalConfig.GetInstance().SessionToken;
         } else {
             this.apkVersionUrl = this.versionCheckUrl;
         }

@@ -242,7 +242,7 @@ public class VSBlockItemManager : MonoBehaviour {
 					// gives 0.3.
 					delay = Mathf.Abs( block.GridX - useIdxInXLine) * termPerImove;
 					
-					if( block.ExplorerBlock(terms, delay, 0, false, iUseObjectX: SpecialItemType.Bomb) )
+					if( block.ExplorerBlock(terms, delay, 0, false, e_itemIndex: SpecialItemType.Bomb) )
 					{
 						maxDelay = Mathf.Max(maxDelay, (terms + delay));
 					}
@@ -261,7 +261,7 @@ public class VSBlockItemManager : MonoBehaviour {
 					block.b_crossItemCombine = true;
 					delay = Mathf.Abs( block.GridY - useIdxInYLine) * termPerImove;
 					
-					if( block.ExplorerBlock(terms, delay, 0, false, iUseObjectX: SpecialItemType.Bomb) )
+					if( block.ExplorerBlock(terms, delay, 0, false, e_itemIndex: SpecialItemType.Bomb) )
 					{
 						maxDelay = Mathf.Max(maxDelay, (terms + delay));
 					}
@@ -526,7 +526,7 @@ public class VSBlockItemManager : MonoBehaviour {
 			return false;
 		}
 
-		int curScore = VSManager.Instance.touchControl.CurScore;
+		int curScore = VSManager.Instance.touchControl.DragCount;
 		int reqScore;
 
 		switch(eDistType)

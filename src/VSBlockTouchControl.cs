@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using GARRONIX;
 
 /// <summary>
 /// Board camera for versus mode. Drops in from above when a round starts, then tilts its pivot

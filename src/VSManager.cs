@@ -337,11 +337,11 @@ public class VSManager : MonoBehaviour
 				isJoinedRoomHandled = false;
 				if (!Application.isEditor)
 				{
-						List<Participant> participants = PlayGamesPlatform.Instance.RealTime.GetConnectedParticipants();
+						List<GooglePlayGames.BasicApi.Multiplayer.Participant> participants = PlayGamesPlatform.Instance.RealTime.GetConnectedParticipants();
 						if (participants != null)
 						{
 								string ownParticipantId = PlayGamesPlatform.Instance.RealTime.GetSelf().ParticipantId;
-								Participant participant = null;
+								GooglePlayGames.BasicApi.Multiplayer.Participant participant = null;
 								for (int i = 0; i < participants.Count; i++)
 								{
 										participant = participants[i];
@@ -406,7 +406,7 @@ public class VSManager : MonoBehaviour
 				Font font = LocalizeModule.GetInstance().DefaultFont;
 				UILabel messageLabel = countDownObject.transform.Find("label").GetComponent<UILabel>();
 				string message = LocalizeModule.GetValue("VSStartGameMsg", "제한 시간 0%초 안에 1%점을 달성 하면 승리. !!!");
-				if (JellyGoMode.IsPractice)
+				if (JellyGoMode.IsStageActive)
 				{
 						message = string.Format("{0}\n({1})", message, LocalizeModule.GetValue("VSPracticeMsg", "연습 게임 결과는 플레이에 반영되지 않습니다. !!!"));
 				}
@@ -684,7 +684,7 @@ public class VSManager : MonoBehaviour
 	
 		public bool IsInspectGame()
 		{
-				return Application.isEditor || JellyGoMode.IsPractice || PlayGamesPlatform.Instance.RealTime.GetConnectedParticipants().Count > 1;
+				return Application.isEditor || JellyGoMode.IsStageActive || PlayGamesPlatform.Instance.RealTime.GetConnectedParticipants().Count > 1;
 		}
 	
 		public void RequestRematch()
@@ -813,7 +813,7 @@ public class VSManager : MonoBehaviour
 	
 		public void AddVSPlayTime()
 		{
-				if (MultiplayModule.GetInstance().GetParticipnatStatus() == Participant.ParticipantStatus.Joined)
+				if (MultiplayModule.GetInstance().GetParticipnatStatus() == GooglePlayGames.BasicApi.Multiplayer.Participant.ParticipantStatus.Joined)
 				{
 						MultiplayModule.GetInstance().SendPacketToOther(35, null);
 						byte[] array = MultiplayModule.GetInstance().MakeSendPacket(35, null);
@@ -870,7 +870,7 @@ public class VSManager : MonoBehaviour
 						}
 						break;
 				case MultiplayModule.VsState.Connected:
-						if (!this.isCreatingRoom || JellyGoMode.IsPractice)
+						if (!this.isCreatingRoom || JellyGoMode.IsStageActive)
 						{
 								if (!Application.isEditor)
 								{
@@ -913,14 +913,14 @@ public class VSManager : MonoBehaviour
 						break;
 				case MultiplayModule.VsState.Left:
 						this.isCreatingRoom = false;
-						if (!JellyGoMode.IsPractice)
+						if (!JellyGoMode.IsStageActive)
 						{
 								this.OwnLeftRoom();
 						}
 						break;
 				case MultiplayModule.VsState.PeersLost:
 						this.isCreatingRoom = false;
-						if (!JellyGoMode.IsPractice)
+						if (!JellyGoMode.IsStageActive)
 						{
 								this.OtherUserGiveup();
 						}

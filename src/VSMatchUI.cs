@@ -214,7 +214,7 @@ public class VSMatchUI : MonoBehaviour
 		// "lose"; the other side reads them back in UpdateOtherWinloseInfo.
 		if(BlockManager.Instance.IsOnlineOwnerMode)
 		{
-			VSReadyUIUserObj ownUserObj = VSManager.Instance.readyPanel.WinLoseInfo;
+			VSReadyUIUserObj ownUserObj = VSManager.Instance.readyPanel.UserInfoPanel;
 			jsonColl.Add (new System.Net.Json.JsonStringValue ("win", ownUserObj.WinCount.ToString()));
 			jsonColl.Add (new System.Net.Json.JsonStringValue ("lose", ownUserObj.LoseCount.ToString()));
 			MultiplayModule.GetInstance().SendPacketToOther(40, MultiplayModule.GetInstance().ConvertToByte(jsonColl.ToString()));
@@ -345,8 +345,8 @@ public class VSMatchUI : MonoBehaviour
 		// close branch.
 		if(mIsLaunching)
 		{
-			OwnUserObj.UpdateUserInfo(VSManager.Instance.UserDisplayName, VSManager.Instance.readyPanel.ProfileURL);
-			VSReadyUIUserObj myWinLoseInfo = VSManager.Instance.readyPanel.WinLoseInfo;
+			OwnUserObj.UpdateUserInfo(VSManager.Instance.UserDisplayName, VSManager.Instance.readyPanel.UserImageUrl);
+			VSReadyUIUserObj myWinLoseInfo = VSManager.Instance.readyPanel.UserInfoPanel;
 			UpdateOwnWinLoseInfo(myWinLoseInfo.WinCount, myWinLoseInfo.LoseCount);
 			VSManager.Instance.CompleteVSMatchUI();
 
@@ -357,7 +357,7 @@ public class VSMatchUI : MonoBehaviour
 			gameObject.SetActive(false);
 			// The background is shared with the ready panel, so it stays visible while that panel
 			// is shown.
-			if(VSManager.Instance.readyPanel.IsShown == false)
+			if(VSManager.Instance.readyPanel.IsOpen == false)
 			{
 				BackgroundSprite.gameObject.SetActive(false);
 			}

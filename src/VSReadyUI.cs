@@ -111,7 +111,7 @@ public class VSReadyUI : MonoBehaviour
 			LeanTween.scale(this.PanelRoot, Vector3.zero, offDuration).setEase( LeanTweenType.easeOutExpo).setOnComplete( OnCompleteLaunchHandlerAtVSReadyUI);
 			// The dark background is shared with the match panel, so it only fades out when that
 			// panel is not showing.
-			if( VSManager.Instance.matchPanel.IsOpen == false)
+			if( VSManager.Instance.matchPanel.IsShown == false)
 			{
 				LeanTween.cancel( this.BackgroundSprite.gameObject);
 				LeanTween.value( this.BackgroundSprite.gameObject, this.ReleaseGaugeBtn, 0.8f, 0, offDuration);
@@ -248,7 +248,7 @@ public class VSReadyUI : MonoBehaviour
 		else
 		{
 			this.PanelRoot.SetActive( false);
-            if ( VSManager.Instance.matchPanel.IsOpen== false)
+            if ( VSManager.Instance.matchPanel.IsShown== false)
 				this.BackgroundSprite.gameObject.SetActive( false);
 		}
 	}
@@ -305,7 +305,7 @@ public class VSReadyUI : MonoBehaviour
 					}
 				}
 				this.UserInfoPanel.UpdateWinLoseData( win, lose);
-                if (VSManager.Instance.matchPanel.IsOpen)
+                if (VSManager.Instance.matchPanel.IsShown)
                     VSManager.Instance.matchPanel.UpdateOwnWinLoseInfo(win, lose);
 			}catch( Exception e)
 			{

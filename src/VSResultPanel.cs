@@ -164,17 +164,17 @@ public class VSResultPanel : MonoBehaviour
 		// A tie counts as a win here, because equal scores take this branch.
 		if(HeimHealth >= vsUTP.OtherUserUI.Score){
 			myWinCount++;
-			vsMgr.readyPanel.OwnRecord.WinCount += 1;
-			vsMgr.matchPanel.OpponentUserPanel.LoseCount += 1;
+			vsMgr.readyPanel.UserInfoPanel.WinCount += 1;
+			vsMgr.matchPanel.OtherUserObj.LoseCount += 1;
 			// The own jelly reward is TotalJewels times the ratio. For example, 12 jewels with a
 			// ratio of 3 gives 36.
-			OwnUserPanel.UpdateUserInfo((Texture2D)vsMgr.matchPanel.OwnUserPanel.ProfileTexture.mainTexture, true, myWinCount, HeimHealth, resultStruct.WinHeart, resultStruct.WinGold, UITopPanel.TotalJewels * resultStruct.WinJellyRatio);
-			OpponentUserPanel.UpdateUserInfo((Texture2D)vsMgr.matchPanel.OpponentUserPanel.ProfileTexture.mainTexture, false, otherWinCount, ExitHealth, resultStruct.LoseHeart, resultStruct.LoseGold, vsUTP.OtherBonus * resultStruct.LoseJellyRatio);
+			OwnUserPanel.UpdateUserInfo((Texture2D)vsMgr.matchPanel.OwnUserObj.ProfileImage.mainTexture, true, myWinCount, HeimHealth, resultStruct.WinHeart, resultStruct.WinGold, UITopPanel.TotalJewels * resultStruct.WinJellyRatio);
+			OpponentUserPanel.UpdateUserInfo((Texture2D)vsMgr.matchPanel.OtherUserObj.ProfileImage.mainTexture, false, otherWinCount, ExitHealth, resultStruct.LoseHeart, resultStruct.LoseGold, vsUTP.OtherBonus * resultStruct.LoseJellyRatio);
 			// Only wins are reported to the leaderboard, and the score reported is the total win
 			// count, not this match's score.
 			VSManager.Instance.Authenticdate(delegate(bool resultAuthenticdate){ 
 				if (resultAuthenticdate){
-					int ownWin = vsMgr.readyPanel.OwnRecord.WinCount;
+					int ownWin = vsMgr.readyPanel.UserInfoPanel.WinCount;
 					PlayGamesPlatform.Instance.ReportScore(ownWin, VsRankingLeaderboardId, delegate(bool b_success){
 						Debug.Log("ReportScore  b_success :" + b_success + "  i_ownWin :" + ownWin);
 					});
@@ -182,11 +182,11 @@ public class VSResultPanel : MonoBehaviour
 			});
 		}else{
 			otherWinCount++;
-			vsMgr.matchPanel.OwnUserPanel.LoseCount += 1;
-			vsMgr.readyPanel.OwnRecord.LoseCount += 1;
-			vsMgr.matchPanel.OpponentUserPanel.WinCount += 1;
-			OwnUserPanel.UpdateUserInfo((Texture2D)vsMgr.matchPanel.OwnUserPanel.ProfileTexture.mainTexture, false, myWinCount, HeimHealth, resultStruct.LoseHeart, resultStruct.LoseGold, UITopPanel.TotalJewels * resultStruct.LoseJellyRatio);
-			OpponentUserPanel.UpdateUserInfo((Texture2D)vsMgr.matchPanel.OpponentUserPanel.ProfileTexture.mainTexture, true, otherWinCount, ExitHealth, resultStruct.WinHeart, resultStruct.WinGold, vsUTP.OtherBonus * resultStruct.WinJellyRatio);
+			vsMgr.matchPanel.OwnUserObj.LoseCount += 1;
+			vsMgr.readyPanel.UserInfoPanel.LoseCount += 1;
+			vsMgr.matchPanel.OtherUserObj.WinCount += 1;
+			OwnUserPanel.UpdateUserInfo((Texture2D)vsMgr.matchPanel.OwnUserObj.ProfileImage.mainTexture, false, myWinCount, HeimHealth, resultStruct.LoseHeart, resultStruct.LoseGold, UITopPanel.TotalJewels * resultStruct.LoseJellyRatio);
+			OpponentUserPanel.UpdateUserInfo((Texture2D)vsMgr.matchPanel.OtherUserObj.ProfileImage.mainTexture, true, otherWinCount, ExitHealth, resultStruct.WinHeart, resultStruct.WinGold, vsUTP.OtherBonus * resultStruct.WinJellyRatio);
 		}
 
 		// Only the local player's rewards are granted. The opponent's values are shown but never
@@ -308,10 +308,10 @@ public class VSResultPanel : MonoBehaviour
 			if (RematchButton.isEnabled)
 				RematchButton.GetComponent<Transform>().GetComponent<GarronixElasticScale>().PlayButtonAni(-1f, -1f, 0.5f, -1, true, null);
 			
-			int heimWin = vsMgr.readyPanel.OwnRecord.WinCount;
+			int heimWin = vsMgr.readyPanel.UserInfoPanel.WinCount;
 			// This holds the local player's loss count from the match panel, and it is sent under
 			// the "lose" key.
-			int myWin = vsMgr.matchPanel.OwnUserPanel.LoseCount;
+			int myWin = vsMgr.matchPanel.OwnUserObj.LoseCount;
 			// Authentication runs asynchronously, so heimWin and myWin are captured first. This
 			// keeps the saved counts from being shifted by later changes.
 			VSManager.Instance.Authenticdate(delegate(bool resultAuthenticdate){ 

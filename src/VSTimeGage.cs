@@ -14,6 +14,7 @@ public class VSTimeGage : MonoBehaviour {
 	public Color NormalColor;
 
 	bool isTimeout = false;
+	public bool AMPDEKEMIBF { get { return isTimeout; } }
 
 	int gameTimeSeconds;
 

@@ -17,6 +17,7 @@ public class VSUITopPanel : MonoBehaviour {
 	public UILabel OtherGameOverLabel;
 
 	public VSTimeGage TimeGage;
+	public VSTimeGage KAKKPOPBOIJ { get { return TimeGage; } }
 
 	bool lastHasLead;
 	int scoreOwn;
@@ -53,8 +54,8 @@ public class VSUITopPanel : MonoBehaviour {
 		OtherGameOverLabel.gameObject.SetActive (false);
 
 
-		OwnUserUI.ResetUI (vsMgr.UserDisplayName, (Texture2D)vsMgr.matchPanel.OwnSlot.ProfileTexture.mainTexture);
-		OtherUserUI.ResetUI (vsMgr.OtherPlayerName, (Texture2D)vsMgr.matchPanel.OtherSlot.ProfileTexture.mainTexture);
+		OwnUserUI.ResetUI (vsMgr.UserDisplayName, (Texture2D)vsMgr.matchPanel.OwnUserObj.ProfileImage.mainTexture);
+		OtherUserUI.ResetUI (vsMgr.OtherPlayerName, (Texture2D)vsMgr.matchPanel.OtherUserObj.ProfileImage.mainTexture);
 	}
 
 	public void AddScore(bool isOwn, int score, int otherLastScore = 0, int lastAddedScore = 0) {

@@ -1,0 +1,195 @@
+// The start: does the Unity player's part for the game's scripts (../shared/DESIGN.md, "The start").
+// Sets the data folder, the server address and the frame step, loads the first scene, answers the
+// load of "MainScene" with the scene's own scripts on placeholder objects, runs frames and reads
+// the user's input as lines on standard input.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+static class Program
+{
+    // The scripts of MainScene, each on an object named as the script, in the order they wake. A
+    // script that an earlier one's field already holds stays where that field put it (as the
+    // scene held it under that object), e.g. BlockManager/TouchControl.
+    static readonly string[] MainScene =
+    {
+        "LayoutManager", "IntroScript", "MainPanelScript", "UITopPanel", "TutorialManager", "BlockManager",
+        "BlockTouchControl", "BlockMakeModule", "FeverControl", "GameOverBonusCount", "DailyMissionModule",
+        "PlayMissionModule", "VSManager", "VSBlockManager", "VSBlockMakeModule", "VSFeverControl", "FacebookManager",
+        "FacebookPanel", "IapManager", "AchievementModule", "GachaPanel", "CrosspromotionModule",
+    };
+
+    const int FramesAfterCommand = 3;
+    static bool quit;
+
+    static int Main(string[] args)
+    {
+        string data = Setting(args, "--data", "GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "block-puzzle-data"));
+        string server = Setting(args, "--server", "GAME_SERVER_URL", "http://127.0.0.1:9");
+        string step = Setting(args, "--step", "GAME_FRAME_STEP", "0.0333333");
+        if (data == null || server == null || step == null) return 2;
+
+        Directory.CreateDirectory(data);
+        Application.persistentDataPath = Path.GetFullPath(data);
+        GlobalConfig.ServerBaseUrl = server.TrimEnd('/');
+        EngineHost.FrameStep = float.Parse(step, CultureInfo.InvariantCulture);
+        if (!Directory.Exists(EngineHost.ResourcesRoot))
+            EngineHost.ResourcesRoot = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "Resources");
+        Application.QuitRequested += () => quit = true;
+        EngineHost.SceneLoader = LoadScene;
+
+        EngineHost.MakePlaceholder("LoadingPage").AddComponent<LoadingPage>();
+        EngineHost.Run(1f);
+
+        string line;
+        while (!quit && (line = Console.In.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            try { Command(line); }
+            catch (Exception e) { Console.WriteLine("error in '" + line + "': " + e.Message); }
+        }
+        EngineHost.ApplicationQuit();
+        return 0;
+    }
+
+    static string Setting(string[] args, string option, string variable, string fallback)
+    {
+        int i = Array.IndexOf(args, option);
+        if (i >= 0 && i + 1 < args.Length) return args[i + 1];
+        if (i >= 0) { Console.Error.WriteLine(option + " needs a value"); return null; }
+        return Environment.GetEnvironmentVariable(variable) ?? fallback;
+    }
+
+    static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++) EngineHost.Frame();
+    }
+
+    static void LoadScene(string name)
+    {
+        if (name != "MainScene") { Console.WriteLine("scene " + name + " has no objects here"); return; }
+        var built = new System.Collections.Generic.List<GameObject>();
+        foreach (string script in MainScene)
+        {
+            var type = typeof(LoadingPage).Assembly.GetType(script);
+            if (type == null) { Console.WriteLine("MainScene: no script " + script); continue; }
+            var held = UnityEngine.Object.FindObjectsOfTypeIncludingAssets(type).OfType<Component>().FirstOrDefault();
+            if (held != null) { Console.WriteLine("MainScene: " + script + " is at " + PathOf(held.transform)); continue; }
+            // Built inactive, so that no script wakes before the scripts its fields hold exist.
+            var g = EngineHost.MakePlaceholder(script);
+            g.SetActive(false);
+            g.AddComponent(type);
+            built.Add(g);
+        }
+        foreach (var g in built) g.SetActive(true);
+    }
+
+    static void Command(string line)
+    {
+        string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+        string verb = words[0].ToLowerInvariant();
+        string rest = line.Substring(words[0].Length).Trim();
+        switch (verb)
+        {
+            case "quit":
+            case "exit":
+                quit = true;
+                return;
+            case "wait":
+                EngineHost.Run(float.Parse(rest, CultureInfo.InvariantCulture));
+                return;
+            case "key":
+                UnityEngine.KeyCode key;
+                if (rest.Equals("back", StringComparison.OrdinalIgnoreCase)) key = UnityEngine.KeyCode.Escape;
+                else if (!Enum.TryParse(rest, true, out key)) { Console.WriteLine("no key " + rest); return; }
+                Input.PressKey(key);
+                // The key is down for one frame and up the next (ended here if the engine did not).
+                Frames(1);
+                if (Input.GetKeyDown(key)) Input.EndFrame();
+                Frames(1);
+                if (Input.GetKeyUp(key)) Input.EndFrame();
+                Frames(FramesAfterCommand);
+                return;
+            case "show":
+                Show(rest);
+                return;
+            case "click":
+            case "press":
+            case "release":
+                Touch(verb, rest, 0f, 0f);
+                return;
+            case "drag":
+                float dx, dy;
+                if (words.Length < 4 || !float.TryParse(words[words.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
+                    || !float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+                { Console.WriteLine("usage: drag PATH DX DY"); return; }
+                Touch(verb, string.Join(" ", words.Skip(1).Take(words.Length - 3)), dx, dy);
+                return;
+            default:
+                Console.WriteLine("commands: click PATH, press PATH, release PATH, drag PATH DX DY, key NAME, wait SECONDS, show PATH, quit");
+                return;
+        }
+    }
+
+    static GameObject Target(string path)
+    {
+        var g = path.Length == 0 ? null : EngineHost.FindByPath(path);
+        if (g == null) Console.WriteLine("no object at " + path);
+        else if (!g.activeInHierarchy) { Console.WriteLine("object at " + path + " is not shown"); g = null; }
+        return g;
+    }
+
+    // Sends what NGUI's UICamera sends to the touched object, and to that object only.
+    static void Touch(string verb, string path, float dx, float dy)
+    {
+        var g = Target(path);
+        if (g == null) return;
+        UICamera.hoveredObject = g;
+        if (verb == "press" || verb == "drag")
+        {
+            Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            UICamera.currentTouch.dragStarted = false;
+            g.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+            Frames(1);
+        }
+        if (verb == "drag")
+        {
+            // The pointer moves over a few frames, then is held still a moment before it lifts.
+            const int moves = 5;
+            var delta = new Vector2(dx / moves, dy / moves);
+            UICamera.currentTouch.dragStarted = true;
+            for (int i = 0; i < moves && g.activeInHierarchy; i++)
+            {
+                Input.mousePosition += new Vector3(delta.x, delta.y, 0f);
+                g.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+                Frames(1);
+            }
+            Frames(FramesAfterCommand);
+        }
+        if ((verb == "release" || verb == "drag") && g.activeInHierarchy)
+            g.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        if (verb == "click")
+            g.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        Frames(FramesAfterCommand);
+        UICamera.currentTouch.dragStarted = false;
+    }
+
+    // The screen's stand-in: the text of the labels under the object.
+    static void Show(string path)
+    {
+        var g = Target(path);
+        if (g == null) return;
+        var labels = g.GetComponentsInChildren<UILabel>(true);
+        if (labels.Length == 0) Console.WriteLine(path + ": no labels");
+        foreach (var label in labels)
+            Console.WriteLine(PathOf(label.transform) + (label.gameObject.activeInHierarchy ? "" : " (hidden)") + ": " + label.text);
+    }
+
+    static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+}

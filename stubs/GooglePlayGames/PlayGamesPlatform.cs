@@ -1,0 +1,148 @@
+// Stand-in for Google Play Games (GooglePlayGames): the platform entry point, not rebuilt here.
+// Sign-in answers with one local player ("local", "Player") and no friends; scores, achievements
+// and saved games are kept in memory for this run; real-time multiplayer is RealTimeMultiplayerClient.
+using System;
+using System.Collections.Generic;
+using GooglePlayGames.BasicApi;
+using GooglePlayGames.BasicApi.Multiplayer;
+using GooglePlayGames.BasicApi.SavedGame;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+namespace GooglePlayGames
+{
+    public class PlayGamesPlatform : ISocialPlatform
+    {
+        public const string LocalUserId = "local";
+        public const string LocalUserName = "Player";
+
+        static PlayGamesPlatform instance;
+        public static bool DebugLogEnabled;
+
+        PlayGamesClientConfiguration configuration;
+        bool authenticated;
+        readonly Dictionary<string, long> scores = new Dictionary<string, long>();
+        readonly Dictionary<string, double> progress = new Dictionary<string, double>();
+
+        public static PlayGamesPlatform Instance
+        {
+            get
+            {
+                if (instance == null)
+                    instance = new PlayGamesPlatform();
+                return instance;
+            }
+        }
+
+        public RealTimeMultiplayerClient RealTime { get; } = new RealTimeMultiplayerClient();
+        public SavedGameClient SavedGame { get; } = new SavedGameClient();
+        internal PlayGamesClientConfiguration Configuration { get { return configuration; } }
+
+        public static void InitializeInstance(PlayGamesClientConfiguration config)
+        {
+            Instance.configuration = config;
+        }
+
+        public static PlayGamesPlatform Activate()
+        {
+            Social.Active = Instance;
+            return Instance;
+        }
+
+        public void Authenticate(Action<bool> callback, bool silent)
+        {
+            authenticated = true;
+            if (callback != null)
+                callback(true);
+        }
+
+        public bool IsAuthenticated()
+        {
+            return authenticated;
+        }
+
+        public string GetUserId()
+        {
+            return authenticated ? LocalUserId : "0";
+        }
+
+        public string GetUserDisplayName()
+        {
+            return authenticated ? LocalUserName : string.Empty;
+        }
+
+        public string GetUserImageUrl()
+        {
+            return null;
+        }
+
+        public void ReportScore(long score, string board, Action<bool> callback)
+        {
+            long old;
+            if (authenticated && (!scores.TryGetValue(board, out old) || score > old))
+                scores[board] = score;
+            if (callback != null)
+                callback(authenticated);
+        }
+
+        public void LoadScores(string leaderboardId, LeaderboardStart start, int rowCount, LeaderboardCollection collection,
+            LeaderboardTimeSpan timeSpan, Action<LeaderboardScoreData> callback)
+        {
+            long value;
+            scores.TryGetValue(leaderboardId, out value);
+            LeaderboardScoreData data = new LeaderboardScoreData();
+            data.Id = leaderboardId;
+            if (authenticated)
+                data.PlayerScore = new PlayGamesScore(LocalUserId, value, 1);
+            callback(data);
+        }
+
+        public void ReportProgress(string achievementID, double progressDone, Action<bool> callback)
+        {
+            if (authenticated)
+                progress[achievementID] = Math.Max(progressDone, progress.ContainsKey(achievementID) ? progress[achievementID] : 0);
+            if (callback != null)
+                callback(authenticated);
+        }
+
+        public void LoadAchievements(Action<IAchievement[]> callback)
+        {
+            List<IAchievement> list = new List<IAchievement>();
+            foreach (KeyValuePair<string, double> pair in progress)
+                list.Add(new PlayGamesAchievement(pair.Key, pair.Value));
+            callback(list.ToArray());
+        }
+    }
+
+    public class PlayGamesAchievement : IAchievement
+    {
+        public PlayGamesAchievement(string id, double percent)
+        {
+            this.id = id;
+            percentCompleted = percent;
+        }
+
+        public string id { get; set; }
+        public double percentCompleted { get; set; }
+        public bool completed { get { return percentCompleted >= 100.0; } }
+        public bool isIncremental;
+        public int currentSteps;
+        public int totalSteps;
+        public int points;
+        public string achievedDescription = string.Empty;
+    }
+
+    public class PlayGamesScore : IScore
+    {
+        public PlayGamesScore(string userId, long score, int rank)
+        {
+            userID = userId;
+            value = score;
+            this.rank = rank;
+        }
+
+        public long value { get; set; }
+        public string userID { get; private set; }
+        public int rank { get; private set; }
+    }
+}
