@@ -368,6 +368,14 @@ public class BlockManager : EventDispatcher, IFeverHost
 				Rollback2,
 				MakeNewBlockCheck,
 				Ending,
+				Standby = WaitingInput,
+				StandBy = WaitingInput,
+				BJOCKMPAINA = WaitingInput,
+				TurnConsumed = CompleteMove,
+				Crashing = CheckingBlocks,
+				Dropping = MakeNewBlockCheck,
+				CarryIn = NewBlockMaking,
+				ONDHBHBKPEC,
 		}
 		
 		private ProcessState processState;

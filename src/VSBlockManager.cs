@@ -129,6 +129,9 @@ public class VSBlockManager : EventDispatcher
     /// </summary>
     public void PlayStartMotion(List<int[]> startMotionList)
     {
+        if (blocks == null)
+            return;
+
         ChangeProcessState(BlockManager.ProcessState.GameStartMotion);
         for (int n = 0; n < startMotionList.Count; n++)
             blocks[startMotionList[n][0]].PlayStartMotion(startMotionList[n][1], n < 5, n, n == startMotionList.Count - 1, 0f);
@@ -169,6 +172,9 @@ public class VSBlockManager : EventDispatcher
     /// </summary>
     public void UpdateBlockInfoSinceVSOther(List<BlockInfo.VSTypeBlockInfo> blocksInfo)
     {
+        if (blocks == null)
+            return;
+
         BlockInfo.VSTypeBlockInfo[] sent = new BlockInfo.VSTypeBlockInfo[blocks.Length];
         foreach (BlockInfo.VSTypeBlockInfo info in blocksInfo)
             sent[info.i_index] = info;
