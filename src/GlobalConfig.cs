@@ -51,7 +51,7 @@ public class GlobalConfig : SimpleEventDispatcher {
     /// </summary>
 	public static string TutorialPrefKey = "doneTutorial_20";
 
-    public static string ServerBaseUrl = Environment.GetEnvironmentVariable("GAME_SERVER_BASE_URL") ?? "http://127.0.0.1:8080";
+    public static string ServerBaseUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:9";
     
 	public int CoinCount {
 		get {

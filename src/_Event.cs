@@ -56,8 +56,8 @@ public class BlockCombineEventArgs : GameEvent
 
 public class BlockCrashEvent : GameEvent
 {
-	public enum BlockCrashKind { None, Single, Multiple, NDDCDGECNDE, MEPIKHJBEKE, OKHDAGNGBHJ, Normal, NORMAL_MATCHING, Chain,
-		CrossItem, SameColorItem, Special, Samecolor, MultiWay, MultiWayXShape, TYPE }
+	public enum BlockCrashKind { None, Single, Multiple, NDDCDGECNDE, MEPIKHJBEKE, OKHDAGNGBHJ, Normal = NDDCDGECNDE, NORMAL_MATCHING = NDDCDGECNDE, Chain = NDDCDGECNDE,
+		CrossItem = MEPIKHJBEKE, SameColorItem = MEPIKHJBEKE, Special = 6, Samecolor, MultiWay, MultiWayXShape, TYPE }
 	
 	/// <summary>
 	/// The constructor never reads EventName; the caller's type string is what reaches GameEvent.

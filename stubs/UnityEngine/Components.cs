@@ -149,7 +149,6 @@ namespace UnityEngine
         bool playing;
         public struct Particle
         {
-            public Vector3 position { get; set; }
             public Vector3 velocity { get; set; }
         }
         public int maxParticles { get; set; } = 1000;
@@ -188,11 +187,9 @@ namespace UnityEngine
     public enum ForceMode2D { Force = 0, Impulse = 1 }
     public class Rigidbody2D : Component
     {
-        public Vector2 velocity { get; set; }
-        public float angularVelocity { get; set; }
-        public void AddTorque(float torque) { angularVelocity += torque * Time.deltaTime; }
-        public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
-        public void AddForce(Vector2 force, ForceMode2D mode) { velocity += mode == ForceMode2D.Impulse ? force : force * Time.deltaTime; }
+        public void AddTorque(float torque) { }
+        public void AddForce(Vector2 force) { }
+        public void AddForce(Vector2 force, ForceMode2D mode) { }
     }
 
     public class Canvas : Behaviour { }

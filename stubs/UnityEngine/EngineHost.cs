@@ -250,9 +250,9 @@ namespace UnityEngine
                 bool active = !g.asset && g.activeInHierarchy;
                 foreach (var c in g.comps.ToArray()) Unhook(c, active);
                 foreach (var child in g.transform.children.ToArray()) DestroyNow(child.go);
+                if (g.transform.parentTr != null) g.transform.parentTr.children.Remove(g.transform);
                 foreach (var c in g.comps) c.destroyed = true;
                 g.destroyed = true;
-                if (g.transform.parentTr != null) g.transform.parentTr.children.Remove(g.transform);
                 return;
             }
             var comp = o as Component;
@@ -337,10 +337,10 @@ namespace UnityEngine
             var w = c.wait;
             if (w is WaitForEndOfFrame) return true;
             if (w is Coroutine other) return other.done;
+            if (Time.frames == c.waitFrame) return false;
             if (w is AsyncOperation op) return op.isDone;
             if (w is WWW www) return www.isDone;
-            if (w is WaitForSeconds) return Time.frames > c.waitFrame && Time.t + 1e-4f >= c.resumeAt;
-            return Time.frames > c.waitFrame;
+            return !(w is WaitForSeconds) || Time.t + 1e-4f >= c.resumeAt;
         }
 
         static void RunRoutines(bool endOfFrame)
@@ -378,9 +378,9 @@ namespace UnityEngine
 
         // ---- scenes ----
 
-        internal static AsyncOperation LoadScene(string name, bool async)
+        internal static AsyncOperation LoadScene(string name)
         {
-            var op = new AsyncOperation { sceneName = name, immediate = !async };
+            var op = new AsyncOperation { sceneName = name };
             sceneOps.Add(op);
             return op;
         }
@@ -389,7 +389,7 @@ namespace UnityEngine
         {
             foreach (var op in sceneOps.ToArray())
             {
-                if (!op.immediate && op.progress < 0.9f) { op.progress = 0.9f; continue; }
+                if (op.progress < 0.9f) { op.progress = 0.9f; continue; }
                 if (!op.allowSceneActivation) continue;
                 sceneOps.Remove(op);
                 foreach (var r in Roots) if (!r.keep) DestroyNow(r);
@@ -413,7 +413,7 @@ namespace UnityEngine
         // Fills the null inspector fields of Unity-object types of a component added to a placeholder.
         internal static void Fill(Component c)
         {
-            if (fillDepth >= 3) return;
+            if (fillDepth >= 6) return;
             fillDepth++;
             try
             {
@@ -426,7 +426,7 @@ namespace UnityEngine
                         if (ft.IsArray && Fillable(ft.GetElementType()))
                         {
                             var arr = cur as Array;
-                            if (arr == null || arr.Length == 0) arr = Array.CreateInstance(ft.GetElementType(), 3);
+                            if (arr == null || arr.Length == 0) arr = Array.CreateInstance(ft.GetElementType(), 10);
                             for (int i = 0; i < arr.Length; i++)
                                 if (arr.GetValue(i) as Object == null) arr.SetValue(Make(c.go, ft.GetElementType(), f.Name + i, f.Name), i);
                             f.SetValue(c, arr);
@@ -440,6 +440,14 @@ namespace UnityEngine
                         }
                         else if (Fillable(ft) && cur as Object == null)
                             f.SetValue(c, Make(c.go, ft, f.Name, f.Name));
+                        else if (cur == null)
+                        {
+                            // Scene data never holds null strings, curves, arrays or lists; value arrays hold a few entries.
+                            if (ft == typeof(string)) f.SetValue(c, "");
+                            else if (ft == typeof(AnimationCurve)) f.SetValue(c, new AnimationCurve());
+                            else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), ft.GetElementType().IsValueType ? 10 : 0));
+                            else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                        }
                     }
             }
             finally { fillDepth--; }

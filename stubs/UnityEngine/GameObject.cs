@@ -91,6 +91,7 @@ namespace UnityEngine
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (!EngineHost.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
@@ -103,5 +104,5 @@ namespace UnityEngine
                 if (g.activeInHierarchy && !g.destroyed && (name.Contains('/') ? EngineHost.PathOf(g).EndsWith(name.TrimStart('/')) : g.name == name)) return g;
             return null;
         }
-        }
+    }
 }

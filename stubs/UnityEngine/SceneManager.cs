@@ -5,8 +5,7 @@ namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
     {
-        public static void LoadScene(string sceneName) { EngineHost.LoadScene(sceneName, false); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return EngineHost.LoadScene(sceneName, true); }
+        public static AsyncOperation LoadSceneAsync(string sceneName) { return EngineHost.LoadScene(sceneName); }
     }
 }
 
@@ -14,7 +13,6 @@ namespace UnityEngine
 {
     public static partial class Application
     {
-        public static void LoadLevel(string name) { EngineHost.LoadScene(name, false); }
-        public static AsyncOperation LoadLevelAsync(string levelName) { return EngineHost.LoadScene(levelName, true); }
+        public static AsyncOperation LoadLevelAsync(string levelName) { return EngineHost.LoadScene(levelName); }
     }
 }

@@ -29,6 +29,7 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, parentTr)) return;
+            if (p != null && p.IsChildOf(this)) { Debug.LogError("Can't parent " + name + " under its own child " + p.name); return; }
             Vector3 pos = position, scale = lossyScale; Quaternion rot = rotation;
             bool was = go.activeInHierarchy;
             if (parentTr != null) parentTr.children.Remove(this);

@@ -81,6 +81,7 @@ public class iTween : MonoBehaviour
 
     void Update()
     {
+        if (path == null && !scaling) return;
         passed += Time.deltaTime;
         float t = time > 0f ? Mathf.Clamp01(passed / time) : 1f;
         if (scaling)
