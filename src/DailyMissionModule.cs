@@ -17,7 +17,7 @@ public class DailyMissionModule : MonoBehaviour
 	[HideInInspector]
 	public string MissionIconName = "MissionClearIcon";
 	private bool isFirst = true; //true: 처음 패널을 열 때 딜레이를 준다.
-	private bool registerEvents; //true: Start에서 이벤트를 등록한다.
+	private bool registerEvents = true; //true: Start에서 이벤트를 등록한다.
 	
 	private string cacheFileName = "saveDailyMissionCache";
 
