@@ -15,7 +15,7 @@ static class Program
     // scene held it under that object), e.g. BlockManager/TouchControl.
     static readonly string[] MainScene =
     {
-        "LayoutManager", "IntroScript", "MainPanelScript", "UITopPanel", "TutorialManager", "BlockManager",
+        "LayoutManager", "IntroScript", "MainPanelScript", "UI Root/UITopPanel", "TutorialManager", "BlockManager",
         "BlockTouchControl", "BlockMakeModule", "FeverControl", "GameOverBonusCount", "DailyMissionModule",
         "PlayMissionModule", "VSManager", "VSBlockManager", "VSBlockMakeModule", "VSFeverControl", "FacebookManager",
         "FacebookPanel", "IapManager", "AchievementModule", "GachaPanel", "CrosspromotionModule",
@@ -28,7 +28,7 @@ static class Program
     {
         string data = Setting(args, "--data", "GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "block-puzzle-data"));
         string server = Setting(args, "--server", "GAME_SERVER_URL", "http://127.0.0.1:9");
-        string step = Setting(args, "--step", "GAME_FRAME_STEP", "0.0333333");
+        string step = Setting(args, "--step", "GAME_FRAME_STEP", EngineHost.FrameStep.ToString(CultureInfo.InvariantCulture));
         if (data == null || server == null || step == null) return 2;
 
         Directory.CreateDirectory(data);
@@ -40,6 +40,8 @@ static class Program
         Application.QuitRequested += () => quit = true;
         EngineHost.SceneLoader = LoadScene;
 
+        if (args.Contains("--make-conf")) return MakeConf();
+
         EngineHost.MakePlaceholder("LoadingPage").AddComponent<LoadingPage>();
         EngineHost.Run(1f);
 
@@ -47,11 +49,28 @@ static class Program
         while (!quit && (line = Console.In.ReadLine()) != null)
         {
             line = line.Trim();
-            if (line.Length == 0 || line.StartsWith("#")) continue;
+            if (line.Length == 0) continue;
             try { Command(line); }
             catch (Exception e) { Console.WriteLine("error in '" + line + "': " + e.Message); }
         }
         EngineHost.ApplicationQuit();
+        return 0;
+    }
+
+    // Remakes Resources/Data/cacheBuiltInConfCrypt2_android.bytes from Resources/Data/Conf.xml with
+    // the game's own encryption and UpdateModule's own save.
+    static int MakeConf()
+    {
+        string data = Path.Combine(EngineHost.ResourcesRoot, "Data");
+        var updateInfo = new System.Xml.XmlDocument();
+        updateInfo.Load(Path.Combine(data, "UpdateInfo_renewal2_android.xml"));
+        string version = updateInfo.SelectSingleNode("/Data/Conf").Attributes["ver"].Value;
+        UpdateModule module = UpdateModule.GetInstance();
+        string content = StringUtil.ToEncrypt(File.ReadAllText(Path.Combine(data, "Conf.xml")), module.CryptKey, module.CryptIv);
+        typeof(UpdateModule).GetMethod("SaveConfDataAtPersistDisk", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(module, new object[] { new QuaviZoConfData(version, content), version, false });
+        File.Copy(Path.Combine(Application.persistentDataPath, "cacheBuiltInConfCrypt2_android"), Path.Combine(data, "cacheBuiltInConfCrypt2_android.bytes"), true);
+        Console.WriteLine("conf " + version + " written to " + Path.Combine(data, "cacheBuiltInConfCrypt2_android.bytes"));
         return 0;
     }
 
@@ -72,8 +91,11 @@ static class Program
     {
         if (name != "MainScene") { Console.WriteLine("scene " + name + " has no objects here"); return; }
         var built = new System.Collections.Generic.List<GameObject>();
-        foreach (string script in MainScene)
+        foreach (string entry in MainScene)
         {
+            // "Parent/Script": the scene held that script under a parent object.
+            string parent = entry.Contains("/") ? entry.Substring(0, entry.LastIndexOf('/')) : null;
+            string script = entry.Substring(entry.LastIndexOf('/') + 1);
             var type = typeof(LoadingPage).Assembly.GetType(script);
             if (type == null) { Console.WriteLine("MainScene: no script " + script); continue; }
             var held = UnityEngine.Object.FindObjectsOfTypeIncludingAssets(type).OfType<Component>().FirstOrDefault();
@@ -81,6 +103,7 @@ static class Program
             // Built inactive, so that no script wakes before the scripts its fields hold exist.
             var g = EngineHost.MakePlaceholder(script);
             g.SetActive(false);
+            if (parent != null) g.transform.SetParent((EngineHost.FindByPath(parent) ?? EngineHost.MakePlaceholder(parent)).transform, false);
             g.AddComponent(type);
             built.Add(g);
         }
@@ -95,7 +118,6 @@ static class Program
         switch (verb)
         {
             case "quit":
-            case "exit":
                 quit = true;
                 return;
             case "wait":
@@ -180,10 +202,11 @@ static class Program
     // The screen's stand-in: the text of the labels under the object.
     static void Show(string path)
     {
-        var g = Target(path);
-        if (g == null) return;
-        var labels = g.GetComponentsInChildren<UILabel>(true);
-        if (labels.Length == 0) Console.WriteLine(path + ": no labels");
+        var g = path.Length == 0 ? null : Target(path);
+        if (g == null && path.Length > 0) return;
+        var labels = g != null ? g.GetComponentsInChildren<UILabel>(true)
+            : EngineHost.Roots.SelectMany(r => r.GetComponentsInChildren<UILabel>(true)).ToArray();
+        if (labels.Length == 0) Console.WriteLine((path.Length == 0 ? "screen" : path) + ": no labels");
         foreach (var label in labels)
             Console.WriteLine(PathOf(label.transform) + (label.gameObject.activeInHierarchy ? "" : " (hidden)") + ": " + label.text);
     }

@@ -583,13 +583,14 @@ public class TutorialManager : MonoBehaviour {
 		BlockTouchControl.TouchDirection dir;
 		// The axis is chosen from the larger component of the start position itself, not from the
 		// drag delta. Start and end are then compared on that axis.
-		if(Mathf.Abs(startDragPos.y) > Mathf.Abs(startDragPos.x)) {
-			dir = (startDragPos.y > endDragPos.y) ? BlockTouchControl.TouchDirection.Down : BlockTouchControl.TouchDirection.Up;
+		// The axes are BlockTouchControl's: the y tilt is left/right, the x tilt down/up.
+		if(Mathf.Abs(startDragPos.x) > Mathf.Abs(startDragPos.y)) {
+			dir = (startDragPos.x < endDragPos.x) ? BlockTouchControl.TouchDirection.Down : BlockTouchControl.TouchDirection.Up;
 		} else {
 			// A start right of the end is labeled Right, and Left is then accepted for Right
 			// guidance (and the reverse). This inversion matches OnTouchBlockAtTuroialHandler, so
 			// the two must be changed together.
-			dir = (startDragPos.x > endDragPos.x) ? BlockTouchControl.TouchDirection.Right : BlockTouchControl.TouchDirection.Left;
+			dir = (startDragPos.y > endDragPos.y) ? BlockTouchControl.TouchDirection.Right : BlockTouchControl.TouchDirection.Left;
 		}
 		
 		switch(dir) {

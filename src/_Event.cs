@@ -85,7 +85,7 @@ public class BlockCrashEvent : GameEvent
 	public Int32 combo { get { return Row; } }
 	public Int32 comboCount { get { return Row; } }
 	public Int32 ComboCount { get { return Row; } }
-	public Int32 ChainCount { get { return Row; } }
+	public Int32 ChainCount { get { return Column; } }
 	public Int32 HIHBFJNFLDB { get { return CrashCount; } }
 	public Int32 combineCnt { get { return CrashCount; } }
 	public Int32 combineCount { get { return CrashCount; } }

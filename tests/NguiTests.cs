@@ -12,11 +12,14 @@ public class NguiTests
         var panel = EngineHost.MakePlaceholder("PausePanel").AddComponent<PausePanel>();
         EngineHost.Frame();
         bool before = PlayerSettings.GetInstance().UseBgSound;
-
-        panel.SoundToggleButton.gameObject.SendMessage("OnClick");
-
-        Assert.Equal(!before, PlayerSettings.GetInstance().UseBgSound);
         var label = panel.SoundToggleButton.transform.Find("label").GetComponent<UILabel>();
+
+        // Two clicks: each flips the setting and its label, and the stored setting ends as it was.
+        panel.SoundToggleButton.gameObject.SendMessage("OnClick");
+        Assert.Equal(!before, PlayerSettings.GetInstance().UseBgSound);
         Assert.Equal(before ? "Off" : "On", label.text);
+        panel.SoundToggleButton.gameObject.SendMessage("OnClick");
+        Assert.Equal(before, PlayerSettings.GetInstance().UseBgSound);
+        Assert.Equal(before ? "On" : "Off", label.text);
     }
 }

@@ -82,6 +82,7 @@ namespace UnityEngine
             objects.RemoveAll(g => g.destroyed);
             behaviours.RemoveAll(b => b.destroyed);
             routines.RemoveAll(c => c.done);
+            Input.EndFrame();
             Time.frames++;
             Time.t += FrameStep * Time.scale;
             Time.ut += FrameStep;
@@ -426,7 +427,7 @@ namespace UnityEngine
                         if (ft.IsArray && Fillable(ft.GetElementType()))
                         {
                             var arr = cur as Array;
-                            if (arr == null || arr.Length == 0) arr = Array.CreateInstance(ft.GetElementType(), 10);
+                            if (arr == null || arr.Length == 0) arr = Array.CreateInstance(ft.GetElementType(), 5);
                             for (int i = 0; i < arr.Length; i++)
                                 if (arr.GetValue(i) as Object == null) arr.SetValue(Make(c.go, ft.GetElementType(), f.Name + i, f.Name), i);
                             f.SetValue(c, arr);
@@ -435,7 +436,7 @@ namespace UnityEngine
                         {
                             if (cur != null) continue;
                             var list = (IList)Activator.CreateInstance(ft);
-                            for (int i = 0; i < 3; i++) list.Add(Make(c.go, ft.GetGenericArguments()[0], f.Name + i, f.Name));
+                            for (int i = 0; i < 5; i++) list.Add(Make(c.go, ft.GetGenericArguments()[0], f.Name + i, f.Name));
                             f.SetValue(c, list);
                         }
                         else if (Fillable(ft) && cur as Object == null)
@@ -445,7 +446,7 @@ namespace UnityEngine
                             // Scene data never holds null strings, curves, arrays or lists; value arrays hold a few entries.
                             if (ft == typeof(string)) f.SetValue(c, "");
                             else if (ft == typeof(AnimationCurve)) f.SetValue(c, new AnimationCurve());
-                            else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), ft.GetElementType().IsValueType ? 10 : 0));
+                            else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), ft.GetElementType().IsValueType ? 5 : 0));
                             else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
                         }
                     }
