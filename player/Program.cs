@@ -8,7 +8,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 
-static class Program
+public static class Program
 {
     // The scripts of MainScene, each on an object named as the script, in the order they wake. A
     // script that an earlier one's field already holds stays where that field put it (as the
@@ -31,19 +31,10 @@ static class Program
         string step = Setting(args, "--step", "GAME_FRAME_STEP", EngineHost.FrameStep.ToString(CultureInfo.InvariantCulture));
         if (data == null || server == null || step == null) return 2;
 
-        Directory.CreateDirectory(data);
-        Application.persistentDataPath = Path.GetFullPath(data);
-        GlobalConfig.ServerBaseUrl = server.TrimEnd('/');
         EngineHost.FrameStep = float.Parse(step, CultureInfo.InvariantCulture);
-        if (!Directory.Exists(EngineHost.ResourcesRoot))
-            EngineHost.ResourcesRoot = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "Resources");
         Application.QuitRequested += () => quit = true;
-        EngineHost.SceneLoader = LoadScene;
-
-        if (args.Contains("--make-conf")) return MakeConf();
-
-        EngineHost.MakePlaceholder("LoadingPage").AddComponent<LoadingPage>();
-        EngineHost.Run(1f);
+        if (args.Contains("--make-conf")) { Setup(data, server); return MakeConf(); }
+        Boot(data, server);
 
         string line;
         while (!quit && (line = Console.In.ReadLine()) != null)
@@ -72,6 +63,24 @@ static class Program
         File.Copy(Path.Combine(Application.persistentDataPath, "cacheBuiltInConfCrypt2_android"), Path.Combine(data, "cacheBuiltInConfCrypt2_android.bytes"), true);
         Console.WriteLine("conf " + version + " written to " + Path.Combine(data, "cacheBuiltInConfCrypt2_android.bytes"));
         return 0;
+    }
+
+    static void Setup(string data, string server)
+    {
+        Directory.CreateDirectory(data);
+        Application.persistentDataPath = Path.GetFullPath(data);
+        GlobalConfig.ServerBaseUrl = server.TrimEnd('/');
+        if (!Directory.Exists(EngineHost.ResourcesRoot))
+            EngineHost.ResourcesRoot = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "Resources");
+        EngineHost.SceneLoader = LoadScene;
+    }
+
+    // What the Unity player does at launch: the data folder and the first scene, then a second of frames.
+    public static void Boot(string data, string server)
+    {
+        Setup(data, server);
+        EngineHost.MakePlaceholder("LoadingPage").AddComponent<LoadingPage>();
+        EngineHost.Run(1f);
     }
 
     static string Setting(string[] args, string option, string variable, string fallback)
@@ -110,7 +119,7 @@ static class Program
         foreach (var g in built) g.SetActive(true);
     }
 
-    static void Command(string line)
+    public static void Command(string line)
     {
         string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
         string verb = words[0].ToLowerInvariant();
