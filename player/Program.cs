@@ -21,6 +21,23 @@ public static class Program
         "FacebookPanel", "IapManager", "AchievementModule", "GachaPanel", "CrosspromotionModule",
     };
 
+    // Objects the scene held inactive until the game's code opens them by activating them (panels
+    // whose LaunchPanel or StartGame does gameObject.SetActive(true), the intro's and the heart
+    // shop's PanelObject), and objects it held under another parent than the field's owner: the
+    // intro's heart counter and the heart shop's widgets ("/*") under the PanelObject that opens
+    // with them, the how-to-play panel beside the option panel that closes as it opens.
+    static readonly string[] HeldInactive =
+    {
+        "MainPanelScript/ContinuePanel", "MainPanelScript/GoldShop", "MainPanelScript/ItemShop", "VSManager/matchPanel",
+        "UI Root/UITopPanel/OptionPanel", "UI Root/UITopPanel/OptionPanel/HowToPlayPanel",
+        "IntroScript/PanelObject", "IntroScript/HeartView/PanelObject",
+    };
+    static readonly string[,] HeldUnder =
+    {
+        { "IntroScript/HeartDisplay", "IntroScript/PanelObject" }, { "IntroScript/HeartView/*", "IntroScript/HeartView/PanelObject" },
+        { "UI Root/UITopPanel/OptionPanel/HowToPlayPanel", "UI Root/UITopPanel" },
+    };
+
     const int FramesAfterCommand = 3;
     static bool quit;
 
@@ -116,7 +133,60 @@ public static class Program
             g.AddComponent(type);
             built.Add(g);
         }
+        MetaSceneValues(built);
+        RoundSceneValues(built);
+        // The versus score cards held their lead mark's label under ContentRoot.
+        foreach (var card in built.SelectMany(g => g.GetComponentsInChildren<VSUserUI>(true))) card.ContentRoot.transform.Find("label").GetComponent<UILabel>();
+        // The how-to-play list's page cells.
+        foreach (var list in built.SelectMany(g => g.GetComponentsInChildren<HowtoPlayList>(true))) Cells<HowtoPlayListItem>(list);
+        foreach (string path in HeldInactive) EngineHost.FindByPath(path)?.SetActive(false);
+        for (int i = 0; i < HeldUnder.GetLength(0); i++)
+        {
+            var to = EngineHost.FindByPath(HeldUnder[i, 1]).transform;
+            string from = HeldUnder[i, 0];
+            var moved = from.EndsWith("/*") ? EngineHost.FindByPath(from.Substring(0, from.Length - 2)).GetComponentsInChildren<Transform>(true)
+                .Where(t => t.parent == to.parent && t != to).ToArray() : new[] { EngineHost.FindByPath(from).transform };
+            foreach (var t in moved) t.SetParent(to, false);
+        }
         foreach (var g in built) g.SetActive(true);
+    }
+
+    // Values MainScene held on the meta panels that placeholders can't know: the daily mission
+    // board's four rows (the top mission and one of each kind), the collection and ranking lists'
+    // cells (one column of four rows and a spare) of the type each list shows, four jellies a row.
+    static void MetaSceneValues(System.Collections.Generic.List<GameObject> built)
+    {
+        foreach (var daily in built.SelectMany(g => g.GetComponentsInChildren<DailyMissionModule>(true)))
+            while (daily.ListItems.Count > 4) { UnityEngine.Object.DestroyImmediate(daily.ListItems[4].gameObject); daily.ListItems.RemoveAt(4); }
+        foreach (var list in built.SelectMany(g => g.GetComponentsInChildren<CollectionList>(true))) Cells<CollectionListItem>(list);
+        foreach (var list in built.SelectMany(g => g.GetComponentsInChildren<FacebookRankList>(true))) Cells<FacebookRankListItem>(list);
+        foreach (var row in built.SelectMany(g => g.GetComponentsInChildren<CollectionListItem>(true))) row.JelatinItems = row.JelatinItems.Take(4).ToArray();
+    }
+
+    // Values MainScene held on the board that placeholders can't know: the turn timer's ten bars, and
+    // the item buttons' buy info in the order the item code reads it (undo, remove-disturb,
+    // two-line, shuffle), each with its coin info and price label under its button.
+    static void RoundSceneValues(System.Collections.Generic.List<GameObject> built)
+    {
+        foreach (var gage in built.SelectMany(g => g.GetComponentsInChildren<TimeGageUI>(true)))
+            gage.GageSprites = Enumerable.Range(0, 10).Select(i => gage.transform.Find("GageSprites" + i).GetComponent<UISprite>()).ToArray();
+        foreach (var items in built.SelectMany(g => g.GetComponentsInChildren<BlockItemManager>(true)))
+            items.ItemBuyInfos = new[] { items.RollbackItemButton, items.RemoveDisturbButton, items.RemoveTwoLineButton, items.ShuffleItemButton }
+                .Select(b => new BlockItemManager.BlockItemBuyInfo { uiBtn = b, coinInfoObj = b.transform.Find("CoinInfo").gameObject,
+                    label_coin = b.transform.Find("CoinInfo/CoinLabel").GetComponent<UILabel>() }).ToArray();
+    }
+
+    static void Cells<T>(ViewList list) where T : ViewListItem
+    {
+        list.ColumnCount = 1;
+        list.RowCount = list.ItemArray.Length - 1;
+        for (int i = 0; i < list.ItemArray.Length; i++)
+        {
+            if (list.ItemArray[i] is T) continue;
+            var g = list.ItemArray[i].gameObject;
+            UnityEngine.Object.DestroyImmediate(list.ItemArray[i]);
+            list.ItemArray[i] = g.AddComponent<T>();
+        }
     }
 
     public static void Command(string line)
@@ -179,6 +249,8 @@ public static class Program
         var g = Target(path);
         if (g == null) return;
         UICamera.hoveredObject = g;
+        // A touch is the device's first mouse button going down, as Input reports it.
+        if (verb != "release") Input.PressKey(UnityEngine.KeyCode.Mouse0);
         if (verb == "press" || verb == "drag")
         {
             Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);

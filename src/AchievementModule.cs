@@ -137,7 +137,7 @@ public class AchievementModule : MonoBehaviour {
 	private Dictionary <string, AchievementEntry> m_dicAchievements;
 	private Dictionary <string, CacheAchievement> m_cacheAchievementDatas	;
 
-	string[] BrainAchievementKey 	= {"brain20", "brain50", "brain100"};
+	string[] BrainAchievementKey 	= {"brain_20", "brain_50", "brain_100"};
 	string[] MatchAchievementKey 	= {"newbiematching", "mastermatching", "expertmatching"};
 	string[] JellybeanAchievementKey 	= {"newbiejellybean", "masterjellybean", "expertjellybean", "giantjellybean"};
 	

@@ -178,7 +178,7 @@ public class BlockOtherUI : MonoBehaviour ,IFeverHost{
 				component = tempObj.AddComponent<Block>();
 				
 				
-				previewBlockObjs[i] = new BlockInfo(i, 0, 0, BlockMakeType.PreviewBlock, newpos, component, tempObj.transform);
+				previewBlockObjs[i] = new BlockInfo(i, 0, 0, BlockMakeType.PreviewBlock, newpos, component, PreviewRoot.transform);
 				component.SetBlock( previewBlockObjs[i] );
 			}
 			

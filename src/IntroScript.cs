@@ -147,6 +147,14 @@ public class IntroScript : EventDispatcher {
 		GameObjectHelper.MakeEventDelegate(this,HeartButton,"OnClickBtnHandlerAtIntro",HeartButton.onClick);
 		GameObjectHelper.MakeEventDelegate(this,DailyMissionButton,"OnClickBtnHandlerAtIntro",DailyMissionButton.onClick);
 		GameObjectHelper.MakeEventDelegate(this,CoinDisplay.button,"OnClickBtnHandlerAtIntro",CoinDisplay.button.onClick);
+		// The coin display follows every change of the coins, bought, paid or rewarded.
+		GlobalConfig.GetInstance().AddEventListener(GlobalConfig.BuyCoinEventName,gameObject,"OnUpdateCoinHandlerAtIntro",0,false);
+		GlobalConfig.GetInstance().AddEventListener(GlobalConfig.PayCoinEventName,gameObject,"OnUpdateCoinHandlerAtIntro",0,false);
+		GlobalConfig.GetInstance().AddEventListener(GlobalConfig.RewardCoinEventName,gameObject,"OnUpdateCoinHandlerAtIntro",0,false);
+	}
+
+	void OnUpdateCoinHandlerAtIntro(GameEvent evt) {
+		CoinDisplay.UpdateCoinInfo(GlobalConfig.GetInstance().CoinCount, true, 0.5f);
 	}
 
 	void OnClickBtnHandlerAtIntro(UIWidgetContainer btnObj) {
@@ -159,7 +167,8 @@ public class IntroScript : EventDispatcher {
 		} else if(btnObj == TrainingButton) {
 			MainPanelScript.Instance.StartGame(MainPanelScript.GameMode.Tutorial);
 		} else if(btnObj == VsButton) {
-			VSManager.Instance.LaunchPanel(true);
+			// Locked (VsLockMark shown) until PlayGuideModule opens VS mode.
+			if(MainPanelScript.Instance.PlayGuide.IsVsModeOpen) VSManager.Instance.LaunchPanel(true);
 		} else if(btnObj == CollectionButton) {
 			CollectionView.LaunchPanel(true);
 		} else if(btnObj == FacebookButton) {

@@ -28,7 +28,7 @@ public class PlayMissionModule : EventDispatcher
 	#endregion // public field
 
 	#region private field
-	bool _isLoadXmlData = false;
+	bool _isLoadXmlData = true;
 	bool _isSetInit = false;
 	bool _isAddEvent = false;
 	bool _isLaunchPanel = false;

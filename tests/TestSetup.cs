@@ -1,5 +1,35 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
 using Xunit;
 
 // The engine stand-in keeps its objects and the game keeps its singletons in statics, so tests
-// run one at a time, each starting from EngineHost.Reset().
+// run one at a time, each starting as a new process would.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+static class Fresh
+{
+    // A new process: the engine emptied and every static of the game's assembly back to its
+    // initial value (static constructors run again).
+    public static void Process()
+    {
+        EngineHost.Reset();
+        foreach (Type t in typeof(GlobalConfig).Assembly.GetTypes())
+        {
+            if (t.ContainsGenericParameters) continue;
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (!f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
+        }
+    }
+
+    // The game started as the player starts it, on a new data folder (or the given one).
+    public static string Boot(string data = null)
+    {
+        Process();
+        data = data ?? Path.Combine(Path.GetTempPath(), "block-puzzle-tests", Path.GetRandomFileName());
+        Program.Boot(data, "http://127.0.0.1:9");
+        return data;
+    }
+}

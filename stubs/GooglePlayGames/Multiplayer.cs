@@ -1,10 +1,13 @@
 // Stand-in for Google Play Games real-time multiplayer (GooglePlayGames.BasicApi.Multiplayer).
-// The game's server is not rebuilt: a quick match, an invitation screen or an accepted invitation
-// connects at once to a room with the local player ("p_self") and one opponent ("p_other").
+// The game's server is not rebuilt: a quick match or an invitation screen searches for
+// SearchSeconds of game time, an accepted invitation at once, then connects to a room with the
+// local player ("p_self") and one opponent ("p_other").
 // Packets the game sends are kept in Sent; DeliverFromOpponent hands the opponent's packets to
 // the game's listener, OpponentLeaves and ReceiveInvitation play the opponent's other moves.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace GooglePlayGames.BasicApi.Multiplayer
 {
@@ -63,16 +66,35 @@ namespace GooglePlayGames.BasicApi.Multiplayer
         /// <summary>Every packet the game sent while a room was connected, in order.</summary>
         public readonly List<byte[]> Sent = new List<byte[]>();
 
+        const float SearchSeconds = 5f;
+
         RealTimeMultiplayerListener listener;
         List<Participant> participants;
+        GameObject search;
 
         public void CreateQuickGame(uint minOpponents, uint maxOpponents, uint variant, RealTimeMultiplayerListener roomListener)
         {
-            Connect(roomListener);
+            Search(roomListener);
         }
 
         public void CreateWithInvitationScreen(uint minOpponents, uint maxOpponents, uint variant, RealTimeMultiplayerListener roomListener)
         {
+            Search(roomListener);
+        }
+
+        void Search(RealTimeMultiplayerListener roomListener)
+        {
+            listener = roomListener;
+            listener.OnRoomSetupProgress(20f);
+            search = new GameObject("RoomSearch");
+            search.AddComponent<RoomSearch>().StartCoroutine(ConnectLater(roomListener));
+        }
+
+        IEnumerator ConnectLater(RealTimeMultiplayerListener roomListener)
+        {
+            yield return new WaitForSeconds(SearchSeconds);
+            UnityEngine.Object.Destroy(search);
+            search = null;
             Connect(roomListener);
         }
 
@@ -97,8 +119,15 @@ namespace GooglePlayGames.BasicApi.Multiplayer
             listener.OnRoomConnected(true);
         }
 
+        class RoomSearch : MonoBehaviour
+        {
+        }
+
         public void LeaveRoom()
         {
+            if (search != null)
+                UnityEngine.Object.Destroy(search);
+            search = null;
             RealTimeMultiplayerListener left = listener;
             listener = null;
             participants = null;

@@ -1,5 +1,6 @@
 // Stand-in for Unity's engine (UnityEngine): Android Java calls. There is no Java side: objects
-// are made, calls do nothing, and values read back are default (a Java object is a new empty one).
+// are made, calls do nothing but the internet check's answer, and values read back are default
+// (a Java object is a new empty one).
 using System;
 
 namespace UnityEngine
@@ -14,7 +15,11 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void Call(string methodName, params object[] args) { }
+        // The game's activity answers its internet check as a connected device does, by UnitySendMessage.
+        public void Call(string methodName, params object[] args)
+        {
+            if (methodName == "isConnectedInternet") GameObject.Find("AndroidManager")?.SendMessage("GetConnectedInternet", "true");
+        }
         public T Call<T>(string methodName, params object[] args) { return Answer<T>(methodName); }
         public void CallStatic(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(methodName); }

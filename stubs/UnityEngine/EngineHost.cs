@@ -38,7 +38,8 @@ namespace UnityEngine
             {
                 if (r.name != parts[0]) continue;
                 var t = r.transform;
-                for (int i = 1; i < parts.Length && t != null; i++) t = t.children.FirstOrDefault(c => c.name == parts[i]);
+                // Of same-named siblings, an active one first (the one on screen).
+                for (int i = 1; i < parts.Length && t != null; i++) t = t.children.Where(c => c.name == parts[i]).OrderBy(c => c.go.activeSelf ? 0 : 1).FirstOrDefault();
                 if (t != null) return t.go;
             }
             return null;

@@ -1,0 +1,170 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using GooglePlayGames;
+using UnityEngine;
+using Xunit;
+
+// The meta game around the rounds, reached from the player's start: missions, achievements, the
+// collection and its gacha, the Facebook ranking.
+public class MetaTests
+{
+    static string Boot(string data = null)
+    {
+        EngineHost.Reset();
+        data = data ?? Path.Combine(Path.GetTempPath(), "block-puzzle-tests", Path.GetRandomFileName());
+        Program.Boot(data, GlobalConfig.ServerBaseUrl);
+        EngineHost.Run(20f);
+        return data;
+    }
+
+    static string Label(string path)
+    {
+        return EngineHost.FindByPath(path).GetComponent<UILabel>().text;
+    }
+
+    // Tutorial done (the game's own call), a challenge round started from the intro.
+    static void StartRound()
+    {
+        GlobalConfig.GetInstance().DoneTutorial();
+        Program.Command("click IntroScript/PlayButton");
+        Program.Command("wait 5");
+    }
+
+    [Fact]
+    public void APlayMissionPopsUpAtTheRoundsStartAndPaysItsRewardWhenAchieved()
+    {
+        GlobalConfig.ServerBaseUrl = "http://127.0.0.1:9";
+        Boot();
+        StartRound();
+        var mission = PlayMissionModule.Instance.CurrentMission;
+        Assert.NotNull(mission);
+        Assert.Contains(mission.GetChallengeMsg(), UnityEngine.Object.FindObjectsOfType(typeof(MissionMessageBox)).Select(box => ((MissionMessageBox)box).messageLabel.text));
+        Assert.Equal("0 /" + mission.i_challengeCnt.ToString("#,0"), Label("PlayMissionModule/MissionCountLabel"));
+
+        UITopPanel.Instance.AddScore(mission.i_challengeCnt);
+        Program.Command("wait 1");
+        Assert.True(mission.b_achievement);
+        Assert.True(PlayMissionModule.Instance.AchieveIcon.gameObject.activeSelf);
+
+        int coins = GlobalConfig.GetInstance().CoinCount;
+        MainPanelScript.Instance.GameOut();
+        Program.Command("wait 2");
+        Program.Command("click MainPanelScript/ContinuePanel/CloseButton");
+        Program.Command("wait 6");
+        Assert.Equal(coins + 20, GlobalConfig.GetInstance().CoinCount);
+    }
+
+    [Fact]
+    public void TheDailyMissionBoardOpensAfterTheIntroAndCountsTheRounds()
+    {
+        GlobalConfig.ServerBaseUrl = "http://127.0.0.1:9";
+        string data = Boot();
+        GlobalConfig.GetInstance().DoneTutorial();
+        // The next launch, with the tutorial done: the intro opens the board by itself.
+        Boot(data);
+        Assert.Equal("Complete 3 daily missions", Label("DailyMissionModule/ListItems0/DescriptionLabel"));
+        Assert.Equal("0 / 3", Label("DailyMissionModule/ListItems0/ProgressLabel"));
+        var daily = DailyMissionModule.Instance.ActiveMissionList;
+        Assert.Equal(4, daily.Count);
+
+        Program.Command("click DailyMissionModule/CloseButton");
+        Program.Command("click IntroScript/PlayButton");
+        Program.Command("wait 3");
+        UITopPanel.Instance.AddScore(100);
+        // The first kind is either rounds played or score in total.
+        Assert.Equal(daily[1].s_type == "playCnt" ? 1 : 100, daily[1].i_challengeCurCnt);
+    }
+
+    [Fact]
+    public void AScoreAchievementIsUnlockedOnPlayGames()
+    {
+        GlobalConfig.ServerBaseUrl = "http://127.0.0.1:9";
+        Boot();
+        // The game's achievement as Play Games lists it for this player: locked.
+        const string amateur = "CgkI0pP1gtgQEAIQAQ";
+        PlayGamesPlatform.Instance.ReportProgress(amateur, 0, null);
+        AchievementModule.Instance.LoadAchievementData();
+        StartRound();
+        UITopPanel.Instance.AddScore(50000);
+        AssertCompleted(amateur);
+    }
+
+    static void AssertCompleted(string id)
+    {
+        UnityEngine.SocialPlatforms.IAchievement[] list = null;
+        PlayGamesPlatform.Instance.LoadAchievements(a => list = a);
+        Assert.True(list.Single(a => a.id == id).completed);
+    }
+
+    [Fact]
+    public void TheCollectionListsItsRowsAndTheGachaFillsOne()
+    {
+        GlobalConfig.ServerBaseUrl = "http://127.0.0.1:9";
+        Boot();
+        Program.Command("click IntroScript/CollectionButton");
+        Program.Command("wait 1");
+        Assert.Equal("1", Label("IntroScript/CollectionView/collectionList/ItemArray0/IndexLabel"));
+        Assert.Equal("100", Label("IntroScript/CollectionView/collectionList/ItemArray0/CoinCountLabel"));
+        Program.Command("click IntroScript/CollectionView/closeButton");
+
+        // Jellies earned in rounds pay for one draw.
+        PlayerSettings.GetInstance().JewelWeight = GachaPanel.GachaCost;
+        IntroScript.Instance.GachaView.LaunchPanel(true);
+        Program.Command("wait 1");
+        Program.Command("click IntroScript/GachaView/PlayButton");
+        Program.Command("wait 5");
+        // The drop clip (art) sends its events as it plays.
+        IntroScript.Instance.GachaView.Ball.OnTriggerAnimationEvent("OnComeOutBall");
+        IntroScript.Instance.GachaView.Ball.OnTriggerAnimationEvent("OnCompleteComeoutGacha");
+        Program.Command("wait 2");
+        Assert.Equal(0, PlayerSettings.GetInstance().JewelWeight);
+        var row = (CollectionItemData)IntroScript.Instance.CollectionView.CollectionItems[0];
+        Assert.Equal(1, row.JelatinTaken.Count(taken => taken));
+    }
+
+    [Fact]
+    public void TheFacebookRankingListsThePlayersOwnScoreFromTheServer()
+    {
+        var server = new HttpListener();
+        server.Prefixes.Add("http://127.0.0.1:18093/");
+        server.Start();
+        string form = null;
+        var thread = new Thread(() =>
+        {
+            var context = server.GetContext();
+            form = new StreamReader(context.Request.InputStream).ReadToEnd();
+            int week = System.Globalization.DateTimeFormatInfo.CurrentInfo.Calendar.GetWeekOfYear(DateTime.UtcNow,
+                System.Globalization.CalendarWeekRule.FirstDay, DayOfWeek.Sunday);
+            byte[] answer = Encoding.UTF8.GetBytes("{\"requestType\":\"getFriends\",\"content\":[{\"id\":\"local\",\"score\":\"4321\","
+                + "\"curWeekIndex\":\"" + week + "\",\"preWeekIndex\":\"0\",\"preScore\":\"0\",\"rewardInfo\":\"none\"}]}");
+            context.Response.OutputStream.Write(answer, 0, answer.Length);
+            context.Response.Close();
+        });
+        thread.Start();
+        try
+        {
+            GlobalConfig.ServerBaseUrl = "http://127.0.0.1:18093";
+            Boot();
+            Program.Command("click IntroScript/FacebookButton");
+            Assert.True(thread.Join(10000));
+            // Frames run faster than the clock; the answer lands in real time.
+            for (int i = 0; i < 100 && Label("FacebookManager/Panel/RankList/ItemArray0/NameLabel") == ""; i++)
+            {
+                Thread.Sleep(50);
+                Program.Command("wait 0.1");
+            }
+            Assert.Contains("requestType=getFriends", form);
+            Assert.Equal("Player", Label("FacebookManager/Panel/RankList/ItemArray0/NameLabel"));
+            Assert.Equal("4,321", Label("FacebookManager/Panel/RankList/ItemArray0/ScoreLabel"));
+        }
+        finally
+        {
+            server.Close();
+            GlobalConfig.ServerBaseUrl = "http://127.0.0.1:9";
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// A challenge round as the player starts it: the booted game, the tutorial done, Play clicked.
+public class RoundTests
+{
+    static void StartRound()
+    {
+        Fresh.Boot();
+        EngineHost.Run(15f);
+        GlobalConfig.GetInstance().DoneTutorial();
+        Program.Command("click IntroScript/PlayButton");
+        EngineHost.Run(6f);
+    }
+
+    static int Score()
+    {
+        return int.Parse(UITopPanel.Instance.ScoreLabel.text.Replace(",", ""));
+    }
+
+    static BlockCrashEvent Crash(int count)
+    {
+        var group = BlockManager.Instance.BlockArray.Where(b => !b.b_empty).Take(count).ToArray();
+        return new BlockCrashEvent(BlockCrashEvent.JJAFGEJEOLH, count, 0, new List<BlockInfo[]> { group }, BlockCrashEvent.BlockCrashKind.Chain);
+    }
+
+    [Fact]
+    public void PlayStartsARoundAndDragsScore()
+    {
+        StartRound();
+        Assert.Equal(GameStateEvent.GameState.Start, MainPanelScript.Instance.State);
+        Assert.Equal(0, Score());
+        string[] drags = { "-150 0", "0 -150", "150 0", "0 150" };
+        for (int i = 0; i < 16 && Score() == 0; i++)
+        {
+            Program.Command("drag BlockManager/TouchControl " + drags[i % 4]);
+            EngineHost.Run(3f);
+        }
+        Assert.True(Score() > 0);
+        Assert.Equal(UITopPanel.Instance.Score, Score());
+    }
+
+    // Issue 7: MainPanelScript's Start reaches the board, the items and the fever gauge; a crash
+    // that BlockManager dispatches reaches UITopPanel's score.
+    [Fact]
+    public void StartStateAndCrashEventsReachTheirHandlers()
+    {
+        StartRound();
+        var manager = BlockManager.Instance;
+        Assert.Contains(manager.BlockArray, b => !b.b_empty);
+        Assert.Equal("30", manager.ItemManager.ItemBuyInfos[3].label_coin.text);
+        int before = Score();
+        manager.DispatchEvent(Crash(3));
+        EngineHost.Run(2f);
+        Assert.True(Score() > before);
+    }
+
+    // Fever: the gauge counts one per turn that chains on from a crashing turn, and fever starts
+    // at Conf.xml's makeMatchTurnCnt counts; a turn without a crash empties the gauge.
+    [Fact]
+    public void FeverStartsAfterTheConfiguredMatchingTurns()
+    {
+        StartRound();
+        var manager = BlockManager.Instance;
+        var fever = FeverControl.Instance;
+        void Turn(bool crash)
+        {
+            if (crash) manager.DispatchEvent(Crash(3));
+            else manager.DispatchEvent(new GameEvent(BlockManager.NotingCrashBlockEvent));
+            manager.DispatchEvent(new BlockStateEvent(BlockManager.ChangeProcessStateEvent, BlockManager.ProcessState.CarryIn, manager.ProcessStateProp, ""));
+        }
+        Turn(true); Turn(true); Turn(true);
+        Turn(false);
+        Turn(true); Turn(true); Turn(true);
+        Assert.False(fever.IsFeverActive);
+        Turn(true);
+        Assert.True(fever.IsFeverActive);
+    }
+
+    // Items: a used item costs its Conf.xml price, once a round.
+    [Fact]
+    public void ShuffleCostsItsPriceOnce()
+    {
+        StartRound();
+        var config = GlobalConfig.GetInstance();
+        config.RewardCoin(100, false);
+        Program.Command("click BlockManager/ItemManager/ShuffleItemButton");
+        Assert.Equal(70, config.CoinCount);
+        EngineHost.Run(2f);
+        Program.Command("click BlockManager/ItemManager/ShuffleItemButton");
+        Assert.Equal(70, config.CoinCount);
+    }
+}

@@ -1,0 +1,75 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using GooglePlayGames;
+using UnityEngine;
+using Xunit;
+
+// The versus mode from the intro's VS button: a quick match whose opponent's packets arrive
+// through the room, and the practice match against JellyGo.
+public class VersusTests
+{
+    // From the player's start to the match panel searching for an opponent (World VS).
+    static void OpenMatchSearch()
+    {
+        Fresh.Boot();
+        EngineHost.Run(20f);
+        GlobalConfig.GetInstance().DoneTutorial();
+        // VS mode opened as on a device that opened it before (its saved flag), then the game's own check.
+        GlobalConfig.GetInstance().SetPlayerPrefs("vsOpenFlag", 1);
+        MainPanelScript.Instance.PlayGuide.ChkEnableChallengeMode(false);
+        Program.Command("click IntroScript/VsButton");
+        Program.Command("wait 3");
+        Program.Command("click VSManager/readyPanel/WorldVsButton");
+        Program.Command("wait 1");
+    }
+
+    static void Deliver(int type, object body)
+    {
+        MultiplayModule multiplay = MultiplayModule.GetInstance();
+        PlayGamesPlatform.Instance.RealTime.DeliverFromOpponent(true, multiplay.MakeSendPacket(type, multiplay.ConvertToByte(body)));
+    }
+
+    [Fact]
+    public void AReceivedSwipeMovesTheOpponentsBlocks()
+    {
+        OpenMatchSearch();
+        Program.Command("wait 14");
+        Assert.Equal(GameStateEvent.GameState.Start, MainPanelScript.Instance.State);
+        // The own start layout went to the opponent (packet 4).
+        Assert.Contains(PlayGamesPlatform.Instance.RealTime.Sent, p => System.BitConverter.ToInt32(p, 0) == 4);
+
+        // Start layout (packet 4): cell 2 (x 2, y 0) and cell 13 (x 3, y 2) on the 5 x 5 board.
+        Deliver(4, new List<int[]> { new[] { 2, 1 }, new[] { 13, 2 } });
+        Program.Command("wait 2");
+        BlockInfo[] blocks = VSBlockManager.Instance.Blocks;
+        Assert.Equal(1, blocks[2].i_type);
+        Assert.False(blocks[2].b_empty);
+
+        Deliver(5, new Hashtable { { "dir", BlockTouchControl.TouchDirection.Left },
+            { "blocksInfo", BlockManager.Instance.GetSendVSModeBlockVisibleInfo(blocks) } });
+        Program.Command("wait 2");
+        // Left, as the own board takes it (BlockManager.GetMoveBlocksToDir), slides each row to x 4.
+        Assert.True(blocks[2].b_empty);
+        Assert.True(blocks[13].b_empty);
+        Assert.False(blocks[4].b_empty);
+        Assert.Equal(1, blocks[4].i_type);
+        Assert.Equal(2, blocks[14].i_type);
+    }
+
+    [Fact]
+    public void ThePracticeMatchRunsToGameOverFromItsButton()
+    {
+        OpenMatchSearch();
+        Program.Command("click VSManager/matchPanel/JellygoButton");
+        Program.Command("wait 10");
+        Assert.True(JellyGoMode.IsStageActive);
+        Assert.Equal(GameStateEvent.GameState.Start, MainPanelScript.Instance.State);
+        Assert.Contains(VSBlockManager.Instance.Blocks, b => !b.b_empty);
+
+        Program.Command("wait 70");
+        Assert.True(JellyGoMode.GetInstance().Score > 0);
+        Assert.True(MainPanelScript.Instance.VsResultPanel.IsOpen);
+        Assert.Equal("JellyGo", VSManager.Instance.topPanel.OtherUserUI.NameLabel.text);
+    }
+}
