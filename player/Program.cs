@@ -28,7 +28,7 @@ public static class Program
     // with them, the how-to-play panel beside the option panel that closes as it opens.
     static readonly string[] HeldInactive =
     {
-        "MainPanelScript/ContinuePanel", "MainPanelScript/GoldShop", "MainPanelScript/ItemShop", "VSManager/matchPanel",
+        "MainPanelScript/ContinuePanel", "MainPanelScript/ResultPanel", "MainPanelScript/GoldShop", "MainPanelScript/ItemShop", "VSManager/matchPanel",
         "UI Root/UITopPanel/OptionPanel", "UI Root/UITopPanel/OptionPanel/HowToPlayPanel",
         "IntroScript/PanelObject", "IntroScript/HeartView/PanelObject",
     };

@@ -1939,7 +1939,7 @@ public class BlockManager : EventDispatcher, IFeverHost
 						blockObj.transform.localPosition = Vector3.zero;
 						blockObj.layer = blockLayer;
 						blockComp = blockObj.AddComponent <Block> ();
-						failDispBlocks [i] = new BlockInfo (i, 0, 0, BlockMakeType.BIIMMFEGJNP, Vector3.zero, blockComp, blockObj.transform, false);
+						failDispBlocks [i] = new BlockInfo (i, 0, 0, BlockMakeType.BIIMMFEGJNP, Vector3.zero, blockComp, FailDispRoot.transform, false);
 						blockComp.SetBlock (failDispBlocks [i]);
 				}
 		

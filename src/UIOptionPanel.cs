@@ -53,6 +53,7 @@ public class UIOptionPanel : EventDispatcher
 		_isInit = true;
 
 		AddEvent ();
+		SetLanguageList ();
 
 		if (LocalizeModule.GetInstance ().IsChineseSystem) {
 			if (LocalizeModule.GetInstance ().IsChineseOriginal()){

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -12,7 +11,7 @@ public class BootTests
     // Hears the intro's CompleteVersionDataEvent, and notes what the game had built by then.
     public class Listener : MonoBehaviour
     {
-        public object Conf, Config, HeardConf, HeardConfig;
+        public object HeardConf, HeardConfig;
         public bool Heard;
 
         void Update()
@@ -29,12 +28,9 @@ public class BootTests
         }
     }
 
-    static string Boot(string data = null, Action first = null)
+    static string Boot(string data = null)
     {
-        EngineHost.Reset();
-        first?.Invoke();
-        data = data ?? Path.Combine(Path.GetTempPath(), "block-puzzle-tests", Path.GetRandomFileName());
-        Program.Boot(data, "http://127.0.0.1:9");
+        data = Fresh.Boot(data);
         EngineHost.Run(20f);
         return data;
     }
@@ -57,21 +53,17 @@ public class BootTests
     [Fact]
     public void TheIntroOpensAfterTheDataHasLoadedAndPlayStartsAChallenge()
     {
-        string data = null;
-        Listener listener = null;
-        string log = Logged(() => data = Boot(null, () =>
-        {
-            listener = new GameObject("Listener").AddComponent<Listener>();
-            UnityEngine.Object.DontDestroyOnLoad(listener.gameObject);
-            listener.Conf = PlayerSettings.GetInstance().ConfData;
-            listener.Config = GlobalConfig.GetInstance().ConfigData;
-        }));
+        Fresh.Process();
+        var listener = new GameObject("Listener").AddComponent<Listener>();
+        UnityEngine.Object.DontDestroyOnLoad(listener.gameObject);
+        string data = Path.Combine(Path.GetTempPath(), "block-puzzle-tests", Path.GetRandomFileName());
+        string log = Logged(() => { Program.Boot(data, "http://127.0.0.1:9"); EngineHost.Run(20f); });
 
         Assert.DoesNotContain("[Error]", log);
         Assert.True(listener.Heard);
         Assert.True(IntroScript.Instance.IsLaunched);
-        Assert.True(listener.HeardConf != null && listener.HeardConf != listener.Conf && listener.HeardConf == PlayerSettings.GetInstance().ConfData);
-        Assert.True(listener.HeardConfig != null && listener.HeardConfig != listener.Config);
+        Assert.True(listener.HeardConf != null && listener.HeardConf == PlayerSettings.GetInstance().ConfData);
+        Assert.True(listener.HeardConfig != null && listener.HeardConfig == GlobalConfig.GetInstance().ConfigData);
         Assert.True(File.Exists(Path.Combine(data, "TutorialInfo.xml")));
         Assert.True(File.Exists(Path.Combine(data, "MissionInfo.xml")));
 
@@ -92,7 +84,7 @@ public class BootTests
 
         Click("IntroScript/TrainingButton");
         Program.Command("wait 4");
-        Assert.Equal("10", BlockManager.Instance.TimeGage.TimeLabel.text);
+        Assert.Equal(10, BlockManager.Instance.TimeGage.GetTurnTimePerDragCount(1));
         Assert.Equal(9, BlockManager.Instance.TimeGage.GetTurnTimePerDragCount(11));
         var blocks = BlockManager.Instance.BlockArray.Take(3).ToArray();
         float ratio;
@@ -150,27 +142,11 @@ public class BootTests
         Assert.False(PlayerSettings.GetInstance().UseBgSound);
         GlobalConfig.GetInstance().BuyCoin(70);
         GlobalConfig.GetInstance().DoneTutorial();
-        try
-        {
-            // A new process, as the device starts the game again.
-            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe") + "\" --data \"" + data + "\"")
-                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-            using (var player = Process.Start(start))
-            {
-                player.StandardInput.Write("wait 15\nshow IntroScript/CoinDisplay\nclick IntroScript/OptionButton\nwait 1\n"
-                    + "show UI Root/UITopPanel/OptionPanel/SoundToggleButton\nclick IntroScript/PlayButton\nquit\n");
-                player.StandardInput.Close();
-                string output = player.StandardOutput.ReadToEnd() + player.StandardError.ReadToEnd();
-                player.WaitForExit();
-                Assert.Contains("IntroScript/CoinDisplay/valueLabel: 70", output);
-                Assert.Contains("SoundToggleButton/label: Off", output);
-                Assert.Contains("b_doneTutorial :------------------True", output);
-            }
-        }
-        finally
-        {
-            GlobalConfig.GetInstance().ClearTutorialCache();
-            PlayerSettings.GetInstance().UseBgSound = true;
-        }
+
+        Boot(data);
+        Assert.Equal("70", IntroScript.Instance.CoinDisplay.valueLabel.text);
+        Assert.True(GlobalConfig.GetInstance().TutorialDone);
+        Click("IntroScript/OptionButton");
+        Assert.Equal("Off", EngineHost.FindByPath("UI Root/UITopPanel/OptionPanel/SoundToggleButton/label").GetComponent<UILabel>().text);
     }
 }

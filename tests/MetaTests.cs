@@ -12,11 +12,11 @@ using Xunit;
 // collection and its gacha, the Facebook ranking.
 public class MetaTests
 {
-    static string Boot(string data = null)
+    static string Boot(string data = null, string server = "http://127.0.0.1:9")
     {
-        EngineHost.Reset();
+        Fresh.Process();
         data = data ?? Path.Combine(Path.GetTempPath(), "block-puzzle-tests", Path.GetRandomFileName());
-        Program.Boot(data, GlobalConfig.ServerBaseUrl);
+        Program.Boot(data, server);
         EngineHost.Run(20f);
         return data;
     }
@@ -37,7 +37,6 @@ public class MetaTests
     [Fact]
     public void APlayMissionPopsUpAtTheRoundsStartAndPaysItsRewardWhenAchieved()
     {
-        GlobalConfig.ServerBaseUrl = "http://127.0.0.1:9";
         Boot();
         StartRound();
         var mission = PlayMissionModule.Instance.CurrentMission;
@@ -61,7 +60,6 @@ public class MetaTests
     [Fact]
     public void TheDailyMissionBoardOpensAfterTheIntroAndCountsTheRounds()
     {
-        GlobalConfig.ServerBaseUrl = "http://127.0.0.1:9";
         string data = Boot();
         GlobalConfig.GetInstance().DoneTutorial();
         // The next launch, with the tutorial done: the intro opens the board by itself.
@@ -82,28 +80,30 @@ public class MetaTests
     [Fact]
     public void AScoreAchievementIsUnlockedOnPlayGames()
     {
-        GlobalConfig.ServerBaseUrl = "http://127.0.0.1:9";
         Boot();
-        // The game's achievement as Play Games lists it for this player: locked.
-        const string amateur = "CgkI0pP1gtgQEAIQAQ";
-        PlayGamesPlatform.Instance.ReportProgress(amateur, 0, null);
-        AchievementModule.Instance.LoadAchievementData();
         StartRound();
+        MainPanelScript.Instance.GameOut();
+        Program.Command("wait 2");
+        Program.Command("click MainPanelScript/ContinuePanel/CloseButton");
+        Program.Command("wait 6");
+        // Signed in to Play Games by now, which lists the game's achievement: locked.
+        var games = (PlayGamesPlatform)Social.Active;
+        const string amateur = "CgkI0pP1gtgQEAIQAQ";
+        games.ReportProgress(amateur, 0, null);
+        AchievementModule.Instance.LoadAchievementData();
+        Program.Command("click MainPanelScript/ResultPanel/CloseButton");
+        Program.Command("wait 3");
+        Program.Command("click IntroScript/PlayButton");
+        Program.Command("wait 5");
         UITopPanel.Instance.AddScore(50000);
-        AssertCompleted(amateur);
-    }
-
-    static void AssertCompleted(string id)
-    {
         UnityEngine.SocialPlatforms.IAchievement[] list = null;
-        PlayGamesPlatform.Instance.LoadAchievements(a => list = a);
-        Assert.True(list.Single(a => a.id == id).completed);
+        games.LoadAchievements(a => list = a);
+        Assert.True(list.Single(a => a.id == amateur).completed);
     }
 
     [Fact]
     public void TheCollectionListsItsRowsAndTheGachaFillsOne()
     {
-        GlobalConfig.ServerBaseUrl = "http://127.0.0.1:9";
         Boot();
         Program.Command("click IntroScript/CollectionButton");
         Program.Command("wait 1");
@@ -129,8 +129,12 @@ public class MetaTests
     [Fact]
     public void TheFacebookRankingListsThePlayersOwnScoreFromTheServer()
     {
+        var free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
         var server = new HttpListener();
-        server.Prefixes.Add("http://127.0.0.1:18093/");
+        server.Prefixes.Add(url + "/");
         server.Start();
         string form = null;
         var thread = new Thread(() =>
@@ -147,8 +151,7 @@ public class MetaTests
         thread.Start();
         try
         {
-            GlobalConfig.ServerBaseUrl = "http://127.0.0.1:18093";
-            Boot();
+            Boot(null, url);
             Program.Command("click IntroScript/FacebookButton");
             Assert.True(thread.Join(10000));
             // Frames run faster than the clock; the answer lands in real time.
@@ -164,7 +167,6 @@ public class MetaTests
         finally
         {
             server.Close();
-            GlobalConfig.ServerBaseUrl = "http://127.0.0.1:9";
-        }
+            }
     }
 }

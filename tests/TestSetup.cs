@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -10,12 +11,12 @@ using Xunit;
 
 static class Fresh
 {
-    // A new process: the engine emptied and every static of the game's assembly back to its
-    // initial value (static constructors run again).
+    // A new process: the engine emptied and every static of the game's and the engine's assemblies
+    // back to its initial value (static constructors run again).
     public static void Process()
     {
         EngineHost.Reset();
-        foreach (Type t in typeof(GlobalConfig).Assembly.GetTypes())
+        foreach (Type t in typeof(GlobalConfig).Assembly.GetTypes().Concat(typeof(GameObject).Assembly.GetTypes()))
         {
             if (t.ContainsGenericParameters) continue;
             foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
