@@ -178,7 +178,7 @@ public class IntroScript : EventDispatcher {
 		} else if(btnObj == HeartButton) {
 			HeartView.LaunchPanel(true);
 		} else if(btnObj == DailyMissionButton) {
-			DailyMissionModule.Instance.LaunchPanel(true);
+			EventDelegate.Execute(DailyMissionModule.Instance.OpenButton.onClick);
 		} else if(btnObj == CoinDisplay.button) {
 			MainPanelScript.Instance.GoldShop.LaunchPanel(true);
 		} else {
