@@ -161,6 +161,9 @@ public static class Program
         foreach (var list in built.SelectMany(g => g.GetComponentsInChildren<CollectionList>(true))) Cells<CollectionListItem>(list);
         foreach (var list in built.SelectMany(g => g.GetComponentsInChildren<FacebookRankList>(true))) Cells<FacebookRankListItem>(list);
         foreach (var row in built.SelectMany(g => g.GetComponentsInChildren<CollectionListItem>(true))) row.JelatinItems = row.JelatinItems.Take(4).ToArray();
+        // The coin and jelly counters' labels held a number, which their tweens count on from.
+        foreach (var coins in built.SelectMany(g => g.GetComponentsInChildren<CoinDispObj>(true))) coins.valueLabel.text = "0";
+        foreach (var jellies in built.SelectMany(g => g.GetComponentsInChildren<JellybeanDispObj>(true))) jellies.CoinLabel.text = "0";
     }
 
     // Values MainScene held on the board that placeholders can't know: the turn timer's ten bars, and
@@ -174,6 +177,13 @@ public static class Program
             items.ItemBuyInfos = new[] { items.RollbackItemButton, items.RemoveDisturbButton, items.RemoveTwoLineButton, items.ShuffleItemButton }
                 .Select(b => new BlockItemManager.BlockItemBuyInfo { uiBtn = b, coinInfoObj = b.transform.Find("CoinInfo").gameObject,
                     label_coin = b.transform.Find("CoinInfo/CoinLabel").GetComponent<UILabel>() }).ToArray();
+        // The block prefab held the item overlay's own rubber script on SpecialBlock, copying the block's.
+        foreach (var blocks in built.SelectMany(g => g.GetComponentsInChildren<BlockManager>(true)))
+        {
+            var overlay = blocks.BlockPrefab.transform.Find("SpecialBlock").gameObject.AddComponent<RubberEffect_garronix_specialBlock>();
+            UnityEngine.Object.DestroyImmediate(overlay.SourceEffect.gameObject);
+            overlay.SourceEffect = blocks.BlockPrefab.transform.Find("Block").GetComponent<RubberEffect_garronix>();
+        }
     }
 
     static void Cells<T>(ViewList list) where T : ViewListItem
@@ -206,12 +216,8 @@ public static class Program
                 UnityEngine.KeyCode key;
                 if (rest.Equals("back", StringComparison.OrdinalIgnoreCase)) key = UnityEngine.KeyCode.Escape;
                 else if (!Enum.TryParse(rest, true, out key)) { Console.WriteLine("no key " + rest); return; }
+                // The key is down for one frame and up the next.
                 Input.PressKey(key);
-                // The key is down for one frame and up the next (ended here if the engine did not).
-                Frames(1);
-                if (Input.GetKeyDown(key)) Input.EndFrame();
-                Frames(1);
-                if (Input.GetKeyUp(key)) Input.EndFrame();
                 Frames(FramesAfterCommand);
                 return;
             case "show":

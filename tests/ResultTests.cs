@@ -69,6 +69,12 @@ public class ResultTests
         FillBoardAndSpawn();
         Program.Command("click MainPanelScript/ContinuePanel/CoinContinueButton");
         EngineHost.Run(4f);
+        // The refill's chains make a first item, whose tips hold the board until a tap each.
+        for (int taps = 0; TutorialMessageBox.IsLaunchMessagebox() && taps < 5; taps++)
+        {
+            Program.Command("click BlockManager/TouchControl");
+            EngineHost.Run(1f);
+        }
         Assert.Equal(100 - PlayerSettings.GetInstance().ConfData.GetNeedCoinAtContinue(), config.CoinCount);
         Assert.Equal(GameStateEvent.GameState.Start, main.State);
         Assert.False(main.ContinuePanel.gameObject.activeSelf);
@@ -97,5 +103,25 @@ public class ResultTests
         Assert.Equal(coins, GlobalConfig.GetInstance().CoinCount);
         Assert.Equal(GameStateEvent.GameState.FGEDHMMONIM, main.State);
         Assert.True(main.ContinuePanel.gameObject.activeSelf);
+    }
+
+    // A Training game over has no continue: the fever point turns a block into an item, the
+    // bonus count sets it off for score, and the results open.
+    [Fact]
+    public void TrainingGameOverCountsTheFeverBonusAndOpensTheResults()
+    {
+        Fresh.Boot();
+        EngineHost.Run(15f);
+        GlobalConfig.GetInstance().DoneTutorial();
+        Program.Command("click IntroScript/TrainingButton");
+        EngineHost.Run(4f);
+        var main = MainPanelScript.Instance;
+        FeverControl.Instance.DispatchEvent(new FeverEventArgs(FeverControl.FeverModeChangedEvent, true));
+        FillBoardAndSpawn();
+        Assert.Equal(0, UITopPanel.Instance.Score);
+        EngineHost.Run(15f);
+        Assert.True(UITopPanel.Instance.Score > 0);
+        Assert.False(main.ContinuePanel.gameObject.activeSelf);
+        Assert.True(main.ResultPanel.gameObject.activeSelf);
     }
 }

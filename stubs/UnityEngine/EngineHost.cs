@@ -507,7 +507,7 @@ namespace UnityEngine
                 if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
             if (pos.HasValue) { root.transform.position = pos.Value; root.transform.rotation = rot.Value; }
             foreach (var g in map.Keys.OfType<GameObject>().Select(k => (GameObject)map[k]).ToList())
-                foreach (var mb in g.comps.OfType<MonoBehaviour>())
+                foreach (var mb in g.comps.OfType<MonoBehaviour>().ToArray())
                 {
                     behaviours.Add(mb);
                     if (g.activeInHierarchy && !mb.destroyed) Wake(mb);
