@@ -3,7 +3,7 @@
 // SearchSeconds of game time, an accepted invitation at once, then connects to a room with the
 // local player ("p_self") and one opponent ("p_other").
 // Packets the game sends are kept in Sent; DeliverFromOpponent hands the opponent's packets to
-// the game's listener, OpponentLeaves and ReceiveInvitation play the opponent's other moves.
+// the game's listener.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -167,25 +167,6 @@ namespace GooglePlayGames.BasicApi.Multiplayer
             if (listener == null)
                 throw new InvalidOperationException("No room is connected.");
             listener.OnRealTimeMessageReceived(reliable, OpponentId, data);
-        }
-
-        /// <summary>The opponent leaves the room.</summary>
-        public void OpponentLeaves()
-        {
-            Participant other = GetParticipant(OpponentId);
-            if (listener == null || other == null || other.Status == Participant.ParticipantStatus.Left)
-                return;
-            other.Status = Participant.ParticipantStatus.Left;
-            listener.OnParticipantLeft(other);
-            listener.OnPeersDisconnected(new string[] { OpponentId });
-        }
-
-        /// <summary>The opponent invites the local player, through the configured invitation delegate.</summary>
-        public void ReceiveInvitation()
-        {
-            PlayGamesClientConfiguration config = PlayGamesPlatform.Instance.Configuration;
-            if (config != null && config.InvitationDelegate != null)
-                config.InvitationDelegate(new Invitation("inv_" + OpponentId, new Participant(OpponentId, OpponentName)), false);
         }
     }
 }

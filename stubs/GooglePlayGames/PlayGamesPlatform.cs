@@ -36,7 +36,6 @@ namespace GooglePlayGames
 
         public RealTimeMultiplayerClient RealTime { get; } = new RealTimeMultiplayerClient();
         public SavedGameClient SavedGame { get; } = new SavedGameClient();
-        internal PlayGamesClientConfiguration Configuration { get { return configuration; } }
 
         public static void InitializeInstance(PlayGamesClientConfiguration config)
         {

@@ -52,7 +52,5 @@ namespace UnityEngine
     }
 
     public class Font : Object { }
-    public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
-
-    public class ScriptableObject : Object { }
+    public enum FontStyle { Normal = 0 }
 }

@@ -88,7 +88,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         // A blank renderer has a few material slots, as arrays of placeholders do.
         Material[] Slots() { return shared ?? (shared = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) }); }
-        public Material sharedMaterial { get { return Slots()[0]; } set { Slots()[0] = value; } }
         // As in Unity, .material(s) gives this renderer its own copies of the shared materials.
         public Material material { get { return materials[0]; } set { Slots()[0] = value; } }
         public Material[] materials
@@ -194,7 +193,7 @@ namespace UnityEngine
 
     public class Canvas : Behaviour { }
 
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4 }
 }
 
 namespace UnityEngine.EventSystems
