@@ -23,6 +23,8 @@ static class Fresh
                 if (!f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
             if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
         }
+        // One seed for the engine's Random, so that a test plays the same game every run.
+        typeof(UnityEngine.Random).GetField("s_Rng", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new System.Random(1));
     }
 
     // The game started as the player starts it, on a new data folder (or the given one).
@@ -31,6 +33,9 @@ static class Fresh
         Process();
         data = data ?? Path.Combine(Path.GetTempPath(), "block-puzzle-tests", Path.GetRandomFileName());
         Program.Boot(data, "http://127.0.0.1:9");
+        // The game downloads on threads of its own, in real time: frames run until the intro is open.
+        var until = DateTime.Now.AddSeconds(30);
+        while ((IntroScript.Instance == null || !IntroScript.Instance.IsLaunched) && DateTime.Now < until) EngineHost.Frame();
         return data;
     }
 }
