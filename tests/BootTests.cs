@@ -57,7 +57,7 @@ public class BootTests
         var listener = new GameObject("Listener").AddComponent<Listener>();
         UnityEngine.Object.DontDestroyOnLoad(listener.gameObject);
         string data = Path.Combine(Path.GetTempPath(), "block-puzzle-tests", Path.GetRandomFileName());
-        string log = Logged(() => { Program.Boot(data, "http://127.0.0.1:9"); EngineHost.Run(20f); });
+        string log = Logged(() => { Program.Boot(data, "http://127.0.0.1:9"); Fresh.UntilLaunched(); EngineHost.Run(5f); });
 
         Assert.DoesNotContain("[Error]", log);
         Assert.True(listener.Heard);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -51,7 +50,7 @@ public class DataUpdateTests
             File.WriteAllText(Path.Combine(data, "TutorialInfo.xml"), "<Data ver=\"0.9.0\"/>");
             Fresh.Process();
             Program.Boot(data, url);
-            for (var clock = Stopwatch.StartNew(); !(IntroScript.Instance?.IsLaunched ?? false) && clock.Elapsed.TotalSeconds < 30; ) EngineHost.Run(1f);
+            Fresh.UntilLaunched();
             EngineHost.Run(5f);
 
             lock (asked) Assert.Subset(new HashSet<string>(asked), new HashSet<string>(files.Keys));

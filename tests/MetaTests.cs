@@ -14,9 +14,7 @@ public class MetaTests
 {
     static string Boot(string data = null, string server = "http://127.0.0.1:9")
     {
-        Fresh.Process();
-        data = data ?? Path.Combine(Path.GetTempPath(), "block-puzzle-tests", Path.GetRandomFileName());
-        Program.Boot(data, server);
+        data = Fresh.Boot(data, server);
         EngineHost.Run(20f);
         return data;
     }

@@ -28,14 +28,19 @@ static class Fresh
     }
 
     // The game started as the player starts it, on a new data folder (or the given one).
-    public static string Boot(string data = null)
+    public static string Boot(string data = null, string server = "http://127.0.0.1:9")
     {
         Process();
         data = data ?? Path.Combine(Path.GetTempPath(), "block-puzzle-tests", Path.GetRandomFileName());
-        Program.Boot(data, "http://127.0.0.1:9");
-        // The game downloads on threads of its own, in real time: frames run until the intro is open.
+        Program.Boot(data, server);
+        UntilLaunched();
+        return data;
+    }
+
+    // The game downloads on threads of its own, in real time: frames run until the intro is open.
+    public static void UntilLaunched()
+    {
         var until = DateTime.Now.AddSeconds(30);
         while ((IntroScript.Instance == null || !IntroScript.Instance.IsLaunched) && DateTime.Now < until) EngineHost.Frame();
-        return data;
     }
 }
