@@ -177,6 +177,9 @@ public static class Program
             items.ItemBuyInfos = new[] { items.RollbackItemButton, items.RemoveDisturbButton, items.RemoveTwoLineButton, items.ShuffleItemButton }
                 .Select(b => new BlockItemManager.BlockItemBuyInfo { uiBtn = b, coinInfoObj = b.transform.Find("CoinInfo").gameObject,
                     label_coin = b.transform.Find("CoinInfo/CoinLabel").GetComponent<UILabel>() }).ToArray();
+        // The disturb blocks' explosion textures: lock, shield once, shield twice, buckler.
+        foreach (var top in built.SelectMany(g => g.GetComponentsInChildren<UITopPanel>(true)))
+            top.DisturbTextures = Enumerable.Range(0, 4).Select(i => new UITopPanel.DisturbExplodeTexture { a_texture = new Texture[] { new Texture2D(1, 1) } }).ToList();
         // The block prefab held the item overlay's own rubber script on SpecialBlock, copying the block's.
         foreach (var blocks in built.SelectMany(g => g.GetComponentsInChildren<BlockManager>(true)))
         {
