@@ -18,7 +18,7 @@ public static class Program
         "LayoutManager", "IntroScript", "MainPanelScript", "UI Root/UITopPanel", "TutorialManager", "BlockManager",
         "BlockTouchControl", "BlockMakeModule", "FeverControl", "GameOverBonusCount", "DailyMissionModule",
         "PlayMissionModule", "VSManager", "VSBlockManager", "VSBlockMakeModule", "VSFeverControl", "FacebookManager",
-        "FacebookPanel", "IapManager", "AchievementModule", "GachaPanel", "CrosspromotionModule",
+        "FacebookPanel", "IapManager", "AchievementModule", "GachaPanel", "CrosspromotionModule", "SavePlayerDataModule",
     };
 
     // Objects the scene held inactive until the game's code opens them by activating them (panels
@@ -46,9 +46,11 @@ public static class Program
         string data = Setting(args, "--data", "GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "block-puzzle-data"));
         string server = Setting(args, "--server", "GAME_SERVER_URL", "http://127.0.0.1:9");
         string step = Setting(args, "--step", "GAME_FRAME_STEP", EngineHost.FrameStep.ToString(CultureInfo.InvariantCulture));
-        if (data == null || server == null || step == null) return 2;
+        string db = Setting(args, "--db", "GAME_DB", DBUtil.sqlString);
+        if (data == null || server == null || step == null || db == null) return 2;
 
         EngineHost.FrameStep = float.Parse(step, CultureInfo.InvariantCulture);
+        DBUtil.sqlString = db;
         Application.QuitRequested += () => quit = true;
         if (args.Contains("--make-conf")) { Setup(data, server); return MakeConf(); }
         Boot(data, server);

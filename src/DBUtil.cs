@@ -13,7 +13,7 @@ public class DBUtil : MonoBehaviour {
     private bool b_success   = false;
     private bool b_completeChkThread  = false;
 
-    private String sqlString;
+    public static String sqlString = Environment.GetEnvironmentVariable("GAME_DB") ?? "Server=127.0.0.1;Database=game;Uid=game;Pwd=game";
     private String sql;
     private String errMsg;
 
@@ -137,7 +137,7 @@ public class DBUtil : MonoBehaviour {
         System.IO.Stream stream = null;
         System.IO.StreamReader sr = null;
         try {
-            stream = webClient.OpenRead("http://www.google.com");
+            stream = webClient.OpenRead(GlobalConfig.ServerBaseUrl);
 
             sr = new System.IO.StreamReader(stream);
 
@@ -159,7 +159,7 @@ public class DBUtil : MonoBehaviour {
         if (newConn == null ||
             newConn.State == System.Data.ConnectionState.Closed) {
 
-            newConn = new MySqlConnection(this.sqlString);
+            newConn = new MySqlConnection(sqlString);
             newConn.Open();
         }
     }

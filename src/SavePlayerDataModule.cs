@@ -64,6 +64,7 @@ public class SavePlayerDataModule : MonoBehaviour {
   }
   
   void Start () {
+    AddEvent();
   }
   
   // 「プレイヤー・ユーザーデータの保存」パネルイベント時に送信されるゲームデータ
@@ -85,6 +86,7 @@ public class SavePlayerDataModule : MonoBehaviour {
       "male",
       gameScore
     );
+    DBUtil.GetInstace().RequestQuery(query, "GameOut", OnCompleteQueryResult);
   }
   
   /// <summary>
