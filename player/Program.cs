@@ -40,15 +40,24 @@ public static class Program
 
     const int FramesAfterCommand = 3;
     static bool quit;
+    // What the game's Android activity sends the AndroidManager at launch: "version|package".
+    public static string Revision = "1.0.0|com.example.blockpuzzle";
 
     static int Main(string[] args)
     {
         string data = Setting(args, "--data", "GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "block-puzzle-data"));
         string server = Setting(args, "--server", "GAME_SERVER_URL", "http://127.0.0.1:9");
         string step = Setting(args, "--step", "GAME_FRAME_STEP", EngineHost.FrameStep.ToString(CultureInfo.InvariantCulture));
-        if (data == null || server == null || step == null) return 2;
+        string language = Setting(args, "--language", "GAME_LANGUAGE", Application.systemLanguage.ToString());
+        string version = Setting(args, "--app-version", "GAME_APP_VERSION", Revision.Split('|')[0]);
+        string package = Setting(args, "--app-package", "GAME_APP_PACKAGE", Revision.Split('|')[1]);
+        if (data == null || server == null || step == null || language == null || version == null || package == null) return 2;
+        SystemLanguage device;
+        if (!Enum.TryParse(language, true, out device)) { Console.Error.WriteLine("no language " + language + ": " + string.Join(", ", Enum.GetNames(typeof(SystemLanguage)))); return 2; }
 
         EngineHost.FrameStep = float.Parse(step, CultureInfo.InvariantCulture);
+        Application.systemLanguage = device;
+        Revision = version + "|" + package;
         Application.QuitRequested += () => quit = true;
         if (args.Contains("--make-conf")) { Setup(data, server); return MakeConf(); }
         Boot(data, server);
@@ -97,6 +106,8 @@ public static class Program
     {
         Setup(data, server);
         EngineHost.MakePlaceholder("LoadingPage").AddComponent<LoadingPage>();
+        EngineHost.Frame();
+        GameObject.Find("AndroidManager").SendMessage("SetCurrentRevision", Revision);
         EngineHost.Run(1f);
     }
 
@@ -231,6 +242,13 @@ public static class Program
             case "release":
                 Touch(verb, rest, 0f, 0f);
                 return;
+            case "choose":
+                // A tap on one of a popup list's items, which NGUI's list makes its value.
+                var list = words.Length < 3 ? null : Target(string.Join(" ", words.Skip(1).Take(words.Length - 2)))?.GetComponent<UIPopupList>();
+                if (list == null || !list.items.Contains(words[words.Length - 1])) { Console.WriteLine("usage: choose PATH ITEM, ITEM one of the popup list's items"); return; }
+                list.value = words[words.Length - 1];
+                Frames(FramesAfterCommand);
+                return;
             case "drag":
                 float dx, dy;
                 if (words.Length < 4 || !float.TryParse(words[words.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
@@ -239,7 +257,7 @@ public static class Program
                 Touch(verb, string.Join(" ", words.Skip(1).Take(words.Length - 3)), dx, dy);
                 return;
             default:
-                Console.WriteLine("commands: click PATH, press PATH, release PATH, drag PATH DX DY, key NAME, wait SECONDS, show PATH, quit");
+                Console.WriteLine("commands: click PATH, press PATH, release PATH, drag PATH DX DY, choose PATH ITEM, key NAME, wait SECONDS, show PATH, quit");
                 return;
         }
     }

@@ -11,6 +11,8 @@ public class LoadingPage : MonoBehaviour {
 	public UITexture backgroundTexture;
 
 	void Start () {
+		// The Java side sends its launch messages to the AndroidManager, which exists from the start.
+		AndroidManagerScript.GetInstance();
 		LayoutManager.AdjustResizeUISprite (backgroundTexture);
 		OnGetLocaleLangHandler();
 	}

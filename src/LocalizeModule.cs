@@ -56,7 +56,7 @@ public class LocalizeModule : SimpleEventDispatcher
 	// xml node select from server list
 	public void LoadLocalizeData(string updateInfo = null)
 	{
-		this.CurrentLanguage = Application.systemLanguage.ToString();
+		this.CurrentLanguage = updateInfo ?? Application.systemLanguage.ToString();
 		
 		if (this.CurrentLanguage.Equals(SystemLanguage.ChineseSimplified.ToString())) {
 			this.CurrentLanguage = SystemLanguage.Chinese.ToString();

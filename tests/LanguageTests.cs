@@ -30,6 +30,11 @@ public class LanguageTests
         UIPopupList list = UITopPanel.Instance.OptionPanel.LanguagePopupList;
         Assert.Equal(new[] { "English", "Korean" }, list.items);
         Assert.Equal("Korean", list.value);
+        // Picking English reloads the texts in English, which the panel shows when it opens again.
+        Program.Command("choose UI Root/UITopPanel/OptionPanel/LanguagePopupList English");
+        Program.Command("click UI Root/UITopPanel/OptionPanel/CloseButton");
+        Program.Command("click IntroScript/OptionButton");
+        Assert.Equal("On", Label("UI Root/UITopPanel/OptionPanel/SoundToggleButton/label"));
 
         Boot(SystemLanguage.Chinese);
         Assert.Equal("English", LocalizeModule.Instance.CurrentLanguage);

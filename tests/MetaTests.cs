@@ -138,6 +138,8 @@ public class MetaTests
         var thread = new Thread(() =>
         {
             var context = server.GetContext();
+            // The app update check's store page, fetched at the start, is not there.
+            while (context.Request.HttpMethod != "POST") { context.Response.StatusCode = 404; context.Response.Close(); context = server.GetContext(); }
             form = new StreamReader(context.Request.InputStream).ReadToEnd();
             int week = System.Globalization.DateTimeFormatInfo.CurrentInfo.Calendar.GetWeekOfYear(DateTime.UtcNow,
                 System.Globalization.CalendarWeekRule.FirstDay, DayOfWeek.Sunday);
