@@ -186,6 +186,8 @@ public static class Program
             var overlay = blocks.BlockPrefab.transform.Find("SpecialBlock").gameObject.AddComponent<RubberEffect_garronix_specialBlock>();
             UnityEngine.Object.DestroyImmediate(overlay.SourceEffect.gameObject);
             overlay.SourceEffect = blocks.BlockPrefab.transform.Find("Block").GetComponent<RubberEffect_garronix>();
+            // The effect prefab (the preview blocks' clones) held the rubber script on its Block too.
+            blocks.EffectPrefab.transform.Find("Block").GetComponent<RubberEffect_garronix>();
         }
     }
 

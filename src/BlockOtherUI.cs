@@ -288,7 +288,8 @@ public class BlockOtherUI : MonoBehaviour ,IFeverHost{
 				// On Stop2, all coroutines are stopped, which includes a pending
 				// MakeNewBlockTypeExec, so the panel cannot reappear after the stop.
 				StopAllCoroutines ();
-				for (int i = 0; i < previewBlockObjs.Length; i++)
+				// Before the first game start (GameStart) there are no preview blocks.
+				for (int i = 0; previewBlockObjs != null && i < previewBlockObjs.Length; i++)
 				{
 					LeanTween.cancel(previewBlockObjs[i].block.gameObject);
 				}
