@@ -228,6 +228,9 @@ public static class Program
             case "show":
                 Show(rest);
                 return;
+            case "invite":
+                GooglePlayGames.PlayGamesPlatform.Instance.RealTime.InviteFromOpponent();
+                return;
             case "click":
             case "press":
             case "release":
@@ -241,7 +244,7 @@ public static class Program
                 Touch(verb, string.Join(" ", words.Skip(1).Take(words.Length - 3)), dx, dy);
                 return;
             default:
-                Console.WriteLine("commands: click PATH, press PATH, release PATH, drag PATH DX DY, key NAME, wait SECONDS, show PATH, quit");
+                Console.WriteLine("commands: click PATH, press PATH, release PATH, drag PATH DX DY, key NAME, wait SECONDS, show PATH, invite, quit");
                 return;
         }
     }

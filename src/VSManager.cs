@@ -203,6 +203,7 @@ public class VSManager : MonoBehaviour
 		private void ResetMatchMode()
 		{
 				isOwnGameOver = (this.isOtherGameOver = false);
+				matchMode = VSManager.MatchMode.None;
 				isMatchModeSelected = false;
 				isRematchRequested = false;
 				isOwnReady = false;
@@ -523,6 +524,7 @@ public class VSManager : MonoBehaviour
 				}
 				isCreatingRoom = true;
 				isInvitationAccepted = true;
+				isMatchModeSelected = true;
 				PlayGamesPlatform.Instance.RealTime.AcceptInvitation(invitation.InvitationId, MultiplayModule.GetInstance());
 				ReadyMatch();
 		}
@@ -760,14 +762,7 @@ public class VSManager : MonoBehaviour
 				{
 						MultiplayModule.GetInstance().SendPacketToOther(1, null);
 				}
-				if (this.isInvitationAccepted)
-				{
-						this.GetReadyOtherPacket();
-				}
-				else
-				{
-						this.ChkStartMatch();
-				}
+				this.ChkStartMatch();
 		}
 	
 		public void ChkStartRematch()

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using GooglePlayGames;
+using GooglePlayGames.BasicApi.Multiplayer;
 using UnityEngine;
 using Xunit;
 
@@ -9,10 +10,10 @@ using Xunit;
 // through the room, and the practice match against JellyGo.
 public class VersusTests
 {
-    // From the player's start to the match panel searching for an opponent (World VS).
-    static void OpenMatchSearch()
+    // From the player's start (on a new data folder or the given one) to the VS lobby.
+    static string OpenLobby(string data = null)
     {
-        Fresh.Boot();
+        data = Fresh.Boot(data);
         EngineHost.Run(20f);
         GlobalConfig.GetInstance().DoneTutorial();
         // VS mode opened as on a device that opened it before (its saved flag), then the game's own check.
@@ -20,8 +21,16 @@ public class VersusTests
         MainPanelScript.Instance.PlayGuide.ChkEnableChallengeMode(false);
         Program.Command("click IntroScript/VsButton");
         Program.Command("wait 3");
+        return data;
+    }
+
+    // On to the match panel searching for an opponent (World VS).
+    static string OpenMatchSearch()
+    {
+        string data = OpenLobby();
         Program.Command("click VSManager/readyPanel/WorldVsButton");
         Program.Command("wait 1");
+        return data;
     }
 
     static void Deliver(int type, object body)
@@ -71,5 +80,17 @@ public class VersusTests
         Assert.True(JellyGoMode.GetInstance().Score > 0);
         Assert.True(MainPanelScript.Instance.VsResultPanel.IsOpen);
         Assert.Equal("JellyGo", VSManager.Instance.topPanel.OtherUserUI.NameLabel.text);
+    }
+
+    [Fact]
+    public void AnInvitationAcceptedFromTheIntroStartsTheMatch()
+    {
+        OpenLobby();
+        Program.Command("key back");
+        Program.Command("invite");
+        Program.Command("click UICamera/MessageBoxSingletonObj/ConfirmButton");
+        Program.Command("wait 8");
+        Assert.Equal(GameStateEvent.GameState.Start, MainPanelScript.Instance.State);
+        Assert.Equal(RealTimeMultiplayerClient.OpponentName, VSManager.Instance.topPanel.OtherUserUI.NameLabel.text);
     }
 }

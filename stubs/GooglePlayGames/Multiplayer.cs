@@ -1,7 +1,8 @@
 // Stand-in for Google Play Games real-time multiplayer (GooglePlayGames.BasicApi.Multiplayer).
 // The game's server is not rebuilt: a quick match or an invitation screen searches for
 // SearchSeconds of game time, an accepted invitation at once, then connects to a room with the
-// local player ("p_self") and one opponent ("p_other").
+// local player ("p_self") and one opponent ("p_other"). InviteFromOpponent has the opponent
+// invite the local player through the game's invitation delegate.
 // Packets the game sends are kept in Sent; DeliverFromOpponent hands the opponent's packets to
 // the game's listener.
 using System;
@@ -105,6 +106,15 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 
         public void DeclineInvitation(string invitationId)
         {
+        }
+
+        /// <summary>The opponent invites the local player: the game's invitation delegate hears of it.</summary>
+        public void InviteFromOpponent()
+        {
+            PlayGamesClientConfiguration config = PlayGamesPlatform.Instance.configuration;
+            if (config == null)
+                throw new InvalidOperationException("No invitation delegate is set.");
+            config.InvitationDelegate(new Invitation("invitation_" + OpponentId, new Participant(OpponentId, OpponentName)), false);
         }
 
         void Connect(RealTimeMultiplayerListener roomListener)

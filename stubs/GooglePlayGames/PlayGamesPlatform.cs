@@ -19,7 +19,7 @@ namespace GooglePlayGames
         static PlayGamesPlatform instance;
         public static bool DebugLogEnabled;
 
-        PlayGamesClientConfiguration configuration;
+        internal PlayGamesClientConfiguration configuration;
         bool authenticated;
         readonly Dictionary<string, long> scores = new Dictionary<string, long>();
         readonly Dictionary<string, double> progress = new Dictionary<string, double>();
