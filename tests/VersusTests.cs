@@ -93,4 +93,16 @@ public class VersusTests
         Assert.Equal(GameStateEvent.GameState.Start, MainPanelScript.Instance.State);
         Assert.Equal(RealTimeMultiplayerClient.OpponentName, VSManager.Instance.topPanel.OtherUserUI.NameLabel.text);
     }
+
+    [Fact]
+    public void ALostMatchsRecordShowsInTheLobbyAfterARestart()
+    {
+        string data = OpenMatchSearch();
+        Program.Command("wait 14");
+        Deliver(10, new Hashtable { { "score", 2000 }, { "jelatine", 0 } });
+        Program.Command("wait 71");
+        Assert.True(MainPanelScript.Instance.VsResultPanel.IsOpen);
+        OpenLobby(data);
+        Assert.Equal(1, VSManager.Instance.readyPanel.UserInfoPanel.LoseCount);
+    }
 }

@@ -1,8 +1,11 @@
 // Stand-in for Google Play Games (GooglePlayGames): the platform entry point, not rebuilt here.
-// Sign-in answers with one local player ("local", "Player") and no friends; scores, achievements
-// and saved games are kept in memory for this run; real-time multiplayer is RealTimeMultiplayerClient.
+// Sign-in answers with one local player ("local", "Player") and no friends; achievements are kept
+// in memory for this run, leaderboard scores and saved games in files in the data folder
+// (Application.persistentDataPath), as the account keeps them across starts; real-time
+// multiplayer is RealTimeMultiplayerClient.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.Multiplayer;
 using GooglePlayGames.BasicApi.SavedGame;
@@ -21,7 +24,6 @@ namespace GooglePlayGames
 
         internal PlayGamesClientConfiguration configuration;
         bool authenticated;
-        readonly Dictionary<string, long> scores = new Dictionary<string, long>();
         readonly Dictionary<string, double> progress = new Dictionary<string, double>();
 
         public static PlayGamesPlatform Instance
@@ -77,9 +79,8 @@ namespace GooglePlayGames
 
         public void ReportScore(long score, string board, Action<bool> callback)
         {
-            long old;
-            if (authenticated && (!scores.TryGetValue(board, out old) || score > old))
-                scores[board] = score;
+            if (authenticated && (!File.Exists(ScorePath(board)) || score > long.Parse(File.ReadAllText(ScorePath(board)))))
+                File.WriteAllText(ScorePath(board), score.ToString());
             if (callback != null)
                 callback(authenticated);
         }
@@ -87,13 +88,17 @@ namespace GooglePlayGames
         public void LoadScores(string leaderboardId, LeaderboardStart start, int rowCount, LeaderboardCollection collection,
             LeaderboardTimeSpan timeSpan, Action<LeaderboardScoreData> callback)
         {
-            long value;
-            scores.TryGetValue(leaderboardId, out value);
+            long value = File.Exists(ScorePath(leaderboardId)) ? long.Parse(File.ReadAllText(ScorePath(leaderboardId))) : 0;
             LeaderboardScoreData data = new LeaderboardScoreData();
             data.Id = leaderboardId;
             if (authenticated)
                 data.PlayerScore = new PlayGamesScore(LocalUserId, value, 1);
             callback(data);
+        }
+
+        static string ScorePath(string board)
+        {
+            return Path.Combine(Application.persistentDataPath, "Leaderboard_" + Uri.EscapeDataString(board));
         }
 
         public void ReportProgress(string achievementID, double progressDone, Action<bool> callback)

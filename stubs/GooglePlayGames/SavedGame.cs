@@ -1,8 +1,10 @@
-// Stand-in for Google Play Games saved games (GooglePlayGames.BasicApi.SavedGame): each file is
-// kept in memory for this run; open, commit and read answer Success once signed in.
+// Stand-in for Google Play Games saved games (GooglePlayGames.BasicApi.SavedGame): each saved game
+// is kept in a file in the data folder (Application.persistentDataPath), as the account's cloud
+// keeps it across starts; open, commit and read answer Success once signed in.
 using System;
-using System.Collections.Generic;
+using System.IO;
 using GooglePlayGames.BasicApi;
+using UnityEngine;
 
 namespace GooglePlayGames.BasicApi.SavedGame
 {
@@ -55,7 +57,10 @@ namespace GooglePlayGames.BasicApi.SavedGame
             public string Filename { get; set; }
         }
 
-        readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
+        static string FilePath(string filename)
+        {
+            return Path.Combine(Application.persistentDataPath, "SavedGame_" + Uri.EscapeDataString(filename));
+        }
 
         static SavedGameRequestStatus Status()
         {
@@ -74,17 +79,15 @@ namespace GooglePlayGames.BasicApi.SavedGame
         {
             SavedGameRequestStatus status = Status();
             if (status == SavedGameRequestStatus.Success)
-                files[metadata.Filename] = (byte[])updatedBinaryData.Clone();
+                File.WriteAllBytes(FilePath(metadata.Filename), updatedBinaryData);
             callback(status, metadata);
         }
 
         public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
         {
             SavedGameRequestStatus status = Status();
-            byte[] data;
-            if (status != SavedGameRequestStatus.Success || !files.TryGetValue(metadata.Filename, out data))
-                data = new byte[0];
-            completedCallback(status, (byte[])data.Clone());
+            string path = FilePath(metadata.Filename);
+            completedCallback(status, status == SavedGameRequestStatus.Success && File.Exists(path) ? File.ReadAllBytes(path) : new byte[0]);
         }
     }
 }
