@@ -199,6 +199,8 @@ public static class Program
             var overlay = blocks.BlockPrefab.transform.Find("SpecialBlock").gameObject.AddComponent<RubberEffect_garronix_specialBlock>();
             UnityEngine.Object.DestroyImmediate(overlay.SourceEffect.gameObject);
             overlay.SourceEffect = blocks.BlockPrefab.transform.Find("Block").GetComponent<RubberEffect_garronix>();
+            // The effect prefab (the preview blocks' clones) held the rubber script on its Block too.
+            blocks.EffectPrefab.transform.Find("Block").GetComponent<RubberEffect_garronix>();
         }
     }
 
@@ -239,6 +241,9 @@ public static class Program
             case "show":
                 Show(rest);
                 return;
+            case "invite":
+                GooglePlayGames.PlayGamesPlatform.Instance.RealTime.InviteFromOpponent();
+                return;
             case "click":
             case "press":
             case "release":
@@ -259,7 +264,7 @@ public static class Program
                 Touch(verb, string.Join(" ", words.Skip(1).Take(words.Length - 3)), dx, dy);
                 return;
             default:
-                Console.WriteLine("commands: click PATH, press PATH, release PATH, drag PATH DX DY, choose PATH ITEM, key NAME, wait SECONDS, show PATH, quit");
+                Console.WriteLine("commands: click PATH, press PATH, release PATH, drag PATH DX DY, choose PATH ITEM, key NAME, wait SECONDS, show PATH, invite, quit");
                 return;
         }
     }
