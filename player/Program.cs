@@ -46,7 +46,11 @@ public static class Program
         string data = Setting(args, "--data", "GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "block-puzzle-data"));
         string server = Setting(args, "--server", "GAME_SERVER_URL", "http://127.0.0.1:9");
         string step = Setting(args, "--step", "GAME_FRAME_STEP", EngineHost.FrameStep.ToString(CultureInfo.InvariantCulture));
-        if (data == null || server == null || step == null) return 2;
+        string friends = Setting(args, "--friends", "GAME_FRIENDS", "");
+        if (data == null || server == null || step == null || friends == null) return 2;
+        // The Facebook user's friends: "ID=NAME,ID=NAME".
+        foreach (string friend in friends.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            Facebook.Unity.FB.Friends[friend.Split('=')[0]] = friend.Substring(friend.IndexOf('=') + 1);
 
         EngineHost.FrameStep = float.Parse(step, CultureInfo.InvariantCulture);
         Application.QuitRequested += () => quit = true;
@@ -214,6 +218,9 @@ public static class Program
                 return;
             case "wait":
                 EngineHost.Run(float.Parse(rest, CultureInfo.InvariantCulture));
+                // The game's downloads run on threads in real time: the wait lasts until those under way have landed.
+                for (var until = DateTime.Now.AddSeconds(10); UnityEngine.Object.FindObjectsOfType(typeof(DownloadThreadInfo)).Length > 0 && DateTime.Now < until; Frames(1))
+                    System.Threading.Thread.Sleep(10);
                 return;
             case "key":
                 UnityEngine.KeyCode key;

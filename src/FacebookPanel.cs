@@ -564,6 +564,7 @@ public String OwnId { get { return ownId; } }
 
   private void ChangeGameStateHandlerAtFacebookPanel(GameStateEvent gameEvent) {
     switch(gameEvent.State) {
+      case GameStateEvent.GameState.FGEDHMMONIM:
       case GameStateEvent.GameState.GameOver:
         if(!string.IsNullOrEmpty(ownId) && MainPanelScript.Instance.CurrentMode == MainPanelScript.GameMode.Challenge)
           SendFacebookScore(UITopPanel.Instance.Score);

@@ -1,9 +1,5 @@
-using System;
-using System.Globalization;
 using System.Net.Json;
 using System.Reflection;
-using System.Text;
-using Facebook.Unity;
 using UnityEngine;
 using Xunit;
 
@@ -50,35 +46,5 @@ public class JsonTests
 
         Assert.Equal(7, vs.matchPanel.OtherUserObj.WinCount);
         Assert.Equal(3, vs.matchPanel.OtherUserObj.LoseCount);
-    }
-
-    // MiniJSON reads the Facebook answer for the player and friends; SimpleJSON reads the ranking
-    // server's answer that scores them.
-    [Fact]
-    public void FacebookPlayerIsReadAndScoredFromTheRankingAnswer()
-    {
-        EngineHost.Reset();
-        var panel = EngineHost.MakePlaceholder("FacebookPanel").AddComponent<FacebookPanel>();
-        EngineHost.Frame();
-        FB.Init(null, null);
-        FB.LogInWithReadPermissions(new[] { "public_profile" }, null);
-
-        panel.LoadOwnNFriendInfo();
-        FB.LogOut();
-
-        Assert.Equal("local", panel.OwnPlayerEntry.Id);
-        Assert.Equal("Player", panel.OwnPlayerEntry.DisplayName);
-        Assert.Contains(panel.OwnPlayerEntry, panel.RankedFriends);
-
-        int week = DateTimeFormatInfo.CurrentInfo.Calendar.GetWeekOfYear(DateTime.UtcNow, CalendarWeekRule.FirstDay, DayOfWeek.Sunday);
-        var answer = new GameObject("RedisAnswer").AddComponent<DownloadThreadInfo>();
-        answer.isSuccess = true;
-        answer.data = Encoding.UTF8.GetBytes("{\"requestType\":\"getFriends\",\"content\":[{\"id\":\"local\",\"curWeekIndex\":" + week
-            + ",\"preWeekIndex\":\"" + (week - 1) + "\",\"score\":\"1200\",\"preScore\":\"900\",\"rewardInfo\":\"none\"}]}");
-        panel.SendMessage("OncompleteRedisInfo", answer);
-
-        Assert.Equal(1200, panel.OwnPlayerEntry.Score);
-        Assert.Equal(900, panel.OwnPlayerEntry.PreviousScore);
-        Assert.False(panel.OwnPlayerEntry.HasReward);
     }
 }

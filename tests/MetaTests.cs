@@ -1,15 +1,10 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
-using System.Threading;
 using GooglePlayGames;
 using UnityEngine;
 using Xunit;
 
 // The meta game around the rounds, reached from the player's start: missions, achievements, the
-// collection and its gacha, the Facebook ranking.
+// collection and its gacha (the Facebook ranking: RankingTests).
 public class MetaTests
 {
     static string Boot(string data = null, string server = "http://127.0.0.1:9")
@@ -122,49 +117,5 @@ public class MetaTests
         Assert.Equal(0, PlayerSettings.GetInstance().JewelWeight);
         var row = (CollectionItemData)IntroScript.Instance.CollectionView.CollectionItems[0];
         Assert.Equal(1, row.JelatinTaken.Count(taken => taken));
-    }
-
-    [Fact]
-    public void TheFacebookRankingListsThePlayersOwnScoreFromTheServer()
-    {
-        var free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
-        free.Stop();
-        var server = new HttpListener();
-        server.Prefixes.Add(url + "/");
-        server.Start();
-        string form = null;
-        var thread = new Thread(() =>
-        {
-            var context = server.GetContext();
-            form = new StreamReader(context.Request.InputStream).ReadToEnd();
-            int week = System.Globalization.DateTimeFormatInfo.CurrentInfo.Calendar.GetWeekOfYear(DateTime.UtcNow,
-                System.Globalization.CalendarWeekRule.FirstDay, DayOfWeek.Sunday);
-            byte[] answer = Encoding.UTF8.GetBytes("{\"requestType\":\"getFriends\",\"content\":[{\"id\":\"local\",\"score\":\"4321\","
-                + "\"curWeekIndex\":\"" + week + "\",\"preWeekIndex\":\"0\",\"preScore\":\"0\",\"rewardInfo\":\"none\"}]}");
-            context.Response.OutputStream.Write(answer, 0, answer.Length);
-            context.Response.Close();
-        });
-        thread.Start();
-        try
-        {
-            Boot(null, url);
-            Program.Command("click IntroScript/FacebookButton");
-            Assert.True(thread.Join(10000));
-            // Frames run faster than the clock; the answer lands in real time.
-            for (int i = 0; i < 100 && Label("FacebookManager/Panel/RankList/ItemArray0/NameLabel") == ""; i++)
-            {
-                Thread.Sleep(50);
-                Program.Command("wait 0.1");
-            }
-            Assert.Contains("requestType=getFriends", form);
-            Assert.Equal("Player", Label("FacebookManager/Panel/RankList/ItemArray0/NameLabel"));
-            Assert.Equal("4,321", Label("FacebookManager/Panel/RankList/ItemArray0/ScoreLabel"));
-        }
-        finally
-        {
-            server.Close();
-            }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): FB and the types src/Facebook/Unity
-// lacks. Not rebuilt: init succeeds, login answers with one local user ("local", "Player") who
-// has no friends, graph calls answer from that user, app requests and invites report cancelled.
+// lacks. Not rebuilt: init succeeds, login answers with one local user ("local", "Player") whose
+// friends are those the user names (none unless named), graph calls answer from that user, app
+// requests and invites report cancelled.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -43,6 +44,8 @@ namespace Facebook.Unity
     {
         public const string LocalUserId = "local";
         public const string LocalUserName = "Player";
+        /// <summary>The local user's friends, id to name, as the user names them.</summary>
+        public static readonly Dictionary<string, string> Friends = new Dictionary<string, string>();
 
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get; private set; }
@@ -86,7 +89,12 @@ namespace Facebook.Unity
                 if (fields.Contains("picture"))
                     data["picture"] = new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", string.Empty } } } };
                 if (fields.Contains("friends"))
-                    data["friends"] = new Dictionary<string, object> { { "data", new List<object>() }, { "summary", new Dictionary<string, object> { { "total_count", 0 } } } };
+                {
+                    List<object> friends = new List<object>();
+                    foreach (KeyValuePair<string, string> friend in Friends)
+                        friends.Add(new Dictionary<string, object> { { "id", friend.Key }, { "name", friend.Value } });
+                    data["friends"] = new Dictionary<string, object> { { "data", friends }, { "summary", new Dictionary<string, object> { { "total_count", friends.Count } } } };
+                }
             }
             else if (IsLoggedIn)
                 data["data"] = new List<object>();
