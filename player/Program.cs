@@ -30,7 +30,7 @@ public static class Program
     {
         "MainPanelScript/ContinuePanel", "MainPanelScript/ResultPanel", "MainPanelScript/GoldShop", "MainPanelScript/ItemShop", "VSManager/matchPanel",
         "UI Root/UITopPanel/OptionPanel", "UI Root/UITopPanel/OptionPanel/HowToPlayPanel",
-        "IntroScript/PanelObject", "IntroScript/HeartView/PanelObject",
+        "IntroScript/PanelObject", "IntroScript/HeartView/PanelObject", "FacebookManager/Panel/RewardLastweek",
     };
     static readonly string[,] HeldUnder =
     {
