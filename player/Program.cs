@@ -30,7 +30,7 @@ public static class Program
     {
         "MainPanelScript/ContinuePanel", "MainPanelScript/ResultPanel", "MainPanelScript/GoldShop", "MainPanelScript/ItemShop", "VSManager/matchPanel",
         "UI Root/UITopPanel/OptionPanel", "UI Root/UITopPanel/OptionPanel/HowToPlayPanel",
-        "IntroScript/PanelObject", "IntroScript/HeartView/PanelObject",
+        "IntroScript/PanelObject", "IntroScript/HeartView/PanelObject", "FacebookManager/Panel/RewardLastweek",
     };
     static readonly string[,] HeldUnder =
     {
@@ -48,13 +48,17 @@ public static class Program
         string data = Setting(args, "--data", "GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "block-puzzle-data"));
         string server = Setting(args, "--server", "GAME_SERVER_URL", "http://127.0.0.1:9");
         string step = Setting(args, "--step", "GAME_FRAME_STEP", EngineHost.FrameStep.ToString(CultureInfo.InvariantCulture));
+        string friends = Setting(args, "--friends", "GAME_FRIENDS", "");
         string db = Setting(args, "--db", "GAME_DB", DBUtil.sqlString);
         string language = Setting(args, "--language", "GAME_LANGUAGE", Application.systemLanguage.ToString());
         string version = Setting(args, "--app-version", "GAME_APP_VERSION", Revision.Split('|')[0]);
         string package = Setting(args, "--app-package", "GAME_APP_PACKAGE", Revision.Split('|')[1]);
-        if (data == null || server == null || step == null || db == null || language == null || version == null || package == null) return 2;
+        if (data == null || server == null || step == null || db == null || language == null || version == null || package == null || friends == null) return 2;
         SystemLanguage device;
         if (!Enum.TryParse(language, true, out device)) { Console.Error.WriteLine("no language " + language + ": " + string.Join(", ", Enum.GetNames(typeof(SystemLanguage)))); return 2; }
+        // The Facebook user's friends: "ID=NAME,ID=NAME".
+        foreach (string friend in friends.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            Facebook.Unity.FB.Friends[friend.Split('=')[0]] = friend.Substring(friend.IndexOf('=') + 1);
 
         EngineHost.FrameStep = float.Parse(step, CultureInfo.InvariantCulture);
         DBUtil.sqlString = db;
@@ -229,6 +233,9 @@ public static class Program
                 return;
             case "wait":
                 EngineHost.Run(float.Parse(rest, CultureInfo.InvariantCulture));
+                // The game's downloads run on threads in real time: the wait lasts until those under way have landed.
+                for (var until = DateTime.Now.AddSeconds(10); UnityEngine.Object.FindObjectsOfType(typeof(DownloadThreadInfo)).Length > 0 && DateTime.Now < until; Frames(1))
+                    System.Threading.Thread.Sleep(10);
                 return;
             case "key":
                 UnityEngine.KeyCode key;
