@@ -180,6 +180,12 @@ public static class Program
         // The disturb blocks' explosion textures: lock, shield once, shield twice, buckler.
         foreach (var top in built.SelectMany(g => g.GetComponentsInChildren<UITopPanel>(true)))
             top.DisturbTextures = Enumerable.Range(0, 4).Select(i => new UITopPanel.DisturbExplodeTexture { a_texture = new Texture[] { new Texture2D(1, 1) } }).ToList();
+        // The board's touch collider was the touch panel's own box, which its Start sizes and its opening motion enables.
+        foreach (var touch in built.SelectMany(g => g.GetComponentsInChildren<BlockTouchControl>(true)))
+        {
+            UnityEngine.Object.DestroyImmediate(touch.TouchCollider.gameObject);
+            touch.TouchCollider = touch.GetComponent<BoxCollider>();
+        }
         // The block prefab held the item overlay's own rubber script on SpecialBlock, copying the block's.
         foreach (var blocks in built.SelectMany(g => g.GetComponentsInChildren<BlockManager>(true)))
         {
@@ -257,9 +263,13 @@ public static class Program
     {
         var g = Target(path);
         if (g == null) return;
-        UICamera.hoveredObject = g;
         // A touch is the device's first mouse button going down, as Input reports it.
         if (verb != "release") Input.PressKey(UnityEngine.KeyCode.Mouse0);
+        // NGUI's raycast hits only enabled colliders: the device has the touch, the object not.
+        var colliders = g.GetComponents<Collider>();
+        if (colliders.Length > 0 && colliders.All(c => !c.enabled))
+        { Console.WriteLine("object at " + path + " takes no touch: its collider is disabled"); Frames(FramesAfterCommand); return; }
+        UICamera.hoveredObject = g;
         if (verb == "press" || verb == "drag")
         {
             Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);

@@ -50,6 +50,8 @@ public class IntroScript : EventDispatcher {
 			return;
 		}
 		AddEvent();
+		// The back key's handler (popups' close or the quit question) from the game's first screen on.
+		PopupListManager.GetInstance();
 
 		// The listener runs once every version, conf, localisation, tutorial and mission file has loaded.
 		UpdateModule.GetInstance().AddCompleteUpdateInfoListener(OnCompleteVersionDataHandlerAtIntro);
@@ -163,12 +165,13 @@ public class IntroScript : EventDispatcher {
 			return;
 		}
 		if(btnObj == PlayButton) {
-			MainPanelScript.Instance.StartGame(MainPanelScript.GameMode.Challenge);
+			// Locked (PlayLockMark shown, the lock message on a click) until PlayGuideModule opens Challenge mode.
+			if(MainPanelScript.Instance.PlayGuide.IsPossibleChallengeMode(true)) MainPanelScript.Instance.StartGame(MainPanelScript.GameMode.Challenge);
 		} else if(btnObj == TrainingButton) {
 			MainPanelScript.Instance.StartGame(MainPanelScript.GameMode.Tutorial);
 		} else if(btnObj == VsButton) {
 			// Locked (VsLockMark shown) until PlayGuideModule opens VS mode.
-			if(MainPanelScript.Instance.PlayGuide.IsVsModeOpen) VSManager.Instance.LaunchPanel(true);
+			if(MainPanelScript.Instance.PlayGuide.IsPossibleVSMode(true)) VSManager.Instance.LaunchPanel(true);
 		} else if(btnObj == CollectionButton) {
 			CollectionView.LaunchPanel(true);
 		} else if(btnObj == FacebookButton) {

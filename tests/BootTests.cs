@@ -68,6 +68,7 @@ public class BootTests
         Assert.True(File.Exists(Path.Combine(data, "MissionInfo.xml")));
 
         MainPanelScript.Instance.ChangeGameMode(MainPanelScript.GameMode.Tutorial);
+        Fresh.ChallengeOpen();
         Click("IntroScript/PlayButton");
         Assert.Equal(MainPanelScript.GameMode.Challenge, MainPanelScript.Instance.CurrentMode);
     }

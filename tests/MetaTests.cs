@@ -27,7 +27,7 @@ public class MetaTests
     // Tutorial done (the game's own call), a challenge round started from the intro.
     static void StartRound()
     {
-        GlobalConfig.GetInstance().DoneTutorial();
+        Fresh.ChallengeOpen();
         Program.Command("click IntroScript/PlayButton");
         Program.Command("wait 5");
     }
@@ -59,7 +59,7 @@ public class MetaTests
     public void TheDailyMissionBoardOpensAfterTheIntroAndCountsTheRounds()
     {
         string data = Boot();
-        GlobalConfig.GetInstance().DoneTutorial();
+        Fresh.ChallengeOpen();
         // The next launch, with the tutorial done: the intro opens the board by itself.
         Boot(data);
         Assert.Equal("Complete 3 daily missions", Label("DailyMissionModule/ListItems0/DescriptionLabel"));

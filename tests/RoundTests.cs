@@ -11,7 +11,7 @@ public class RoundTests
     {
         Fresh.Boot();
         EngineHost.Run(15f);
-        GlobalConfig.GetInstance().DoneTutorial();
+        Fresh.ChallengeOpen();
         Program.Command("click IntroScript/PlayButton");
         EngineHost.Run(6f);
     }

@@ -37,6 +37,14 @@ static class Fresh
         return data;
     }
 
+    // The tutorial done and a Training best at Conf.xml's untilScore, which opens the intro's Play.
+    public static void ChallengeOpen()
+    {
+        GlobalConfig.GetInstance().DoneTutorial();
+        PlayerSettings.GetInstance().BestScoreTraining = 3000;
+        MainPanelScript.Instance.PlayGuide.ChkEnableChallengeMode();
+    }
+
     // The game downloads on threads of its own, in real time: frames run until the intro is open.
     public static void UntilLaunched()
     {
