@@ -465,12 +465,10 @@ public class PlayGuideModule : MonoBehaviour
 			// from the same board.
 			assigned.ForEach(block => block.b_empty = true);
 			
-			emptyBlocks.Sort(delegate(BlockInfo left, BlockInfo right) 
-						{
-							// The comparer returns +1 or -1 at random, which gives a rough
-							// shuffle; it is not a consistent ordering.
-							return 1-UnityEngine.Random.Range(0,2)*2;
-						});
+			// The list is put in a random order in place (the caller reads it too), by one random key a cell.
+			var shuffled = emptyBlocks.OrderBy(block => UnityEngine.Random.value).ToList();
+			emptyBlocks.Clear();
+			emptyBlocks.AddRange(shuffled);
 			
 			// After five failed tries an empty list is returned and the caller has no placement.
 			if(++tryCount >= 5)  break;			

@@ -80,6 +80,18 @@ public class RoundTests
         Assert.True(fever.IsFeverActive);
     }
 
+    // Issue 15: on an empty board three new blocks seldom match, so the placement help retries
+    // with the empty cells put in a random order (up to five tries a spawn) before it hands back
+    // cells; two hundred spawns' placements run that reorder many times.
+    [Fact]
+    public void PlacementRetriesReorderTheEmptyCellsWithoutFault()
+    {
+        StartRound();
+        var manager = BlockManager.Instance;
+        foreach (var b in manager.BlockArray) b.b_empty = true;
+        for (int i = 0; i < 200; i++) Assert.Equal(3, manager.GetPutPossibleNewblockAry(3, 3, false).Length);
+    }
+
     // Items: a used item costs its Conf.xml price, once a round.
     [Fact]
     public void ShuffleCostsItsPriceOnce()
