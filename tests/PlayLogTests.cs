@@ -40,7 +40,7 @@ public class PlayLogTests
             long before = (long)count.ExecuteScalar();
             Fresh.Boot(null, url);
             EngineHost.Run(15f);
-            GlobalConfig.GetInstance().DoneTutorial();
+            Fresh.ChallengeOpen();
             Program.Command("click IntroScript/PlayButton");
             EngineHost.Run(6f);
             Program.Command("drag BlockManager/TouchControl 0 -150");

@@ -38,7 +38,7 @@ public class RankingTests
     static void PlayToGameOver(int score)
     {
         Program.Command("click FacebookManager/Panel/CloseButton");
-        GlobalConfig.GetInstance().DoneTutorial();
+        Fresh.ChallengeOpen();
         Program.Command("click IntroScript/PlayButton");
         Program.Command("wait 5");
         Assert.Equal("Ann", Label("FacebookManager/Panel/CompetitionTarget/NameLabel"));
