@@ -180,9 +180,22 @@ public static class Program
         // The disturb blocks' explosion textures: lock, shield once, shield twice, buckler.
         foreach (var top in built.SelectMany(g => g.GetComponentsInChildren<UITopPanel>(true)))
             top.DisturbTextures = Enumerable.Range(0, 4).Select(i => new UITopPanel.DisturbExplodeTexture { a_texture = new Texture[] { new Texture2D(1, 1) } }).ToList();
-        // The block prefab held the item overlay's own rubber script on SpecialBlock, copying the block's.
+        // The board's camera (the main camera) looked at the board from 10 units back, the side the
+        // blocks sit toward; the touch panel held its touch collider itself, and the top panel's
+        // jelly bean icon a trigger that the flying jelly beans meet.
+        Camera.main.transform.position = new Vector3(0f, 0f, -10f);
+        foreach (var touch in built.SelectMany(g => g.GetComponentsInChildren<BlockTouchControl>(true)))
+        {
+            UnityEngine.Object.DestroyImmediate(touch.TouchCollider.gameObject);
+            touch.TouchCollider = touch.GetComponent<BoxCollider>();
+        }
+        foreach (var top in built.SelectMany(g => g.GetComponentsInChildren<UITopPanel>(true)))
+            top.TopJewel.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        // The block prefab held the item overlay's own rubber script on SpecialBlock, copying the
+        // block's, and its cube (with the cube's collider) on the block layer.
         foreach (var blocks in built.SelectMany(g => g.GetComponentsInChildren<BlockManager>(true)))
         {
+            blocks.BlockPrefab.transform.Find("Block").gameObject.layer = LayerMask.NameToLayer("BlockLayer");
             var overlay = blocks.BlockPrefab.transform.Find("SpecialBlock").gameObject.AddComponent<RubberEffect_garronix_specialBlock>();
             UnityEngine.Object.DestroyImmediate(overlay.SourceEffect.gameObject);
             overlay.SourceEffect = blocks.BlockPrefab.transform.Find("Block").GetComponent<RubberEffect_garronix>();
@@ -231,6 +244,9 @@ public static class Program
             case "release":
                 Touch(verb, rest, 0f, 0f);
                 return;
+            case "tap":
+                Tap(rest);
+                return;
             case "drag":
                 float dx, dy;
                 if (words.Length < 4 || !float.TryParse(words[words.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
@@ -239,7 +255,7 @@ public static class Program
                 Touch(verb, string.Join(" ", words.Skip(1).Take(words.Length - 3)), dx, dy);
                 return;
             default:
-                Console.WriteLine("commands: click PATH, press PATH, release PATH, drag PATH DX DY, key NAME, wait SECONDS, show PATH, quit");
+                Console.WriteLine("commands: click PATH, press PATH, release PATH, drag PATH DX DY, tap PATH, key NAME, wait SECONDS, show PATH, quit");
                 return;
         }
     }
@@ -287,6 +303,27 @@ public static class Program
             g.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
         Frames(FramesAfterCommand);
         UICamera.currentTouch.dragStarted = false;
+    }
+
+    // A touch without a drag, the pointer over the object as the main camera shows it: NGUI sends
+    // it to the nearest collider under the pointer on the layer its board camera takes touches on.
+    static void Tap(string path)
+    {
+        var g = Target(path);
+        if (g == null) return;
+        Input.mousePosition = Camera.main.WorldToScreenPoint(g.transform.position);
+        RaycastHit hit;
+        if (!Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("BlockBGPanelLayer")))
+        { Console.WriteLine("nothing to touch at " + path); return; }
+        var touched = hit.collider.gameObject;
+        UICamera.hoveredObject = touched;
+        Input.PressKey(UnityEngine.KeyCode.Mouse0);
+        UICamera.currentTouch.dragStarted = false;
+        touched.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        Frames(1);
+        touched.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        touched.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        Frames(FramesAfterCommand);
     }
 
     // The screen's stand-in: the text of the labels under the object.

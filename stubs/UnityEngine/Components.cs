@@ -14,10 +14,12 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+        // Drawing order: cameras come in it from allCameras. A new scene's Main Camera is at -1, others at 0.
+        internal float depth;
 
         public static Camera[] allCameras
         {
-            get { return EngineHost.FindAll(typeof(Camera), false).Cast<Camera>().Where(c => c.enabled).ToArray(); }
+            get { return EngineHost.FindAll(typeof(Camera), false).Cast<Camera>().Where(c => c.enabled).OrderBy(c => c.depth).ToArray(); }
         }
 
         static Camera mainCam;
@@ -32,7 +34,9 @@ namespace UnityEngine
                 if (mainCam != null) return mainCam;
                 var g = EngineHost.MakePlaceholder("Main Camera");
                 g.tag = "MainCamera";
-                return mainCam = g.AddComponent<Camera>();
+                mainCam = g.AddComponent<Camera>();
+                mainCam.depth = -1f;
+                return mainCam;
             }
         }
 
@@ -167,13 +171,14 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        public bool isTrigger { get; set; }
+        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
     public class BoxCollider : Collider
     {
         public Vector3 center { get; set; } = Vector3.zero;
         public Vector3 size { get; set; } = Vector3.one;
-        public new Bounds bounds
+        public override Bounds bounds
         {
             get
             {

@@ -69,6 +69,7 @@ namespace UnityEngine
             var list = behaviours.ToArray();
             foreach (var mb in list)
                 if (!mb.destroyed && mb.awoken && !mb.started && mb.isActiveAndEnabled) { mb.started = true; Message(mb, "Start"); }
+            Physics.SendTriggers();
             foreach (var mb in list)
                 if (!mb.destroyed && mb.started && mb.isActiveAndEnabled) Message(mb, "Update");
             RunInvokes();
