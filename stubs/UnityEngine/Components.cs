@@ -170,6 +170,9 @@ namespace UnityEngine
 
     public class Collider : Component
     {
+        // Every collider made, for the physics stand-in.
+        internal static readonly List<Collider> all = new List<Collider>();
+        public Collider() { all.Add(this); }
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }

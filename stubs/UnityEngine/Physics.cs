@@ -26,7 +26,11 @@ namespace UnityEngine
 
         public static void IgnoreLayerCollision(int layer1, int layer2) { }
 
-        static Collider[] Enabled() { return EngineHost.FindAll(typeof(Collider), false).Cast<Collider>().Where(c => c.enabled).ToArray(); }
+        static Collider[] Enabled()
+        {
+            Collider.all.RemoveAll(c => c.destroyed);
+            return Collider.all.Where(c => c.enabled && !c.gameObject.asset && c.gameObject.activeInHierarchy).ToArray();
+        }
 
         // The slab test: where the ray enters the box, if it starts outside it.
         static bool Enter(Ray ray, Bounds b, out float enter)
