@@ -10,7 +10,7 @@ public class PhysicsTests
     {
         Fresh.Boot();
         EngineHost.Run(15f);
-        GlobalConfig.GetInstance().DoneTutorial();
+        Fresh.ChallengeOpen();
         Program.Command("click IntroScript/PlayButton");
         EngineHost.Run(6f);
         return BlockManager.Instance;
