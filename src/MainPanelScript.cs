@@ -371,10 +371,9 @@ public class MainPanelScript : EventDispatcher
 
     public void GotoIntroPanel()
     {
-        // Removes the back-key handler pushed by RealStartGame.
-        PopupListManager.GetInstance().PopList(ClosePopupPanelFromPopupListManager, false);
-
         ChangeGameState(GameStateEvent.GameState.Stop2, false);
+        // Removes the back-key handler pushed by RealStartGame (once stopped, as it refuses after game over).
+        PopupListManager.GetInstance().PopList(ClosePopupPanelFromPopupListManager, false);
         IntroScript.Instance.LaunchPanel(true);
 
         PlayGuide.ChkEnableChallengeMode(true);
