@@ -166,13 +166,16 @@ public static class Program
         foreach (var jellies in built.SelectMany(g => g.GetComponentsInChildren<JellybeanDispObj>(true))) jellies.CoinLabel.text = "0";
     }
 
-    // Values MainScene held on the board that placeholders can't know: the turn timer's ten bars, and
-    // the item buttons' buy info in the order the item code reads it (undo, remove-disturb,
-    // two-line, shuffle), each with its coin info and price label under its button.
+    // Values MainScene held on the board that placeholders can't know: the turn timer's ten bars, the
+    // game-over bonus count's ten fever marks (its most fevers a round), and the item buttons' buy
+    // info in the order the item code reads it (undo, remove-disturb, two-line, shuffle), each with
+    // its coin info and price label under its button.
     static void RoundSceneValues(System.Collections.Generic.List<GameObject> built)
     {
         foreach (var gage in built.SelectMany(g => g.GetComponentsInChildren<TimeGageUI>(true)))
             gage.GageSprites = Enumerable.Range(0, 10).Select(i => gage.transform.Find("GageSprites" + i).GetComponent<UISprite>()).ToArray();
+        foreach (var bonus in built.SelectMany(g => g.GetComponentsInChildren<GameOverBonusCount>(true)))
+            bonus.FeverSprites = Enumerable.Range(0, 10).Select(i => bonus.transform.Find("FeverSprites" + i).GetComponent<UISprite>()).ToArray();
         foreach (var items in built.SelectMany(g => g.GetComponentsInChildren<BlockItemManager>(true)))
             items.ItemBuyInfos = new[] { items.RollbackItemButton, items.RemoveDisturbButton, items.RemoveTwoLineButton, items.ShuffleItemButton }
                 .Select(b => new BlockItemManager.BlockItemBuyInfo { uiBtn = b, coinInfoObj = b.transform.Find("CoinInfo").gameObject,

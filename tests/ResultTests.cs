@@ -105,8 +105,8 @@ public class ResultTests
         Assert.True(main.ContinuePanel.gameObject.activeSelf);
     }
 
-    // A Training game over has no continue: the fever point turns a block into an item, the
-    // bonus count sets it off for score, and the results open.
+    // A Training game over has no continue: each fever point (six of them, past the first five)
+    // turns a block into an item, the bonus count sets them off for score, and the results open.
     [Fact]
     public void TrainingGameOverCountsTheFeverBonusAndOpensTheResults()
     {
@@ -116,10 +116,11 @@ public class ResultTests
         Program.Command("click IntroScript/TrainingButton");
         EngineHost.Run(4f);
         var main = MainPanelScript.Instance;
-        FeverControl.Instance.DispatchEvent(new FeverEventArgs(FeverControl.FeverModeChangedEvent, true));
+        for (int i = 0; i < 6; i++) FeverControl.Instance.DispatchEvent(new FeverEventArgs(FeverControl.FeverModeChangedEvent, true));
         FillBoardAndSpawn();
         Assert.Equal(0, UITopPanel.Instance.Score);
-        EngineHost.Run(15f);
+        // The items' chains take their time, the more items the longer.
+        for (int i = 0; i < 40 && !main.ResultPanel.gameObject.activeSelf; i++) EngineHost.Run(1f);
         Assert.True(UITopPanel.Instance.Score > 0);
         Assert.False(main.ContinuePanel.gameObject.activeSelf);
         Assert.True(main.ResultPanel.gameObject.activeSelf);

@@ -80,6 +80,27 @@ public class RoundTests
         Assert.True(fever.IsFeverActive);
     }
 
+    // An emptied board while the play mission's box is up: the clean-board message opens over it,
+    // and a tap on the message goes on with the round and adds Conf.xml's bonus.
+    [Fact]
+    public void CleanBoardBonusGoesOnAfterATap()
+    {
+        Fresh.Boot();
+        EngineHost.Run(15f);
+        GlobalConfig.GetInstance().DoneTutorial();
+        Program.Command("click IntroScript/PlayButton");
+        for (int i = 0; i < 100 && EngineHost.FindByPath("UICamera/MessageBoxSingletonObj")?.activeInHierarchy != true; i++) EngineHost.Run(0.1f);
+        var manager = BlockManager.Instance;
+        foreach (var b in manager.BlockArray) b.Reset();
+        int before = UITopPanel.Instance.Score;
+        manager.AfterExplorerBlock();
+        EngineHost.Run(1.1f);
+        Program.Command("click UICamera/MessageBoxSingletonObj/ConfirmButton");
+        Assert.Equal(before + PlayerSettings.GetInstance().ConfData.GetCleanAllBlockBonusScore(), UITopPanel.Instance.Score);
+        EngineHost.Run(2f);
+        Assert.Contains(manager.BlockArray, b => !b.b_empty);
+    }
+
     // Items: a used item costs its Conf.xml price, once a round.
     [Fact]
     public void ShuffleCostsItsPriceOnce()

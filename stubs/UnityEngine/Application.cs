@@ -29,8 +29,14 @@ namespace UnityEngine
         public static bool isEditor { get; set; }
         public static bool isPlaying { get { return true; } }
 
-        // Nothing is opened; the URL is only logged.
-        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+        // Nothing is opened; the URL is logged. As on a device, the page sends the application to the
+        // background and the user comes back to it.
+        public static void OpenURL(string url)
+        {
+            Debug.Log("Application.OpenURL: " + url);
+            EngineHost.ApplicationPause(true);
+            EngineHost.ApplicationPause(false);
+        }
 
         public static bool IsQuitRequested { get; private set; }
         public static event Action QuitRequested;

@@ -34,15 +34,20 @@ namespace UnityEngine
         public static GameObject FindByPath(string path)
         {
             var parts = path.Trim('/').Split('/');
-            foreach (var r in Roots)
+            var found = Roots.Where(r => r.name == parts[0]);
+            for (int i = 1; i < parts.Length; i++)
             {
-                if (r.name != parts[0]) continue;
-                var t = r.transform;
-                // Of same-named siblings, an active one first (the one on screen).
-                for (int i = 1; i < parts.Length && t != null; i++) t = t.children.Where(c => c.name == parts[i]).OrderBy(c => c.go.activeSelf ? 0 : 1).FirstOrDefault();
-                if (t != null) return t.go;
+                string part = parts[i];
+                found = found.SelectMany(g => g.transform.children.Where(c => c.name == part).Select(c => c.go));
             }
-            return null;
+            // Of several objects at the path, a shown one first (one on screen), and of those the one
+            // on top: the last opened, itself or an object above it.
+            return found.OrderBy(g => g.activeInHierarchy ? 0 : 1).ThenByDescending(OpenedAt).FirstOrDefault();
+        }
+
+        static int OpenedAt(GameObject g)
+        {
+            return Math.Max(g.openedAt, g.transform.parentTr == null ? 0 : OpenedAt(g.transform.parentTr.go));
         }
 
         internal static string PathOf(GameObject g)

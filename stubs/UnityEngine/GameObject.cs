@@ -13,6 +13,9 @@ namespace UnityEngine
         internal readonly List<Component> comps = new List<Component>();
         internal bool placeholder, asset, keep;
         internal bool selfActive = true;
+        // When it was made or last shown: of several shown objects, the last opened is on top.
+        static int opens;
+        internal int openedAt = ++opens;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
@@ -41,6 +44,7 @@ namespace UnityEngine
             if (selfActive == value) return;
             bool was = activeInHierarchy;
             selfActive = value;
+            if (value) openedAt = ++opens;
             if (was != activeInHierarchy) EngineHost.ActivationChanged(this, !was);
         }
 
