@@ -20,18 +20,7 @@ public class PlayLogTests
         port.Start();
         string url = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port;
         port.Stop();
-        var server = new HttpListener();
-        server.Prefixes.Add(url + "/");
-        server.Start();
-        new Thread(() => {
-            try {
-                while (true) {
-                    HttpListenerContext c = server.GetContext();
-                    c.Response.StatusCode = c.Request.Url.AbsolutePath == "/" ? 200 : 404;
-                    c.Response.Close();
-                }
-            } catch (HttpListenerException) { }
-        }).Start();
+        var server = new GameServer(null, null).Start(url);
         var db = new MySqlConnection(DBUtil.sqlString);
         try
         {
@@ -68,7 +57,7 @@ public class PlayLogTests
         finally
         {
             db.Close();
-            server.Close();
+            server.Stop();
         }
     }
 }
