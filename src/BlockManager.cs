@@ -369,7 +369,7 @@ public class BlockManager : EventDispatcher, IFeverHost
 				MakeNewBlockCheck,
 				Ending,
 				Standby = WaitingInput,
-				StandBy = WaitingInput,
+				StandBy = GameStartMotion,
 				BJOCKMPAINA = WaitingInput,
 				TurnConsumed = CompleteMove,
 				Crashing = CheckingBlocks,
