@@ -165,6 +165,8 @@ public class DailyMissionModule : MonoBehaviour
 	//게임이 시작될 때 호출됨.
 	void StartGame() {
 		if(IsPossibleApplyDailyMission() == false) return;
+		if(this.bSetIntroPanel == false) ChkLaunchPanel(); //인트로에서 미션판이 할당되지 않았으면 여기서 할당한다.
+		PopupListManager.GetInstance().PopList(new Func<bool, bool>(ClosePopupPanelFromPopupListManager), false); //열려 있는 미션판은 게임 시작 시 닫는다.
 
 		IncreaseChkSubMission("playCnt", 1);
 	}
@@ -202,6 +204,7 @@ public class DailyMissionModule : MonoBehaviour
 		
 		if(b) {
 			SetDailMissionData(r);
+			if(IntroScript.Instance.IsLaunched == false) return; //게임이 시작된 뒤에는 패널을 띄우지 않는다.
 			LaunchPanel(true);
 			SoundCenter.GetInstance().PlaySound("Sounds/Common/DailyMissionPopupSnd", false, 1, 0, 1, null);
 		}
