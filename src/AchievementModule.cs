@@ -138,8 +138,8 @@ public class AchievementModule : MonoBehaviour {
 	private Dictionary <string, CacheAchievement> m_cacheAchievementDatas	;
 
 	string[] BrainAchievementKey 	= {"brain_20", "brain_50", "brain_100"};
-	string[] MatchAchievementKey 	= {"newbiematching", "mastermatching", "expertmatching"};
-	string[] JellybeanAchievementKey 	= {"newbiejellybean", "masterjellybean", "expertjellybean", "giantjellybean"};
+	string[] MatchAchievementKey 	= {"match_beginner", "match_normal", "match_master"};
+	string[] JellybeanAchievementKey 	= {"collection_beginner", "collection_normal", "collection_master", "collection_greatMaster"};
 	
 	
 	bool b_endGame = false;	// 게임오버 되면 체크 업적 스킵;
@@ -381,7 +381,7 @@ public class AchievementModule : MonoBehaviour {
 		//모두제거 업적체크 (한턴으로  블럭이 한나도 없는경우)
 		if(BlockManager.Instance.GetCntVisibleBlock() == 0 ){
 			CacheAchievement cacheDataTemp = null;
-			if (m_cacheAchievementDatas.TryGetValue ("jellymopper", out cacheDataTemp)) {
+			if (m_cacheAchievementDatas.TryGetValue ("cleanScreen", out cacheDataTemp)) {
 				//실제 업적을 완료했는지 체크해서 +를 시킬필요가 있다.			
 				if(!cacheDataTemp.b_unlocked)
 					cacheDataTemp.IncreaseAchievement();
@@ -397,7 +397,7 @@ public class AchievementModule : MonoBehaviour {
 			if( MainPanelScript.Instance.State.Equals( GameStateEvent.GameState.AddBlock) )	//게임 오버직전엔 체크 스킵
 				return;
 			CacheAchievement cacheDataTemp = null;
-			if (m_cacheAchievementDatas.TryGetValue ("happyending", out cacheDataTemp)) {
+			if (m_cacheAchievementDatas.TryGetValue ("perfectGameover", out cacheDataTemp)) {
 				//실제 업적을 완료했는지 체크해서 +를 시킬필요가 있다.			
 				if(!cacheDataTemp.b_unlocked)
 					cacheDataTemp.IncreaseAchievement();
@@ -412,7 +412,7 @@ public class AchievementModule : MonoBehaviour {
 		//비극 업적 체크 
 		if( i_turnCnt <= 10  ){
 			CacheAchievement cacheDataTemp = null;
-			if (m_cacheAchievementDatas.TryGetValue ("tragedy", out cacheDataTemp)) {
+			if (m_cacheAchievementDatas.TryGetValue ("scream", out cacheDataTemp)) {
 				//실제 업적을 완료했는지 체크해서 +를 시킬필요가 있다.			
 				if(!cacheDataTemp.b_unlocked)
 					cacheDataTemp.IncreaseAchievement();
@@ -434,7 +434,7 @@ public class AchievementModule : MonoBehaviour {
 					return;		
 				//썬더볼트
 				CacheAchievement cacheDataTemp = null;
-				if (m_cacheAchievementDatas.TryGetValue ("thunder", out cacheDataTemp)) {
+				if (m_cacheAchievementDatas.TryGetValue ("lightGrace", out cacheDataTemp)) {
 					//실제 업적을 완료했는지 체크해서 +를 시킬필요가 있다.			
 					if(!cacheDataTemp.b_unlocked)
 						cacheDataTemp.IncreaseAchievement();
@@ -447,7 +447,7 @@ public class AchievementModule : MonoBehaviour {
 		if (!IsPossibleChkAchievement ())
 			return;		
 		CacheAchievement cacheDataTemp = null;
-		if (m_cacheAchievementDatas.TryGetValue ("challengerscore", out cacheDataTemp)) {
+		if (m_cacheAchievementDatas.TryGetValue ("superPurpose", out cacheDataTemp)) {
 			//실제 업적을 완료했는지 체크해서 +를 시킬필요가 있다.			
 			if(!cacheDataTemp.b_unlocked)
 				cacheDataTemp.IncreaseAchievement(1, true);	//트리거에 해당되긴하는데 추가 골드 지급이 되지 않도록 한다.

@@ -104,11 +104,29 @@ namespace GooglePlayGames
                 callback(authenticated);
         }
 
+        // The game's achievements as it registered them with Play Games (the ids AchievementModule
+        // maps), each with its step count: the incremental brain_20, brain_50 and brain_100 take the
+        // steps their keys name, the others (0) unlock at once.
+        static readonly Dictionary<string, int> registeredAchievements = new Dictionary<string, int>
+        {
+            { "CgkI0pP1gtgQEAIQAQ", 0 }, { "CgkI0pP1gtgQEAIQAg", 0 }, { "CgkI0pP1gtgQEAIQDw", 0 }, { "CgkI0pP1gtgQEAIQCA", 0 },
+            { "CgkI0pP1gtgQEAIQCg", 0 }, { "CgkI0pP1gtgQEAIQCw", 0 }, { "CgkI0pP1gtgQEAIQDg", 20 }, { "CgkI0pP1gtgQEAIQEA", 50 },
+            { "CgkI0pP1gtgQEAIQEQ", 100 }, { "CgkI0pP1gtgQEAIQEg", 0 }, { "CgkI0pP1gtgQEAIQEw", 0 }, { "CgkI0pP1gtgQEAIQFA", 0 },
+            { "CgkI0pP1gtgQEAIQFQ", 0 }, { "CgkI0pP1gtgQEAIQFg", 0 }, { "CgkI0pP1gtgQEAIQFw", 0 }, { "CgkI0pP1gtgQEAIQGA", 0 },
+            { "CgkI0pP1gtgQEAIQGQ", 0 }, { "CgkI0pP1gtgQEAIQGg", 0 }, { "CgkI0pP1gtgQEAIQGw", 0 }, { "CgkI0pP1gtgQEAIQHA", 0 },
+            { "CgkI0pP1gtgQEAIQHQ", 0 },
+        };
+
+        // Every registered achievement, locked until its reported progress reaches 100.
         public void LoadAchievements(Action<IAchievement[]> callback)
         {
             List<IAchievement> list = new List<IAchievement>();
-            foreach (KeyValuePair<string, double> pair in progress)
-                list.Add(new PlayGamesAchievement(pair.Key, pair.Value));
+            foreach (KeyValuePair<string, int> pair in registeredAchievements)
+            {
+                double done;
+                progress.TryGetValue(pair.Key, out done);
+                list.Add(new PlayGamesAchievement(pair.Key, done) { isIncremental = pair.Value > 0, totalSteps = pair.Value, currentSteps = (int)(done * pair.Value / 100.0) });
+            }
             callback(list.ToArray());
         }
     }
