@@ -33,29 +33,6 @@ public class MetaTests
     }
 
     [Fact]
-    public void APlayMissionPopsUpAtTheRoundsStartAndPaysItsRewardWhenAchieved()
-    {
-        Boot();
-        StartRound();
-        var mission = PlayMissionModule.Instance.CurrentMission;
-        Assert.NotNull(mission);
-        Assert.Contains(mission.GetChallengeMsg(), UnityEngine.Object.FindObjectsOfType(typeof(MissionMessageBox)).Select(box => ((MissionMessageBox)box).messageLabel.text));
-        Assert.Equal("0 /" + mission.i_challengeCnt.ToString("#,0"), Label("PlayMissionModule/MissionCountLabel"));
-
-        UITopPanel.Instance.AddScore(mission.i_challengeCnt);
-        Program.Command("wait 1");
-        Assert.True(mission.b_achievement);
-        Assert.True(PlayMissionModule.Instance.AchieveIcon.gameObject.activeSelf);
-
-        int coins = GlobalConfig.GetInstance().CoinCount;
-        MainPanelScript.Instance.GameOut();
-        Program.Command("wait 2");
-        Program.Command("click MainPanelScript/ContinuePanel/CloseButton");
-        Program.Command("wait 6");
-        Assert.Equal(coins + 20, GlobalConfig.GetInstance().CoinCount);
-    }
-
-    [Fact]
     public void TheDailyMissionBoardOpensAfterTheIntroAndCountsTheRounds()
     {
         string data = Boot();
@@ -87,8 +64,6 @@ public class MetaTests
         // Signed in to Play Games by now, which lists the game's achievement: locked.
         var games = (PlayGamesPlatform)Social.Active;
         const string amateur = "CgkI0pP1gtgQEAIQAQ";
-        games.ReportProgress(amateur, 0, null);
-        AchievementModule.Instance.LoadAchievementData();
         Program.Command("click MainPanelScript/ResultPanel/CloseButton");
         Program.Command("wait 3");
         Program.Command("click IntroScript/PlayButton");

@@ -6,7 +6,7 @@ using Xunit;
 // Game over of a challenge round: the continue offer, the results, back to the intro.
 public class ResultTests
 {
-    static MainPanelScript StartRound()
+    internal static MainPanelScript StartRound()
     {
         Fresh.Boot();
         EngineHost.Run(15f);
@@ -18,7 +18,7 @@ public class ResultTests
 
     // Every cell filled so that no two neighbours match; the next spawn finds no room, and 4 s
     // later the round is out.
-    static void FillBoardAndSpawn()
+    internal static void FillBoardAndSpawn()
     {
         var manager = BlockManager.Instance;
         foreach (var b in manager.BlockArray) b.MakeNewBlockInplace((b.GridX + 2 * b.GridY) % 4);
