@@ -65,7 +65,7 @@ public class MissionTests
     {
         string data = Fresh.Boot();
         EngineHost.Run(15f);
-        GlobalConfig.GetInstance().DoneTutorial();
+        Fresh.ChallengeOpen();
         int total = 0;
         for (int start = 0; start < 2; start++)
         {

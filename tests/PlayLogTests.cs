@@ -37,6 +37,10 @@ public class PlayLogTests
             Program.Command("drag BlockManager/TouchControl 150 0");
             EngineHost.Run(2f);
             var manager = BlockManager.Instance;
+            // Three blocks crash, so the round has a score whatever the drags did.
+            var group = manager.BlockArray.Where(b => !b.b_empty).Take(3).ToArray();
+            manager.DispatchEvent(new BlockCrashEvent(BlockCrashEvent.JJAFGEJEOLH, 3, 0, new System.Collections.Generic.List<BlockInfo[]> { group }, BlockCrashEvent.BlockCrashKind.Chain));
+            EngineHost.Run(2f);
             foreach (var b in manager.BlockArray) b.MakeNewBlockInplace((b.GridX + 2 * b.GridY) % 4);
             manager.MakeNewBlock();
             EngineHost.Run(5f);
