@@ -106,7 +106,8 @@ public class ResultTests
     }
 
     // A Training game over has no continue: each fever point (six of them, past the first five)
-    // turns a block into an item, the bonus count sets them off for score, and the results open.
+    // turns a block into an item, the bonus count sets them off for score, and the results open;
+    // their OK goes back to the intro.
     [Fact]
     public void TrainingGameOverCountsTheFeverBonusAndOpensTheResults()
     {
@@ -124,5 +125,11 @@ public class ResultTests
         Assert.True(UITopPanel.Instance.Score > 0);
         Assert.False(main.ContinuePanel.gameObject.activeSelf);
         Assert.True(main.ResultPanel.gameObject.activeSelf);
+        // Back on the intro, the back key asks to quit the game, no more to leave the round.
+        Program.Command("click MainPanelScript/ResultPanel/OkButton");
+        Program.Command("wait 2");
+        Program.Command("click UICamera/MessageBoxSingletonObj/ConfirmButton");  // Challenge is open
+        Program.Command("key back");
+        Assert.Contains("quit", EngineHost.FindByPath("UICamera/MessageBoxSingletonObj/MessageLabel").GetComponent<UILabel>().text);
     }
 }
