@@ -13,7 +13,7 @@ public class DBUtil : MonoBehaviour {
     private bool b_success   = false;
     private bool b_completeChkThread  = false;
 
-    public static String sqlString = Environment.GetEnvironmentVariable("GAME_DB") ?? "Server=127.0.0.1;Database=game;Uid=game;Pwd=game";
+    public static String sqlString = "Server=127.0.0.1;Database=game;Uid=game;Pwd=game";
     private String sql;
     private String errMsg;
 
