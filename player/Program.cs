@@ -178,6 +178,9 @@ public static class Program
         foreach (var list in built.SelectMany(g => g.GetComponentsInChildren<CollectionList>(true))) Cells<CollectionListItem>(list);
         foreach (var list in built.SelectMany(g => g.GetComponentsInChildren<FacebookRankList>(true))) Cells<FacebookRankListItem>(list);
         foreach (var row in built.SelectMany(g => g.GetComponentsInChildren<CollectionListItem>(true))) row.JelatinItems = row.JelatinItems.Take(4).ToArray();
+        // The gacha machine's balls, each a body with its ball script (the draw hides the two lowest).
+        foreach (var gacha in built.SelectMany(g => g.GetComponentsInChildren<GachaPanel>(true)))
+            for (int i = 0; i < 4; i++) gacha.PanelRoot.transform.Find("BodyArea/balls/ball" + i).GetComponent<GachaBall>().GetComponent<Rigidbody2D>();
         // The coin and jelly counters' labels held a number, which their tweens count on from.
         foreach (var coins in built.SelectMany(g => g.GetComponentsInChildren<CoinDispObj>(true))) coins.valueLabel.text = "0";
         foreach (var jellies in built.SelectMany(g => g.GetComponentsInChildren<JellybeanDispObj>(true))) jellies.CoinLabel.text = "0";
