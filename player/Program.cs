@@ -30,7 +30,7 @@ public static class Program
     {
         "MainPanelScript/ContinuePanel", "MainPanelScript/ResultPanel", "MainPanelScript/GoldShop", "MainPanelScript/ItemShop", "VSManager/matchPanel",
         "UI Root/UITopPanel/OptionPanel", "UI Root/UITopPanel/OptionPanel/HowToPlayPanel",
-        "IntroScript/PanelObject", "IntroScript/HeartView/PanelObject", "FacebookManager/Panel/RewardLastweek",
+        "IntroScript/PanelObject", "IntroScript/HeartView/PanelObject", "FacebookManager/Panel/RewardLastweek", "IntroScript/GachaView",
     };
     static readonly string[,] HeldUnder =
     {
