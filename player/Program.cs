@@ -180,7 +180,13 @@ public static class Program
         foreach (var row in built.SelectMany(g => g.GetComponentsInChildren<CollectionListItem>(true))) row.JelatinItems = row.JelatinItems.Take(4).ToArray();
         // The gacha machine's balls, each a body with its ball script (the draw hides the two lowest).
         foreach (var gacha in built.SelectMany(g => g.GetComponentsInChildren<GachaPanel>(true)))
+        {
             for (int i = 0; i < 4; i++) gacha.PanelRoot.transform.Find("BodyArea/balls/ball" + i).GetComponent<GachaBall>().GetComponent<Rigidbody2D>();
+            // The drawn ball's animator sat on it; its drop clip sends the ball's events as it plays.
+            gacha.BallAnimator = gacha.Ball.GetComponent<Animator>();
+            gacha.BallAnimator.ClipEvents["GachaGetBallState=1"] = new[] { "OnComeOutBall", "OnCompleteComeoutGacha" }
+                .Select(e => new System.Collections.Generic.KeyValuePair<float, string[]>(0.5f, new[] { "OnTriggerAnimationEvent", e })).ToList();
+        }
         // The coin and jelly counters' labels held a number, which their tweens count on from.
         foreach (var coins in built.SelectMany(g => g.GetComponentsInChildren<CoinDispObj>(true))) coins.valueLabel.text = "0";
         foreach (var jellies in built.SelectMany(g => g.GetComponentsInChildren<JellybeanDispObj>(true))) jellies.CoinLabel.text = "0";

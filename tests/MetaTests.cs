@@ -87,9 +87,6 @@ public class MetaTests
         Program.Command("wait 5");
         // The shaken machine lets a ball out: the two lowest are hidden for it.
         Assert.Equal(2, IntroScript.Instance.GachaView.PanelRoot.GetComponentsInChildren<Rigidbody2D>(true).Count(ball => !ball.gameObject.activeSelf));
-        // The drop clip (art) sends its events as it plays.
-        IntroScript.Instance.GachaView.Ball.OnTriggerAnimationEvent("OnComeOutBall");
-        IntroScript.Instance.GachaView.Ball.OnTriggerAnimationEvent("OnCompleteComeoutGacha");
         Program.Command("wait 2");
         Assert.Equal(0, PlayerSettings.GetInstance().JewelWeight);
         var row = (CollectionItemData)IntroScript.Instance.CollectionView.CollectionItems[0];

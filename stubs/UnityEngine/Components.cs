@@ -1,6 +1,6 @@
 // Stand-in for Unity's engine (UnityEngine): the engine's own components (camera, renderers,
-// audio, animation, particles, colliders, physics bodies). Nothing is drawn, played or simulated;
-// the state the game sets is kept, and the camera does the real projection math.
+// audio, animation, particles, colliders, physics bodies). Nothing is drawn, played or simulated
+// (an animator sends the events the host gives its clips); the state the game sets is kept, and the camera does the real projection math.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -143,7 +143,25 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public bool isInitialized { get { return go.activeInHierarchy; } }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
+        // The controller's clips are art and not here: the host may give, for a parameter's value
+        // ("State=1"), the events the clip it starts sends as it plays: each after its delay, a
+        // function called with its string argument on the animator's scripts.
+        public readonly Dictionary<string, List<KeyValuePair<float, string[]>>> ClipEvents = new Dictionary<string, List<KeyValuePair<float, string[]>>>();
+        public void SetInteger(string name, int value)
+        {
+            parameters[name] = value;
+            List<KeyValuePair<float, string[]>> clip;
+            var host = go.GetComponent<MonoBehaviour>();
+            if (ClipEvents.TryGetValue(name + "=" + value, out clip) && host != null) host.StartCoroutine(Play(clip));
+        }
+        System.Collections.IEnumerator Play(List<KeyValuePair<float, string[]>> clip)
+        {
+            foreach (var e in clip)
+            {
+                yield return new WaitForSeconds(e.Key);
+                if (enabled) go.SendMessage(e.Value[0], e.Value[1], SendMessageOptions.DontRequireReceiver);
+            }
+        }
         public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) ? (int)v : 0; }
     }
 
