@@ -361,7 +361,7 @@ public class VSReadyUI : MonoBehaviour
 				
                 // Asks for one player-centred public all-time entry; the callback only stores it,
                 // and ExecCheckCompleteVSRankInfo applies it.
-                PlayGamesPlatform.Instance.LoadScores( "YOUR_LEADERBOARD_ID", LeaderboardStart.PlayerCentered, 1, LeaderboardCollection.Public, LeaderboardTimeSpan.AllTime, (LeaderboardScoreData data) => {
+                PlayGamesPlatform.Instance.LoadScores( "YOUR_VS_LEADERBOARD_ID", LeaderboardStart.PlayerCentered, 1, LeaderboardCollection.Public, LeaderboardTimeSpan.AllTime, (LeaderboardScoreData data) => {
 					try{
 						Debug.Log( "data :"+ data + "  playerScore :"+ (data!=null? data.PlayerScore: null));
 						this.m_currLeaderboardScore = data;

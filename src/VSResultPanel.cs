@@ -9,7 +9,7 @@ using GooglePlayGames.BasicApi.Multiplayer;
 
 public class VSResultPanel : MonoBehaviour
 {
-	private const string VsRankingLeaderboardId = "YOUR_LEADERBOARD_ID";
+	private const string VsRankingLeaderboardId = "YOUR_VS_LEADERBOARD_ID";
 	private const int MatchResultPacketKey = 40;
 	private const int ExitMatchPacketKey = 50;
 
