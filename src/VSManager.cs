@@ -218,6 +218,7 @@ public class VSManager : MonoBehaviour
 				isRematchRequested = false;
 				isStageCleared = false;
 				isCreatingRoom = false;
+				isInvitationAccepted = false;
 		}
 	
 		private void GameStart()
@@ -655,6 +656,7 @@ public class VSManager : MonoBehaviour
 	
 		public void GameTimeOver()
 		{
+				this.isPlayingGame = false;
 				SoundCenter.GetInstance().PlaySound("Sounds/Common/TimeOverSnd", false, 1f, 0f, 1f, null);
 				this.topPanel.GameTimeOver();
 				base.StartCoroutine(this.ChkWinLose());
