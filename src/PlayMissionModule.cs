@@ -460,9 +460,7 @@ public class PlayMissionModule : EventDispatcher
 	//ブロックのクリア時
 	void OnCleanGameBlockAtMissionModule(GameEvent e)
 	{
-		// Reads _curMission without a null check, so this relies on a mission having been picked
-		// before a clean event arrives.
-		if(_curMission.s_type == "clean")
+		if(_curMission != null && _curMission.s_type == "clean")
 		{
 			if(!IsNeedChkAchievement(_curMission.s_type))
 				return ;
