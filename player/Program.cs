@@ -276,6 +276,9 @@ public static class Program
             case "invite":
                 GooglePlayGames.PlayGamesPlatform.Instance.RealTime.InviteFromOpponent();
                 return;
+            case "rematch":
+                GooglePlayGames.PlayGamesPlatform.Instance.RealTime.RematchFromOpponent();
+                return;
             case "click":
             case "press":
             case "release":
@@ -299,7 +302,7 @@ public static class Program
                 Touch(verb, string.Join(" ", words.Skip(1).Take(words.Length - 3)), dx, dy);
                 return;
             default:
-                Console.WriteLine("commands: click PATH, press PATH, release PATH, drag PATH DX DY, choose PATH ITEM, key NAME, wait SECONDS, show PATH, tap PATH, invite, quit");
+                Console.WriteLine("commands: click PATH, press PATH, release PATH, drag PATH DX DY, choose PATH ITEM, key NAME, wait SECONDS, show PATH, tap PATH, invite, rematch, quit");
                 return;
         }
     }

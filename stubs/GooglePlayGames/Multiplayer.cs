@@ -4,7 +4,8 @@
 // local player ("p_self") and one opponent ("p_other"). InviteFromOpponent has the opponent
 // invite the local player through the game's invitation delegate.
 // Packets the game sends are kept in Sent; DeliverFromOpponent hands the opponent's packets to
-// the game's listener.
+// the game's listener. RematchFromOpponent has the opponent ask for a rematch: the next frame the
+// room delivers the two packets the game sends for its own request (51, then 53).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -131,6 +132,28 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 
         class RoomSearch : MonoBehaviour
         {
+        }
+
+        /// <summary>The opponent asks for a rematch: its packets 51 and 53 arrive the next frame.</summary>
+        public void RematchFromOpponent()
+        {
+            if (listener == null)
+                throw new InvalidOperationException("No room is connected.");
+            GameObject sender = new GameObject("OpponentRematch");
+            sender.AddComponent<RoomSearch>().StartCoroutine(RematchNextFrame(sender));
+        }
+
+        IEnumerator RematchNextFrame(GameObject sender)
+        {
+            yield return null;
+            UnityEngine.Object.Destroy(sender);
+            foreach (int type in new[] { 51, 53 })
+            {
+                // As the game builds a packet without a body: its type, then its length 0.
+                byte[] packet = new byte[8];
+                BitConverter.GetBytes(type).CopyTo(packet, 0);
+                DeliverFromOpponent(true, packet);
+            }
         }
 
         public void LeaveRoom()
