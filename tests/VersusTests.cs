@@ -105,4 +105,30 @@ public class VersusTests
         OpenLobby(data);
         Assert.Equal(1, VSManager.Instance.readyPanel.UserInfoPanel.LoseCount);
     }
+
+    [Fact]
+    public void AWonMatchCountsOnTheVsBoardApartFromTheChallengeBest()
+    {
+        string data = OpenMatchSearch();
+        Program.Command("wait 85");
+        Assert.True(MainPanelScript.Instance.VsResultPanel.IsOpen);
+        // A Challenge best, reported to the Challenge board as a round's game over does.
+        GlobalConfig.GetInstance().ReportScore(8055, UITopPanel.Instance.LeaderboardId);
+        OpenLobby(data);
+        Assert.Equal(1, VSManager.Instance.readyPanel.UserInfoPanel.WinCount);
+        Assert.Equal(8055, PlayerSettings.GetInstance().BestScore);
+    }
+
+    [Fact]
+    public void RematchAndTheOpponentsRematchStartASecondMatch()
+    {
+        OpenMatchSearch();
+        Program.Command("wait 85");
+        Assert.True(MainPanelScript.Instance.VsResultPanel.IsOpen);
+        Program.Command("click MainPanelScript/VsResultPanel/RematchButton");
+        Program.Command("rematch");
+        Program.Command("wait 8");
+        Assert.False(MainPanelScript.Instance.VsResultPanel.IsOpen);
+        Assert.Equal(GameStateEvent.GameState.Start, MainPanelScript.Instance.State);
+    }
 }
