@@ -371,6 +371,7 @@ public class MainPanelScript : EventDispatcher
 
     public void GotoIntroPanel()
     {
+        IsTutorial = false;
         ChangeGameState(GameStateEvent.GameState.Stop2, false);
         // Removes the back-key handler pushed by RealStartGame (once stopped, as it refuses after game over).
         PopupListManager.GetInstance().PopList(ClosePopupPanelFromPopupListManager, false);

@@ -47,6 +47,23 @@ public class MetaTests
         Assert.Equal(daily[1].s_type == "playCnt" ? 1 : 100, daily[1].i_challengeCurCnt);
     }
 
+    // A Training round's no-coin rule ends with the round: back on the intro (its back key, Yes),
+    // the free-coins ad pays its coins.
+    [Fact]
+    public void TheIntrosAdPaysAfterATrainingRound()
+    {
+        Boot();
+        GlobalConfig.GetInstance().DoneTutorial();
+        Program.Command("click IntroScript/TrainingButton");
+        Program.Command("wait 4");
+        Program.Command("key back");
+        Program.Command("click UICamera/MessageBoxSingletonObj/ConfirmButton");
+        Program.Command("wait 2");
+        Program.Command("click IntroScript/RewardAdver/rewardButton");
+        Program.Command("wait 3");
+        Assert.InRange(GlobalConfig.GetInstance().CoinCount, 90, 109);
+    }
+
     [Fact]
     public void AScoreAchievementIsUnlockedOnPlayGames()
     {

@@ -125,10 +125,12 @@ public class ResultTests
         Assert.True(UITopPanel.Instance.Score > 0);
         Assert.False(main.ContinuePanel.gameObject.activeSelf);
         Assert.True(main.ResultPanel.gameObject.activeSelf);
-        // Back on the intro, the back key asks to quit the game, no more to leave the round.
+        // Back on the intro, the back key asks to quit the game, no more to leave the round (once
+        // the daily board is closed, which the intro opens, the tutorial done since it last opened).
         Program.Command("click MainPanelScript/ResultPanel/OkButton");
         Program.Command("wait 2");
         Program.Command("click UICamera/MessageBoxSingletonObj/ConfirmButton");  // Challenge is open
+        Program.Command("click DailyMissionModule/CloseButton");
         Program.Command("key back");
         Assert.Contains("quit", EngineHost.FindByPath("UICamera/MessageBoxSingletonObj/MessageLabel").GetComponent<UILabel>().text);
     }
