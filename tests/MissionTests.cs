@@ -57,6 +57,31 @@ public class MissionTests
         Assert.Equal(string.Format("{0:#,0}", GlobalConfig.GetInstance().CoinCount), MainPanelScript.Instance.ResultPanel.CoinLabel.text);
     }
 
+    // Conf.xml's CubeType rules give a fifth colour (type 4) from the sixth turn on, once the
+    // placement help is over (its score); the round's Purple mission counts those blocks as they burst.
+    [Fact]
+    public void TheFifthColourComesAndCountsForPurple()
+    {
+        Fresh.Boot();
+        EngineHost.Run(33f);  // the seed's round then: Purple
+        Fresh.ChallengeOpen();
+        Program.Command("click IntroScript/PlayButton");
+        EngineHost.Run(6f);
+        var mission = PlayMissionModule.Instance.CurrentMission;
+        Assert.Equal("magentaCube", mission.s_type);
+        UITopPanel.Instance.AddScore(1000);
+        for (int turn = 0; turn < 8; turn++)
+        {
+            Program.Command("drag BlockManager/TouchControl " + new[] { "0 -150", "150 0", "0 150", "-150 0" }[turn % 4]);
+            EngineHost.Run(2f);
+        }
+        var purple = BlockManager.Instance.BlockArray.Where(b => !b.b_empty && b.i_type == 4).ToArray();
+        Assert.NotEmpty(purple);
+        BlockManager.Instance.DispatchEvent(new BlockCrashEvent(BlockCrashEvent.JJAFGEJEOLH, purple.Length, 0, new List<BlockInfo[]> { purple }, BlockCrashEvent.BlockCrashKind.Chain));
+        EngineHost.Run(2f);
+        Assert.Equal(string.Format("{0} /{1}", purple.Length, mission.i_challengeCnt), PlayMissionModule.Instance.MissionCountLabel.text);
+    }
+
     // A round started before any intro set the board up (the tutorial done after the intro opened)
     // counts and is saved at its game over; on the next start, a round begun before the intro's
     // board pops up counts on it, and the board opened from the intro shows both rounds' score.
