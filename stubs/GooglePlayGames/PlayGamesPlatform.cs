@@ -1,10 +1,11 @@
 // Stand-in for Google Play Games (GooglePlayGames): the platform entry point, not rebuilt here.
-// Sign-in answers with one local player ("local", "Player") and no friends; achievements are kept
-// in memory for this run, leaderboard scores and saved games in files in the data folder
+// Sign-in answers with one local player ("local", "Player") and no friends; achievement progress,
+// leaderboard scores and saved games are kept in files in the data folder
 // (Application.persistentDataPath), as the account keeps them across starts; real-time
 // multiplayer is RealTimeMultiplayerClient.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.Multiplayer;
@@ -24,7 +25,6 @@ namespace GooglePlayGames
 
         internal PlayGamesClientConfiguration configuration;
         bool authenticated;
-        readonly Dictionary<string, double> progress = new Dictionary<string, double>();
 
         public static PlayGamesPlatform Instance
         {
@@ -103,10 +103,20 @@ namespace GooglePlayGames
 
         public void ReportProgress(string achievementID, double progressDone, Action<bool> callback)
         {
-            if (authenticated)
-                progress[achievementID] = Math.Max(progressDone, progress.ContainsKey(achievementID) ? progress[achievementID] : 0);
+            if (authenticated && progressDone > Progress(achievementID))
+                File.WriteAllText(ProgressPath(achievementID), progressDone.ToString(CultureInfo.InvariantCulture));
             if (callback != null)
                 callback(authenticated);
+        }
+
+        static double Progress(string achievementID)
+        {
+            return File.Exists(ProgressPath(achievementID)) ? double.Parse(File.ReadAllText(ProgressPath(achievementID)), CultureInfo.InvariantCulture) : 0;
+        }
+
+        static string ProgressPath(string achievementID)
+        {
+            return Path.Combine(Application.persistentDataPath, "Achievement_" + Uri.EscapeDataString(achievementID));
         }
 
         // The game's achievements as it registered them with Play Games (the ids AchievementModule
@@ -128,8 +138,7 @@ namespace GooglePlayGames
             List<IAchievement> list = new List<IAchievement>();
             foreach (KeyValuePair<string, int> pair in registeredAchievements)
             {
-                double done;
-                progress.TryGetValue(pair.Key, out done);
+                double done = Progress(pair.Key);
                 list.Add(new PlayGamesAchievement(pair.Key, done) { isIncremental = pair.Value > 0, totalSteps = pair.Value, currentSteps = (int)(done * pair.Value / 100.0) });
             }
             callback(list.ToArray());
