@@ -23,7 +23,8 @@ public static class Program
 
     // Objects the scene held inactive until the game's code opens them by activating them (panels
     // whose LaunchPanel or StartGame does gameObject.SetActive(true), the intro's and the heart
-    // shop's PanelObject), and objects it held under another parent than the field's owner: the
+    // shop's PanelObject, the intro's Facebook login and new-collection marks that its Update...State
+    // shows), and objects it held under another parent than the field's owner: the
     // intro's heart counter and the heart shop's widgets ("/*") under the PanelObject that opens
     // with them, the how-to-play panel beside the option panel that closes as it opens.
     static readonly string[] HeldInactive =
@@ -31,6 +32,7 @@ public static class Program
         "MainPanelScript/ContinuePanel", "MainPanelScript/ResultPanel", "MainPanelScript/GoldShop", "MainPanelScript/ItemShop", "VSManager/matchPanel",
         "UI Root/UITopPanel/OptionPanel", "UI Root/UITopPanel/OptionPanel/HowToPlayPanel",
         "IntroScript/PanelObject", "IntroScript/HeartView/PanelObject", "FacebookManager/Panel/RewardLastweek", "IntroScript/GachaView",
+        "IntroScript/CollectionView", "IntroScript/FacebookLoginMark", "IntroScript/CollectionNewMark",
     };
     static readonly string[,] HeldUnder =
     {
