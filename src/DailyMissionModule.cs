@@ -164,9 +164,9 @@ public class DailyMissionModule : MonoBehaviour
 	
 	//게임이 시작될 때 호출됨.
 	void StartGame() {
+		PopupListManager.GetInstance().PopList(new Func<bool, bool>(ClosePopupPanelFromPopupListManager), false); //열려 있는 미션판은 게임 시작 시 닫는다.
 		if(IsPossibleApplyDailyMission() == false) return;
 		if(this.bSetIntroPanel == false) ChkLaunchPanel(); //인트로에서 미션판이 할당되지 않았으면 여기서 할당한다.
-		PopupListManager.GetInstance().PopList(new Func<bool, bool>(ClosePopupPanelFromPopupListManager), false); //열려 있는 미션판은 게임 시작 시 닫는다.
 
 		IncreaseChkSubMission("playCnt", 1);
 	}
