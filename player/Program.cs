@@ -279,7 +279,9 @@ public static class Program
                 GooglePlayGames.PlayGamesPlatform.Instance.RealTime.InviteFromOpponent();
                 return;
             case "rematch":
-                GooglePlayGames.PlayGamesPlatform.Instance.RealTime.RematchFromOpponent();
+                // The opponent asks for a rematch with the packets the game sends for its own request.
+                GooglePlayGames.PlayGamesPlatform.Instance.RealTime.DeliverFromOpponentNextFrame(
+                    MultiplayModule.GetInstance().MakeSendPacket(51, null), MultiplayModule.GetInstance().MakeSendPacket(53, null));
                 return;
             case "click":
             case "press":

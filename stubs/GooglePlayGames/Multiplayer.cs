@@ -4,8 +4,7 @@
 // local player ("p_self") and one opponent ("p_other"). InviteFromOpponent has the opponent
 // invite the local player through the game's invitation delegate.
 // Packets the game sends are kept in Sent; DeliverFromOpponent hands the opponent's packets to
-// the game's listener. RematchFromOpponent has the opponent ask for a rematch: the next frame the
-// room delivers the two packets the game sends for its own request (51, then 53).
+// the game's listener, at once or (DeliverFromOpponentNextFrame) the next frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -134,26 +133,21 @@ namespace GooglePlayGames.BasicApi.Multiplayer
         {
         }
 
-        /// <summary>The opponent asks for a rematch: its packets 51 and 53 arrive the next frame.</summary>
-        public void RematchFromOpponent()
+        /// <summary>Delivers the opponent's packets to the game the next frame, as the room would.</summary>
+        public void DeliverFromOpponentNextFrame(params byte[][] packets)
         {
             if (listener == null)
                 throw new InvalidOperationException("No room is connected.");
-            GameObject sender = new GameObject("OpponentRematch");
-            sender.AddComponent<RoomSearch>().StartCoroutine(RematchNextFrame(sender));
+            GameObject sender = new GameObject("OpponentPackets");
+            sender.AddComponent<RoomSearch>().StartCoroutine(DeliverNextFrame(sender, packets));
         }
 
-        IEnumerator RematchNextFrame(GameObject sender)
+        IEnumerator DeliverNextFrame(GameObject sender, byte[][] packets)
         {
             yield return null;
             UnityEngine.Object.Destroy(sender);
-            foreach (int type in new[] { 51, 53 })
-            {
-                // As the game builds a packet without a body: its type, then its length 0.
-                byte[] packet = new byte[8];
-                BitConverter.GetBytes(type).CopyTo(packet, 0);
+            foreach (byte[] packet in packets)
                 DeliverFromOpponent(true, packet);
-            }
         }
 
         public void LeaveRoom()
