@@ -44,8 +44,11 @@ public class AndroidManagerScript : EventDispatcher
 
     void Awake()
     {
-        UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        _androidObject = jc.GetStatic<UnityEngine.AndroidJavaObject>("currentActivity");
+        if (Application.platform == RuntimePlatform.Android)
+        {
+            UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            _androidObject = jc.GetStatic<UnityEngine.AndroidJavaObject>("currentActivity");
+        }
         DebugLogUI.GetInstnace().AddLogMsg("AndroidManagerScript>Awake  _activity :" + _androidObject, false, false);
 
         if (!LocalizeModule.GetInstance().HasEventListener(LocalizeModule.CompleteLocalizeEvent, gameObject, "OnCompleteLocalizeDataHandler"))
