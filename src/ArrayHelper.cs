@@ -12,7 +12,7 @@ public class ArrayHelper
 {
     public static void ShuffleAry<T>(T[] array)
     {
-        System.Random ThreadLocalSystemRandom = new System.Random(System.DateTime.Now.Millisecond);
+        System.Random ThreadLocalSystemRandom = new System.Random(Guid.NewGuid().GetHashCode());
 
         //셔플 : n회 반복하며 두 인덱스를 랜덤하게 지정해서  스왑
         int rand;
