@@ -703,7 +703,7 @@ public class Block : MonoBehaviour {
 		float duration		= 0.3f;
 		// Rollback is staggered by 0.01s per order.
 		float delay			= 0.01f * order;
-		iTween.Stop(gameObject);
+		LeanTween.cancel(gameObject);
 		StopAllCoroutines();
 		UpdateVisible(true);
 		if(Info.b_sameCombine) {
