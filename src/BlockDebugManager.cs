@@ -87,6 +87,8 @@ public class BlockDebugManager : MonoBehaviour {
 				transform.Find("Contents/Content"+i).gameObject.SetActive(false);
 			}
 			
+			this.transform.localPosition=tempPos;
+			
 			var mainBtn	=transform.Find("TabBtns/btn2").GetComponent<UIToggle>();
 			
 			if(mainBtn!=null)
