@@ -107,6 +107,8 @@ public partial class BlockItemManager : EventDispatcher, IFeverHost
     int bucklerDecreaseCheck;
     int bucklerDecrease;
     int bucklerMinDecrease;
+
+    int[] configCreateValues;   // lock, once, twice, buckler create values as read from config
     #endregion
     Dictionary<SpecialItemType, int> specialBlockSinceScore;
     Dictionary<DisturbBlockType, int> disturbBlockAccTurn;
@@ -572,9 +574,9 @@ public partial class BlockItemManager : EventDispatcher, IFeverHost
                 case BlockItemKind.RemoveDistrubItem:
                 case BlockItemKind.RemoveTwolineItem:
                 case BlockItemKind.ShuffleItem:
-                    // itemPriceTable is filled in OnCompleteVersionDataHandler; before that this
-                    // lookup throws KeyNotFoundException.
-                    isEnough = (coinCount >= itemPriceTable[itemType]);
+                    // itemPrices is set in UpdateItemPriceFromGameMode; before that this lookup
+                    // throws.
+                    isEnough = (coinCount >= GetItemPrice(itemType));
                     break;
 
                 default:
@@ -1090,7 +1092,13 @@ public partial class BlockItemManager : EventDispatcher, IFeverHost
         }
 
         if (specialBlockSinceScore != null)
+        {
+            lockCreate = configCreateValues[0];
+            onceCreate = configCreateValues[1];
+            twiceCreate = configCreateValues[2];
+            bucklerCreate = configCreateValues[3];
             return;
+        }
 
         System.Xml.XmlDocument configDoc = PlayerSettings.GetInstance().ConfData.confXmlDoc;
 
@@ -1134,6 +1142,7 @@ public partial class BlockItemManager : EventDispatcher, IFeverHost
         bucklerDecreaseCheck = Convert.ToInt32(bucklerAttr["decreaseChk"].Value);
         bucklerDecrease = Convert.ToInt32(bucklerAttr["decrease"].Value);
         bucklerMinDecrease = Convert.ToInt32(bucklerAttr["minDecrease"].Value);
+        configCreateValues = new int[] { lockCreate, onceCreate, twiceCreate, bucklerCreate };
 
 
         specialBlockSinceScore = new Dictionary<SpecialItemType, int>();

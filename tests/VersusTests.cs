@@ -75,6 +75,10 @@ public class VersusTests
         Assert.True(JellyGoMode.IsStageActive);
         Assert.Equal(GameStateEvent.GameState.Start, MainPanelScript.Instance.State);
         Assert.Contains(VSBlockManager.Instance.Blocks, b => !b.b_empty);
+        // Items are free in practice: a shuffle without coins asks for none.
+        Assert.Equal(0, GlobalConfig.GetInstance().CoinCount);
+        Program.Command("click BlockManager/ItemManager/ShuffleItemButton");
+        Assert.False(MessageBox.IsLaunchMessagebox());
 
         Program.Command("wait 70");
         Assert.True(JellyGoMode.GetInstance().Score > 0);
