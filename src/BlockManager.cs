@@ -879,13 +879,14 @@ public class BlockManager : EventDispatcher, IFeverHost
 										BlockInfo groupBlock = group [j];
 				     
 										// A joker explodes as the colour of the first non-joker
-										// block in its group. A group made only of jokers would
-										// find no such block.
+										// block in its group; a group made only of jokers keeps
+										// the joker's own type.
 										if (groupBlock.e_itemIndex == SpecialItemType.AJNGFBGDHHA) {
 												hasJoker = true;
-												int jokerType = Array.Find (crashBlockGroups [i], (BlockInfo b) => {
+												BlockInfo colorBlock = Array.Find (crashBlockGroups [i], (BlockInfo b) => {
 														return b.e_itemIndex != SpecialItemType.AJNGFBGDHHA;
-												}).i_type;
+												});
+												int jokerType = colorBlock != null ? colorBlock.i_type : groupBlock.i_type;
 
 												groupBlock.block.ApplyJokerEffectPreExplode (
 														jokerWait, 
@@ -1664,7 +1665,7 @@ public class BlockManager : EventDispatcher, IFeverHost
 						if (!target.b_sameCombine)
 								return false;
 
-						if (IsOnlineOwnerMode) {
+						if (IsOnlineOwnerMode && !fromRemote) {
 								MultiplayModule multiplay = MultiplayModule.GetInstance ();
 								multiplay.SendPacketToOther (
 										8, BitConverter.GetBytes (target.i_index)
