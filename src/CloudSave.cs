@@ -19,6 +19,10 @@ public class CloudSave {
 	/// Pending read callback per file; a later load of the same file replaces the earlier callback.
 	/// </summary>
 	static Dictionary<string,Action<SavedGameRequestStatus,byte[]>> A_saveLoadCallbackRefs;
+	/// <summary>
+	/// Unscaled game time at the last commit, used to add the play since then to the saved total.
+	/// </summary>
+	static float F_lastPlayedTimeMark = 0f;
 
 	/// <summary>
 	/// Saves to savde game
@@ -57,8 +61,11 @@ public class CloudSave {
 			
 			SavedGameMetadataUpdate.Builder builder;
 			
-			// Played time is set to the current time of day, not to accumulated play.
-			builder = new SavedGameMetadataUpdate.Builder().WithUpdatedPlayedTime(DateTime.Now.TimeOfDay).WithUpdatedDescription("Saved game at " + DateTime.Now);
+			// Played time is the saved total plus the play since the last commit.
+			float f_now = Time.unscaledTime;
+			TimeSpan playedTime = game.TotalTimePlayed + TimeSpan.FromSeconds(Math.Max(0f, f_now - F_lastPlayedTimeMark));
+			F_lastPlayedTimeMark = f_now;
+			builder = new SavedGameMetadataUpdate.Builder().WithUpdatedPlayedTime(playedTime).WithUpdatedDescription("Saved game at " + DateTime.Now);
 			
 			SavedGameMetadataUpdate metadataUpdate = builder.Build();
 			

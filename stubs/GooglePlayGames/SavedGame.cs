@@ -1,6 +1,7 @@
 // Stand-in for Google Play Games saved games (GooglePlayGames.BasicApi.SavedGame): each saved game
-// is kept in a file in the data folder (Application.persistentDataPath), as the account's cloud
-// keeps it across starts; open, commit and read answer Success once signed in.
+// is kept in a file in the data folder (Application.persistentDataPath), with its played time beside
+// it, as the account's cloud keeps them across starts; open, commit and read answer Success once
+// signed in.
 using System;
 using System.IO;
 using GooglePlayGames.BasicApi;
@@ -26,15 +27,21 @@ namespace GooglePlayGames.BasicApi.SavedGame
     public interface ISavedGameMetadata
     {
         string Filename { get; }
+        TimeSpan TotalTimePlayed { get; }
     }
 
-    // Metadata (played time, description) is not kept: nothing here reads it back.
+    // Of the metadata only the played time is kept: nothing here reads the description back.
     public class SavedGameMetadataUpdate
     {
+        internal TimeSpan playedTime;
+
         public class Builder
         {
+            TimeSpan playedTime;
+
             public Builder WithUpdatedPlayedTime(TimeSpan playedTime)
             {
+                this.playedTime = playedTime;
                 return this;
             }
 
@@ -45,7 +52,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
             public SavedGameMetadataUpdate Build()
             {
-                return new SavedGameMetadataUpdate();
+                return new SavedGameMetadataUpdate { playedTime = playedTime };
             }
         }
     }
@@ -55,6 +62,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
         class Metadata : ISavedGameMetadata
         {
             public string Filename { get; set; }
+            public TimeSpan TotalTimePlayed { get; set; }
         }
 
         static string FilePath(string filename)
@@ -71,7 +79,9 @@ namespace GooglePlayGames.BasicApi.SavedGame
             Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
             SavedGameRequestStatus status = Status();
-            callback(status, status == SavedGameRequestStatus.Success ? new Metadata { Filename = filename } : null);
+            string timePath = FilePath(filename) + "_playedTime";
+            TimeSpan played = File.Exists(timePath) ? TimeSpan.FromTicks(long.Parse(File.ReadAllText(timePath))) : TimeSpan.Zero;
+            callback(status, status == SavedGameRequestStatus.Success ? new Metadata { Filename = filename, TotalTimePlayed = played } : null);
         }
 
         public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData,
@@ -79,7 +89,10 @@ namespace GooglePlayGames.BasicApi.SavedGame
         {
             SavedGameRequestStatus status = Status();
             if (status == SavedGameRequestStatus.Success)
+            {
                 File.WriteAllBytes(FilePath(metadata.Filename), updatedBinaryData);
+                File.WriteAllText(FilePath(metadata.Filename) + "_playedTime", updateForMetadata.playedTime.Ticks.ToString());
+            }
             callback(status, metadata);
         }
 

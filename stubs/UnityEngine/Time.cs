@@ -11,6 +11,7 @@ namespace UnityEngine
         public static float deltaTime { get { return EngineHost.FrameStep * scale; } }
         public static float unscaledDeltaTime { get { return EngineHost.FrameStep; } }
         public static float realtimeSinceStartup { get { return ut; } }
+        public static float unscaledTime { get { return ut; } }
         public static float timeScale { get { return scale; } set { scale = value; } }
     }
 }
