@@ -269,7 +269,7 @@ public class CollectionPanel : MonoBehaviour
 	void MakeCollectionListData()
 	{
 		// Cleared here so the catalogue can be reloaded once a load has finished; a failed
-		// download never reaches this line, so LoadCollectionInfo stays blocked.
+		// download clears it in the download handler instead.
 		m_isLoadedCollectionData 				= false;
 		List<CacheCollectionInfo> cacheCollectionInfoList 	= GetCacheCollectionInfo();
 		XmlNodeList nodeList	= m_remoteCollectionInfoDoc.SelectNodes("/Data/List");
@@ -562,6 +562,7 @@ public class CollectionPanel : MonoBehaviour
 		}
 		else
 		{
+			m_isLoadedCollectionData = false;
 			MessageBox.GetInstance().ShowMessage("CollectionPanel>OnCompleteCollectionRemoteInfoHandler loading fail ! :" + downInfo.errorMessage);
 		}
 	}
