@@ -55,7 +55,7 @@ public class CrosspromotionModule : MonoBehaviour {
     {
         Debug.Log(string.Format("CrosspromotionModule>onInitSuccess:{0}", data));
         // Runs on a Java callback, so m_promoClass is set by Start before this arrives.
-        m_promoClass.CallStatic("AlvaraPromoShow", m_currentActivity, "GameObject");
+        m_promoClass.CallStatic("AlvaraPormoShow", m_currentActivity, "GameObject");
     }
 
     public void onInitFail(string error)
