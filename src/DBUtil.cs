@@ -46,7 +46,7 @@ public class DBUtil : MonoBehaviour {
         
 
         if (b_chkThreadFinish) {
-            newcallback.Invoke(false, "always running thread ! ");
+            if (_callback != null) _callback.Invoke(false, "always running thread ! ");
 
             return;
         } else {
@@ -104,6 +104,9 @@ public class DBUtil : MonoBehaviour {
                     }
                 } else {
                     Debug.Log("DBUtil>ChkCompleteThread b_success is fail errMsg :" + errMsg);
+                    if (newcallback != null) {
+                        newcallback(false, errMsg);
+                    }
                 }
 
                 b_chkThreadFinish = false;
