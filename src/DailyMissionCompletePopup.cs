@@ -20,7 +20,7 @@ public class DailyMissionCompletePopup : MonoBehaviour
 
     private void Start()
     {
-        Frame.OAEKOKDLNGE = DailyMissionModule.Instance.MissionIconName;
+        IconSprite.OAEKOKDLNGE = DailyMissionModule.Instance.MissionIconName;
         AddEvent();
     }
 
