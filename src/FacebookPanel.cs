@@ -191,20 +191,20 @@ public String OwnId { get { return ownId; } }
         CloseButton.gameObject.SetActive(false);
 
         Calendar calendar = DateTimeFormatInfo.CurrentInfo.Calendar;
-        var weekOfYear = calendar.GetWeekOfYear(DateTime.UtcNow, CalendarWeekRule.FirstDay, DayOfWeek.Sunday);
+        var lastWeekIndex = calendar.GetWeekOfYear(DateTime.UtcNow.AddDays(-7), CalendarWeekRule.FirstDay, DayOfWeek.Sunday);
 
         for(int index = 0, count = RankedFriends.Count; index < count; index++) {
           //-1주 인덱스 보정
-          ((FriendScore)RankedFriends[index]).UpdateConvertLastweekScore(weekOfYear - 1);
+          ((FriendScore)RankedFriends[index]).UpdateConvertLastweekScore(lastWeekIndex);
         }
 
         RankedFriends = RankedFriends.FindAll(item => {
           FriendScore friend = (FriendScore)item;
 
-          if(friend.CurrentWeekIndex == weekOfYear - 1)
+          if(friend.CurrentWeekIndex == lastWeekIndex)
             return friend.Score >= 0;
           else
-            return friend.PreviousWeekIndex == weekOfYear - 1 && ((FriendScore)item).PreviousScore >= 0;
+            return friend.PreviousWeekIndex == lastWeekIndex && ((FriendScore)item).PreviousScore >= 0;
         });
 
         SortOwnNFriendsList();
