@@ -119,6 +119,9 @@ public class FacebookRewardLastweek : MonoBehaviour {
         this.GoldRewardLabel.text = string.Empty;
         this.JellatineRewardLabel.text = string.Empty;
         this.HeartRewardLabel.text = string.Empty;
+        totalHeartCount = 0;
+        totalCashCount = 0;
+        blockCount = 0;
     }
     public void LaunchPanel(bool bState) {
 
@@ -209,6 +212,8 @@ public class FacebookRewardLastweek : MonoBehaviour {
     void OnClickBtnHandler(UIWidgetContainer obj) {
 
         if( obj == ConfirmButton ) {
+
+            ApplyReward();
 
             // Closing goes through the popup manager, so the entry is removed and the close
             // callback runs.
