@@ -43,13 +43,13 @@ public class FormWebClient : WebClient
                 if (first)
                 {
                     first = false;
-                    // Keys and values are joined as is, without URL encoding, so "&", "=" or
-                    // spaces in them change the parsed form.
-                    message.Append(string.Format("{0}={1}", element.Key, element.Value));
+                    // Keys and values are URL encoded, so "&", "=" or
+                    // spaces in them do not change the parsed form.
+                    message.Append(string.Format("{0}={1}", WebUtility.UrlEncode(element.Key), WebUtility.UrlEncode(element.Value)));
                 }
                 else
                 {
-                    message.Append(string.Format("&{0}={1}", element.Key, element.Value));
+                    message.Append(string.Format("&{0}={1}", WebUtility.UrlEncode(element.Key), WebUtility.UrlEncode(element.Value)));
                 }
             }
             byte[] postData = Encoding.UTF8.GetBytes(message.ToString());
