@@ -98,6 +98,7 @@ public class GachaPanel : MonoBehaviour
 		{
 			mbIsShaking = false;
 			mbIsGacha = false;
+			CloseButton.OnEnableButton = true;
 
 			gameObject.SetActive (true);
 			
@@ -578,7 +579,7 @@ public class GachaPanel : MonoBehaviour
 			// re-checks the play button; mbIsGacha is already true, so it stays off.
 			PlayerSettings.GetInstance().JewelWeight -= GachaCost;
 		}
-		else if (CollectionItem.RewardButton && _evtTarget == CollectionItem.RewardButton)
+		else if (CollectionItem.RewardButton && _evtTarget == CollectionItem.RewardButton && !mbIsGacha)
 		{
 			// Closes this panel first, then opens the full collection at the shown row.
 			OnClickBtnHandlerAtGachaPanel (CloseButton);
