@@ -103,9 +103,7 @@ public class EventDispatcher: MonoBehaviour, IComparer<EventListener> {
 		
 	public void RegisterRemoveEventListener(string eventType, GameObject target, string handler)
 	{
-		// Only one delayed removal is pending at a time; a new request cancels an earlier one not
-		// yet run.
-		StopCoroutine("RemoveEventListenerFromRegister");
+		// Each request runs its own delayed removal, so several can be pending at a time.
 		StartCoroutine("RemoveEventListenerFromRegister", new EventListener(target, eventType, handler, 0, false, string.Empty));
 	}
 
@@ -118,6 +116,10 @@ public class EventDispatcher: MonoBehaviour, IComparer<EventListener> {
 
 	public bool DispatchEvent(GameEvent data)
 	{
+		if (listeners == null)
+		{
+			InitEventDispatch();
+		}
 
 		if (isDispatching)
 		{
@@ -128,17 +130,18 @@ public class EventDispatcher: MonoBehaviour, IComparer<EventListener> {
 		bool flag = false;
 		// Overwrites the event's Target with this dispatcher's object before handlers see it.
 		data.Target = gameObject;
-		// Walks from the highest index down, so with the ascending priority sort the highest
-		// priority runs first; removals during the walk only drop indices already passed.
-		for (int i = listeners.Count - 1; i >= 0; i--)
+		// Walks a copy from the highest index down, so with the ascending priority sort the highest
+		// priority runs first; listeners removed during the walk are skipped.
+		EventListener[] snapshot = listeners.ToArray();
+		for (int i = snapshot.Length - 1; i >= 0; i--)
 		{
-			// A handler may remove several listeners, leaving the count below i; stopping here
-			// avoids an out-of-range read.
-			if (i >= listeners.Count)
+			// A handler may remove listeners not yet reached; those are no longer in the list and
+			// are not called.
+			if (!listeners.Contains(snapshot[i]))
 			{
-				break;
+				continue;
 			}
-			EventListener listener = listeners[i];
+			EventListener listener = snapshot[i];
 			if (listener.EventType == data.EventType)
 			{
 				GameObject target = listener.Target;
@@ -166,9 +169,12 @@ public class EventDispatcher: MonoBehaviour, IComparer<EventListener> {
 		isDispatching = false;
 		if (pendingListeners.Count > 0)
 		{
-			// Queued listeners are appended without the null purge, duplicate check or priority
-			// sort that AddEventListener applies.
-			listeners.AddRange(pendingListeners);
+			// Queued listeners go through AddEventListener for the null purge, duplicate check and
+			// priority sort.
+			foreach (EventListener pending in pendingListeners)
+			{
+				AddEventListener(pending.EventType, pending.Target, pending.Handler, pending.Priority, pending.RemoveAfterDispatch, pending.Label);
+			}
 			pendingListeners.Clear();
 		}
 		if (pendingEvents.Count > 0)
