@@ -24,14 +24,15 @@ public class GameObjectHelper {
     //          Unity4.6 버전에서 클론 체크하면 실행이 되지 않는듯
     public static void RemoveChild(Transform _parentTr, Boolean _clone = true) {
 
-        foreach(Transform tr in _parentTr) {
+        for (int i = _parentTr.childCount - 1; i >= 0; i--) {
+            Transform tr = _parentTr.GetChild(i);
             GameObjectHelper.RemoveChild(tr, _clone);
-        }
 
-        if (_clone == true) {
-            UnityEngine.Object.DestroyImmediate(_parentTr.gameObject);
-        } else {
-            UnityEngine.Object.Destroy(_parentTr.gameObject);
+            if (_clone == true) {
+                UnityEngine.Object.DestroyImmediate(tr.gameObject);
+            } else {
+                UnityEngine.Object.Destroy(tr.gameObject);
+            }
         }
         
     }

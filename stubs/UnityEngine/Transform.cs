@@ -20,6 +20,8 @@ namespace UnityEngine
         public Transform parent { get { return parentTr; } set { SetParent(value, true); } }
         public Transform root { get { var t = this; while (t.parentTr != null) t = t.parentTr; return t; } }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+        public int childCount { get { return children.Count; } }
+        public Transform GetChild(int index) { return children[index]; }
         public bool IsChildOf(Transform parent)
         {
             for (var t = this; t != null; t = t.parentTr) if (t == parent) return true;
