@@ -314,6 +314,7 @@ public class GameOverBonusCount : MonoBehaviour {
                             addTime = 0;
                             break;
                         }
+                        continue;
                     } else
                         destBlockInfo.block.PreExplodeEffect(delay, 0f);
 
