@@ -89,6 +89,11 @@ public class GarronixButtonScale:MonoBehaviour
     {
         // Runs even when hover is false, so OnHoverForce(false) cancels any running effect.
         StopAllCoroutines();
+        if (!_ableEffect)
+        {
+            Normalized();
+            _ableEffect = true;
+        }
 
         if (hover && gameObject.activeSelf)
         {
