@@ -184,7 +184,7 @@ public class GlobalConfig : SimpleEventDispatcher {
 			
 			//폴더는 보존하고 싶으므로 이런식으로 처리
 			if(!tmpDir.Name.Equals("Unity"))
-				tmpDir.Delete();
+				tmpDir.Delete(true);
 		}
 
 		MessageBox.GetInstance().ShowMessage("Clear All Cache ! ");
