@@ -359,6 +359,8 @@ public class HeartPanel : EventDispatcher {
 				}
 			} catch(System.Exception e) {
 				MessageBox.GetInstance().ShowMessage(string.Format("HeartPanel>LoadHaveHeartInfo Exception :{0} sf:{1}",e.Message,e.StackTrace));
+				haveHeartInfo = new HaveHeartInfo(initHeartCnt,DateTime.Now);
+				SaveHaveHeartInfo();
 			}
 		} else {
 			// On first run the player gets initHeartCnt hearts and the file is written

@@ -118,6 +118,18 @@ public class BootTests
         Assert.Equal("Max", IntroScript.Instance.HeartDisplay.timerLabel.text);
     }
 
+    // A damaged heart file: the next start gives the first hearts again.
+    [Fact]
+    public void ADamagedHeartFileStartsOverWithTheFirstHearts()
+    {
+        string data = Boot();
+        IntroScript.Instance.HeartView.DecreaseHeartCnt();
+        string file = Path.Combine(data, GARRONIX.FileHelper.StripFileName(GlobalConfig.GetInstance().GetEncryptFileNameString("haveHeartInfo")));
+        File.WriteAllBytes(file, new byte[2]);
+        Boot(data);
+        Assert.Equal(5, IntroScript.Instance.HeartView.GetCurrentHeartCnt());
+    }
+
     [Fact]
     public void TheGoldShopSellsOnlyAPaidPurchase()
     {
