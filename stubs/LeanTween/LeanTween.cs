@@ -91,6 +91,13 @@ public static class LeanTween
             if (tween.target == target) tween.done = true;
     }
 
+    /// <summary>Stops the tween with that id, if it belongs to the object, without calling its onComplete.</summary>
+    public static void cancel(GameObject target, int id)
+    {
+        foreach (LTDescr tween in tweens)
+            if (tween.target == target && tween.id == id) tween.done = true;
+    }
+
     static LTDescr Add(LTDescr tween)
     {
         if (driver == null)
@@ -125,7 +132,11 @@ public class LTDescr
 {
     internal enum Kind { Value, Move, MoveLocal, MoveSpline, Scale, Rotate, RotateLocal, Alpha, Color }
 
+    static int lastId;
+
     internal readonly GameObject target;
+    /// <summary>Tells this tween from the others, for cancel.</summary>
+    public int id { get; } = ++lastId;
     readonly Kind kind;
     Vector3 from, to;
     Color fromColor;
