@@ -196,10 +196,15 @@ public class LocalizeModule : SimpleEventDispatcher
 	{
 		if (info.isSuccess) {
 			string content = System.Text.Encoding.UTF8.GetString(info.data);
-			FileHelper.WriteFileContent(this.localizeFilePath, content);
-			this.LocalizeDocument = new XmlDocument();
-			this.LocalizeDocument.XmlResolver = null;
-			this.LocalizeDocument.LoadXml(content);
+			try {
+				XmlDocument remoteDocument = new XmlDocument();
+				remoteDocument.XmlResolver = null;
+				remoteDocument.LoadXml(content);
+				this.LocalizeDocument = remoteDocument;
+				FileHelper.WriteFileContent(this.localizeFilePath, content);
+			} catch (XmlException e) {
+				Debug.Log("LocalizeModule>CompleteRemoteLocalizeInfo parse fail ! :" + e.Message);
+			}
 		} else {
 			Debug.Log("LocalizeModule>CompleteRemoteLocalizeInfo loading fail ! :" + info.errorMessage);	
 		}
