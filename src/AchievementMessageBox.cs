@@ -112,13 +112,12 @@ public class AchievementMessageBox : MonoBehaviour {
 		}
 		this._m_isAutoCloseMessageBox = OverLayFlg;
 		_messageType = ShowStyle;
-		// The list order sets drawing depth: each box added later draws one panel depth above the
-		// earlier ones.
+		// Each box added later draws one panel depth above the box on top.
+		int layerIndex = _layerList.Count > 0 ? _layerList[_layerList.Count - 1].GetComponent<UIPanel>().depth - _basePanelDepth + 1 : 0;
 		_layerList.Add(this);
 		this.gameObject.SetActive(true);
 
 		// パネルの描画深度を下げる
-		int layerIndex = _layerList.IndexOf(this);
 		gameObject.transform.GetComponent<UIPanel>().depth = _basePanelDepth + layerIndex;
 		
 		messageLabel.gameObject.SetActive(true);
@@ -157,6 +156,7 @@ public class AchievementMessageBox : MonoBehaviour {
 
 		// Auto close only happens when no buttons were passed at all; an empty button array still
 		// counts as buttons.
+		CancelInvoke("AutoClose");
 		if (CloseTime > 0f && btnArray == null) {
 			Invoke("AutoClose", CloseTime);
 		}

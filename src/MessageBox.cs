@@ -183,13 +183,17 @@ public class MessageBox : MonoBehaviour
             IsActive = true;
         }
 
+        int depth = 0;
+        if (MsgBoxStackList.Count > 0)
+        {
+            depth = MsgBoxStackList[MsgBoxStackList.Count - 1].GetComponent<UIPanel>().depth - SingletonPanelStartDepth + 1;
+        }
         MsgBoxStackList.Add(this);
 
         gameObject.SetActive(true);
 
-        // The stack index sets both the z offset and the panel depth. For example, the third box
-        // (index 2) sits at z -2020 with depth = start + 2.
-        int depth = MsgBoxStackList.IndexOf(this);
+        // The depth index, one above the current top box, sets both the z offset and the panel
+        // depth. For example, a box at index 2 sits at z -2020 with depth = start + 2.
 
         transform.localPosition = PosionOffscreen + Vector3.back * depth * 10;
         transform.GetComponent<UIPanel>().depth = SingletonPanelStartDepth + depth;
@@ -293,6 +297,7 @@ public class MessageBox : MonoBehaviour
 
         // Auto-close applies only when the caller passed no button names, that is, for the default
         // OK box.
+        CancelInvoke("AutoClose");
         if (autoCloseDelayTime > 0 && pervBtnNames == null)
         {
             Invoke("AutoClose", autoCloseDelayTime);

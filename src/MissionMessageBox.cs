@@ -167,6 +167,7 @@ public class MissionMessageBox : MonoBehaviour {
 
         isClosing = false;
 
+        CancelInvoke("AutoClose");
         if (autoCloseTime > 0 && btnCaptions == null) {
             Invoke("AutoClose", autoCloseTime);
         }

@@ -156,12 +156,12 @@ public class TutorialMessageBox : MonoBehaviour {
         _showCharacAni = closeOnClick;
         _msgPosType = msgPosType;
 
+        int index = _instances.Count > 0 ? _instances[_instances.Count - 1].GetComponent<UIPanel>().depth - _instanceOrderInLayer + 1 : 0;
         _instances.Add(this);
         gameObject.SetActive(true);
 
-        int index = _instances.IndexOf(this);
-        // The panel depth is the base depth plus the list position, so a box opened later draws
-        // above earlier ones. Example: base 10 with two boxes open gives 10 and 11.
+        // The panel depth is the base depth plus one more than the box on top, so a box opened
+        // later draws above earlier ones. Example: base 10 with two boxes open gives 10 and 11.
         transform.GetComponent<UIPanel>().depth = _instanceOrderInLayer + index;
 
         MessageLabel.gameObject.SetActive(true);
