@@ -284,10 +284,12 @@ public class MissionMessageBox : MonoBehaviour {
         if (btn == this.confirmButton) {
 
             if (confirmAction != null) {
+                System.Action<object> action = confirmAction;
+                confirmAction = null;
                 if (confirmActionArg == null) {
-                    confirmAction(null);
+                    action(null);
                 } else {
-                    confirmAction(confirmActionArg);
+                    action(confirmActionArg);
                 }
             }
         } else {
