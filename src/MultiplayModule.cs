@@ -142,7 +142,7 @@ public class MultiplayModule : SimpleEventDispatcher, RealTimeMultiplayerListene
         {
             if (!Application.isEditor)
             {
-                PlayGamesPlatform.Instance.RealTime.CreateWithInvitationScreen(1,3, 0, this);
+                PlayGamesPlatform.Instance.RealTime.CreateWithInvitationScreen(1,1, 0, this);
             }
         }
         catch (System.Exception e)
