@@ -61,8 +61,8 @@ public class PlayerSettings : SimpleEventDispatcher
 
         b_isPurchase = GetPlayerPrefs(s_purchaseFlag, 0) == 1;              //  결제 여부
 
-        SelectDragControl = GetPlayerPrefs(s_selectDragControl, 1);
-        UseDragSelection = GetPlayerPrefs(s_selectDragControl, 0) == 2;
+        i_selectDragControl = GetPlayerPrefs(s_selectDragControl, 1);
+        b_dragDropOneHand = GetPlayerPrefs(s_selectDragControl, 0) == 2;
 
         TileSize = GetPlayerPrefs(s_tileSize, 5);
         TileTypeNew = GetPlayerPrefs(s_tileType_new, 5);
