@@ -398,6 +398,7 @@ public class ResultContinuePanel : MonoBehaviour {
 				viewAdverTrainingCount++;
 				GlobalConfig.GetInstance().SetPlayerPrefs(this.viewAdverTrainingCountKeyName,this.viewAdverTrainingCount);
 			}
+			EnabledBtn(false);
 			adsType = ResultContinuePanel.ContinueState.AdWatched;
 			ContinueGame();
 			break;
