@@ -221,9 +221,9 @@ public class RewardAdverBtn : MonoBehaviour
             yield return new WaitForSeconds(1f);
         }
 
-        // On expiry the timestamp is rewritten to now, which also leaves a cooldown of an hour if
-        // reloaded before a new ad.
-        SaveHaveRewardAdverInfo();
+        // On expiry the timestamp is rewritten to an hour ago, so a reload before a new ad still
+        // finds the button ready.
+        SaveHaveRewardAdverInfo(true);
         ChangeState(RewardState.Ready);
     }
     private void AddEvent()
