@@ -114,6 +114,9 @@ public class SoundCenter : MonoBehaviour
 	public void StopSound( )
 	{
 		if( m_SoundAudioSrc.isPlaying == true )
+			m_SoundAudioSrc.Stop( );
+
+		if( m_EffectSoundAudioSrc != null )
 			m_EffectSoundAudioSrc.Stop( );
 	}
 	
@@ -179,8 +182,6 @@ public class SoundCenter : MonoBehaviour
         }
 
 		StopCoroutine("LoadBGAudioClip");
-			
-		StartCoroutine("LoadBGAudioClip", new AudioLoadRequest(m_BGKeyPrev, p_IsBG, p_DelayTime, p_CompleteAction));
 	
 		try
 		{
@@ -198,6 +199,8 @@ public class SoundCenter : MonoBehaviour
 				throw new Exception("SoundCenter>BGPlaySound  Exception", _e);
 			}
 		}
+
+		StartCoroutine("LoadBGAudioClip", new AudioLoadRequest(m_BGKeyPrev, p_IsBG, p_DelayTime, p_CompleteAction));
 	}
 	
 	public void BGStopSound( AudioSource p_AudioSource = null )
