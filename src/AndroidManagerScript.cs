@@ -315,7 +315,7 @@ public class AndroidManagerScript : EventDispatcher
         {
             return true;
         }
-        else if (StringUtil.ConvertVerToInt(s_localVersion, ".") - StringUtil.ConvertVerToInt(s_serverVersion, ".") < 0)
+        else if (StringUtil.IsNeedUpdate(s_localVersion, s_serverVersion))
         {
             return true;
         }

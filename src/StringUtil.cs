@@ -124,7 +124,17 @@ public class StringUtil
 	
 	public static bool IsNeedUpdate(string curVer, string updateVer)
 	{
-		return (ConvertVerToInt(curVer,".") < ConvertVerToInt(updateVer,"."));		
+		string[] curAry = curVer.Split(new string[] {"."}, System.StringSplitOptions.RemoveEmptyEntries);
+		string[] updAry = updateVer.Split(new string[] {"."}, System.StringSplitOptions.RemoveEmptyEntries);
+		int len = System.Math.Max(curAry.Length, updAry.Length);
+		for(int i = 0; i < len; ++i)
+		{
+			int cur = i < curAry.Length ? System.Convert.ToInt32(curAry[i]) : 0;
+			int upd = i < updAry.Length ? System.Convert.ToInt32(updAry[i]) : 0;
+			if(cur != upd)
+				return cur < upd;
+		}
+		return false;
 	}
 	
 	public static string ConvertNewlineContent(string p_strdata)
@@ -164,7 +174,7 @@ public class StringUtil
 			}
 			p_sound_info = string.Format("{0}{1}{2}", p_sound_info.Substring(0, match.Index)
 			                             , ruleSeq
-			                             ,p_sound_info.Substring(match.Index + 1));
+			                             ,p_sound_info.Substring(match.Index + match.Value.Length));
 			
 			match = pattern.Match(p_sound_info);
 			

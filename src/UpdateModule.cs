@@ -573,7 +573,7 @@ public class UpdateModule : MonoBehaviour {
             }
 
             int localVersion = StringUtil.ConvertVerToInt(GlobalConfig.GetInstance().LocalPlayerName, ".");
-            bool needUpdate = localVersion < StringUtil.ConvertVerToInt(serverVersion, "."); //업데이트 필요
+            bool needUpdate = StringUtil.IsNeedUpdate(GlobalConfig.GetInstance().LocalPlayerName, serverVersion); //업데이트 필요
             bool forceUpdate = false;
 
             if (needUpdate == true) {
@@ -581,7 +581,7 @@ public class UpdateModule : MonoBehaviour {
                 int j = 0, forceCount = forceUpdateVersions.Count;
 
                 while (j < forceCount) {
-                    if (localVersion <= StringUtil.ConvertVerToInt(forceUpdateVersions[j], ".")) {
+                    if (!StringUtil.IsNeedUpdate(forceUpdateVersions[j], GlobalConfig.GetInstance().LocalPlayerName)) {
                         forceUpdate = true; //강제 업데이트 필요
                         break;
                     }
@@ -634,7 +634,7 @@ public class UpdateModule : MonoBehaviour {
                 }
 
                 int localVersion = StringUtil.ConvertVerToInt(GlobalConfig.GetInstance().LocalPlayerName, ".");
-                bool needUpdate = localVersion < StringUtil.ConvertVerToInt(guideVersion, "."); //업데이트 필요
+                bool needUpdate = StringUtil.IsNeedUpdate(GlobalConfig.GetInstance().LocalPlayerName, guideVersion); //업데이트 필요
                 bool forceUpdate = false;
 
                 if (needUpdate == true) {
@@ -642,7 +642,7 @@ public class UpdateModule : MonoBehaviour {
                     int j = 0, forceCount = forceUpdateVersions.Count;
 
                     while (j < forceCount) {
-                        if (localVersion <= StringUtil.ConvertVerToInt(forceUpdateVersions[j], ".")) {
+                        if (!StringUtil.IsNeedUpdate(forceUpdateVersions[j], GlobalConfig.GetInstance().LocalPlayerName)) {
                             forceUpdate = true; //강제 업데이트 필요
                             break;
                         }

@@ -228,9 +228,9 @@ namespace GARRONIX {
                     doc.LoadXml(FileHelper.ReadFileContent(_filePath));
                 }
 
-                Int32 len1 = StringUtil.ConvertVerToInt(doc.SelectSingleNode("/Data").Attributes["ver"].Value,".");
+                String localVersion = doc.SelectSingleNode("/Data").Attributes["ver"].Value;
 
-                return len1.CompareTo(StringUtil.ConvertVerToInt(_version,"."));
+                return StringUtil.IsNeedUpdate(localVersion, _version) ? -1 : StringUtil.IsNeedUpdate(_version, localVersion) ? 1 : 0;
             } catch (Exception e) {
                 var sk = new System.Diagnostics.StackFrame(1, true);
                 var ss = "file:" + Path.GetFileName(sk.GetFileName()) + " line:" + sk.GetFileLineNumber();
