@@ -956,7 +956,7 @@ public class TutorialManager : MonoBehaviour {
 		while(true) {
 			for(int i=0; i<a_emphasisLines.Count; ++i) {
 				VectorLine line = a_emphasisLines[i];
-				Vector3[] posAry = GetBlockDotlinePosInfo(blockInfo[i]);
+				Vector3[] posAry = GetBlockDotlinePosInfo(blockInfo[i], BlockManager.Instance.OtherUI.PreviewBlocks.Contains(blockInfo[i]));
 				line.MakeRect(posAry[0], posAry[1]);
 				line.Draw();
 				line.textureOffset = -Time.time*2 % 1.0f;
