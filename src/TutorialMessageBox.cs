@@ -218,6 +218,7 @@ public class TutorialMessageBox : MonoBehaviour {
         _deadlockMsgBox = false;
 
         // Auto-close only happens when no extra button texts are passed.
+        CancelInvoke("AutoClose");
         if (autoCloseSec > 0 && arrEtcBtnText == null) {
             Invoke("AutoClose", autoCloseSec);
         }
@@ -347,9 +348,8 @@ public class TutorialMessageBox : MonoBehaviour {
             return;
         }
 
-        // CloseMessageBox removes each box from the list while this loop moves forward, so some
-        // boxes are skipped.
-        for (int i = 0; i < _instances.Count; i++) {
+        // CloseMessageBox removes each box from the list, so this loop moves backward.
+        for (int i = _instances.Count - 1; i >= 0; i--) {
             _instances[i].CloseMessageBox();
         }
     }
