@@ -500,9 +500,9 @@ public class UITopPanel : EventDispatcher, IFeverHost {
         
         JewelLabel.text = string.Format("{0:#,0}", TotalJewels);
         if(isAnimation == true) {
-            // Tweens on ScoreLabel's object but does not cancel it first, so it can overlap a
-            // running score tween there.
-            LeanTween.value(ScoreLabel.gameObject, JewelCount - add_jelatin, JewelCount, 0.3f)
+            // Tweens on the progress bar's object, so cancelling score tweens on ScoreLabel
+            // leaves it running.
+            LeanTween.value(JewelProgressBar.gameObject, JewelCount - add_jelatin, JewelCount, 0.3f)
                 .setEase(LeanTweenType.easeOutExpo)
                 .setOnUpdate((float tvalue) =>{
                     // Reads the current JewelCount on each tween update, not the tweened value, so
