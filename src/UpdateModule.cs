@@ -240,10 +240,15 @@ public class UpdateModule : MonoBehaviour {
                     this.SaveConfDataAtPersistDisk(jelCubeConfData, jelCubeConfData.s_version);
                 }
             } else {
-                using (var filestream = new FileStream(this.confCachePath, System.IO.FileMode.Open)) {
-                    System.Runtime.Serialization.Formatters.Binary.BinaryFormatter instanceCrypt = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                try {
+                    using (var filestream = new FileStream(this.confCachePath, System.IO.FileMode.Open)) {
+                        System.Runtime.Serialization.Formatters.Binary.BinaryFormatter instanceCrypt = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 
-                    jelCubeConfData = (QuaviZoConfData)instanceCrypt.Deserialize(filestream);
+                        jelCubeConfData = (QuaviZoConfData)instanceCrypt.Deserialize(filestream);
+                    }
+                } catch (Exception ex) {
+                    jelCubeConfData = null;
+                    Debug.Log("UpdateModule>LoadConfigData Exception :" + ex.Message);
                 }
             }
 
@@ -292,6 +297,7 @@ public class UpdateModule : MonoBehaviour {
                         }
                     } else {
                         this.isCheckingConfData = false;
+                        this.OnCompleteCompareRemoteConfigData(confData, remoteConfUrl);
                     }
                 };
 
@@ -684,6 +690,7 @@ public class UpdateModule : MonoBehaviour {
         } else {
             string message = string.Format("UpdateModule>CompleteLoadingData Exception :{0}", info.errorMessage);
             Debug.Log(message);
+            this.LoadVersionData(false);
         }
     }
 
@@ -753,6 +760,11 @@ public class UpdateModule : MonoBehaviour {
             FileHelper.WriteFileContent(this.missionInfoPath, this.missionInfoXml);
         } else {
 			Debug.Log("UpdataModule>CompleteMissionLoadingData Exception  :" + info.errorMessage);
+			if (File.Exists(this.missionInfoPath) == true) {
+				this.missionInfoXml = FileHelper.ReadFileContent(this.missionInfoPath);
+			} else {
+				this.missionInfoXml = ((TextAsset)Resources.Load("Data/MissionInfo", typeof(TextAsset))).text;
+			}
 		}
 
         this.LoadFontResource();
