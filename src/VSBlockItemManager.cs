@@ -175,7 +175,7 @@ public class VSBlockItemManager : MonoBehaviour {
 	/// </summary>
 	public bool MakeDisturbBlock(DisturbBlockType eDistType = DisturbBlockType.None)
 	{
-		if(FeverControl.Instance.IsFeverActive || disturbBlocksInfo == null)
+		if(VSFeverControl.Instance.IsFeverMode || disturbBlocksInfo == null)
 			return false;
 
 		if(!JellyGoMode.IsStageActive)
@@ -596,7 +596,7 @@ public class VSBlockItemManager : MonoBehaviour {
 				}
 			}
 
-			OrderedHintResults<BlockInfo[]> orderedBK = ((IEnumerable<BlockInfo[]>)mInfo.combinedBlockDatas).OrderByDescending(B=>B.Length);
+			IOrderedEnumerable<BlockInfo[]> orderedBK = ((IEnumerable<BlockInfo[]>)mInfo.combinedBlockDatas).OrderByDescending(B=>B.Length);
 			List<BlockInfo[]> orderedBlocks = orderedBK.ToList();
 			if(orderedBlocks.Count > 0)
 			{

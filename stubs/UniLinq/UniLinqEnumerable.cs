@@ -1,6 +1,6 @@
 // Stand-in for UniLinq (namespace UniLinq, a LINQ for Unity): the UniLinqEnumerable methods that
 // src calls, each handing on to System.Linq.Enumerable. OrderBy and OrderByDescending hand back
-// OrderedHintResults<T>, the ordered sequence type that src names.
+// IOrderedEnumerable<T>, the ordered sequence type that src names.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,19 +32,23 @@ namespace UniLinq
 
         public static List<TSource> ToList<TSource>(this IEnumerable<TSource> source) { return Linq.ToList(source); }
 
-        public static OrderedHintResults<TSource> OrderBy<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
+        public static IOrderedEnumerable<TSource> OrderBy<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
         {
             return new OrderedHintResults<TSource>(Linq.OrderBy(source, keySelector));
         }
 
-        public static OrderedHintResults<TSource> OrderByDescending<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
+        public static IOrderedEnumerable<TSource> OrderByDescending<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
         {
             return new OrderedHintResults<TSource>(Linq.OrderByDescending(source, keySelector));
         }
     }
 
     /// <summary>A sequence in sorted order, as OrderBy and OrderByDescending hand it back.</summary>
-    public sealed class OrderedHintResults<T> : IEnumerable<T>
+    public interface IOrderedEnumerable<T> : IEnumerable<T>
+    {
+    }
+
+    sealed class OrderedHintResults<T> : IOrderedEnumerable<T>
     {
         readonly IEnumerable<T> items;
 
