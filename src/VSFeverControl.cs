@@ -68,6 +68,7 @@ public class VSFeverControl : MonoBehaviour {
 
 	//{ FEVER FUNCTIONS
 	private void Reset(bool isTimeout = false){
+		StopAllCoroutines();
 		isFeverActive = false;
 		hasCrashedBlock = false;
 		N_crashCountForFeverMode = 0;
