@@ -11,6 +11,7 @@ using System.Net.Json;
 using System.Xml;
 using System.Threading;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 public class VSManager : MonoBehaviour
@@ -72,6 +73,32 @@ public class VSManager : MonoBehaviour
 		private InvitationReceivedDelegate invitationDelegate;
 		private BinaryFormatter formatter;
 		private Thread workerThread;
+	
+		private sealed class PacketBinder : SerializationBinder
+		{
+				public override Type BindToType(string assemblyName, string typeName)
+				{
+						Type type = Type.GetType(typeName + ", " + assemblyName, false);
+						if (type == null || !IsAllowed(type))
+						{
+								throw new SerializationException("Unexpected packet type: " + typeName);
+						}
+						return type;
+				}
+	
+				private static bool IsAllowed(Type type)
+				{
+						if (type.IsArray)
+						{
+								return IsAllowed(type.GetElementType());
+						}
+						if (type.IsGenericType)
+						{
+								return type.GetGenericTypeDefinition() == typeof(List<>) && IsAllowed(type.GetGenericArguments()[0]);
+						}
+						return type.IsPrimitive || type == typeof(string) || type == typeof(object) || type == typeof(Hashtable) || type.Assembly == typeof(BlockInfo.VSTypeBlockInfo).Assembly;
+				}
+		}
 	
 		public bool IsInvitationAccepted
 		{
@@ -1013,7 +1040,7 @@ public class VSManager : MonoBehaviour
 				case 3:
 						break;
 				case 4:
-						this.formatter = new BinaryFormatter();
+						this.formatter = new BinaryFormatter { Binder = new PacketBinder() };
 						using (MemoryStream stream = new MemoryStream(e.Payload))
 						{
 								List<int[]> startMotionList = (List<int[]>)this.formatter.Deserialize(stream);
@@ -1022,7 +1049,7 @@ public class VSManager : MonoBehaviour
 						}
 						break;
 				case 5:
-						this.formatter = new BinaryFormatter();
+						this.formatter = new BinaryFormatter { Binder = new PacketBinder() };
 						using (MemoryStream stream = new MemoryStream(e.Payload))
 						{
 								Hashtable hashtable = (Hashtable)this.formatter.Deserialize(stream);
@@ -1032,7 +1059,7 @@ public class VSManager : MonoBehaviour
 						}
 						break;
 				case 6:
-						this.formatter = new BinaryFormatter();
+						this.formatter = new BinaryFormatter { Binder = new PacketBinder() };
 						using (MemoryStream stream = new MemoryStream(e.Payload))
 						{
 								Hashtable hashtable = (Hashtable)this.formatter.Deserialize(stream);
@@ -1048,7 +1075,7 @@ public class VSManager : MonoBehaviour
 						VSBlockManager.Instance.SameBlockToIceDisp(VSBlockManager.Instance.Blocks[BitConverter.ToInt32(e.Payload, 0)], false);
 						break;
 				case 10:
-						this.formatter = new BinaryFormatter();
+						this.formatter = new BinaryFormatter { Binder = new PacketBinder() };
 						using (MemoryStream stream = new MemoryStream(e.Payload))
 						{
 								Hashtable hashtable = (Hashtable)this.formatter.Deserialize(stream);
@@ -1069,7 +1096,7 @@ public class VSManager : MonoBehaviour
 						VSFeverControl.Instance.ApplyFeverMode(false, false);
 						break;
 				case 15:
-						this.formatter = new BinaryFormatter();
+						this.formatter = new BinaryFormatter { Binder = new PacketBinder() };
 						using (MemoryStream stream = new MemoryStream(e.Payload))
 						{
 								Hashtable hashtable = (Hashtable)this.formatter.Deserialize(stream);
@@ -1079,7 +1106,7 @@ public class VSManager : MonoBehaviour
 						}
 						break;
 				case 16:
-						this.formatter = new BinaryFormatter();
+						this.formatter = new BinaryFormatter { Binder = new PacketBinder() };
 						using (MemoryStream stream = new MemoryStream(e.Payload))
 						{
 								Hashtable hashtable = (Hashtable)this.formatter.Deserialize(stream);
@@ -1089,7 +1116,7 @@ public class VSManager : MonoBehaviour
 						}
 						break;
 				case 20:
-						this.formatter = new BinaryFormatter();
+						this.formatter = new BinaryFormatter { Binder = new PacketBinder() };
 						using (MemoryStream stream = new MemoryStream(e.Payload))
 						{
 								Hashtable hashtable = (Hashtable)this.formatter.Deserialize(stream);
@@ -1098,7 +1125,7 @@ public class VSManager : MonoBehaviour
 						}
 						break;
 				case 22:
-						this.formatter = new BinaryFormatter();
+						this.formatter = new BinaryFormatter { Binder = new PacketBinder() };
 						using (MemoryStream stream = new MemoryStream(e.Payload))
 						{
 								Hashtable hashtable = (Hashtable)this.formatter.Deserialize(stream);
@@ -1133,7 +1160,7 @@ public class VSManager : MonoBehaviour
 						}
 						break;
 				case 101:
-						this.formatter = new BinaryFormatter();
+						this.formatter = new BinaryFormatter { Binder = new PacketBinder() };
 						using (MemoryStream stream = new MemoryStream(e.Payload))
 						{
 								string text = (string)this.formatter.Deserialize(stream);
@@ -1141,7 +1168,7 @@ public class VSManager : MonoBehaviour
 						}
 						break;
 				case 40:
-						this.formatter = new BinaryFormatter();
+						this.formatter = new BinaryFormatter { Binder = new PacketBinder() };
 						using (MemoryStream stream = new MemoryStream(e.Payload))
 						{
 								string winloseJson = (string)this.formatter.Deserialize(stream);
