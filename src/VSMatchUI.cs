@@ -140,7 +140,10 @@ public class VSMatchUI : MonoBehaviour
 			// The panel is only deactivated in the completion handler, after it has shrunk to
 			// zero.
 			LeanTween.scale(gameObject, Vector3.zero, moveSec).setEase(LeanTweenType.easeOutExpo).setOnComplete(OnCompleteLaunchHandlerAtVSMatchUI);
-			BackgroundSprite.gameObject.SetActive(false);
+			if(VSManager.Instance.readyPanel.IsOpen == false)
+			{
+				BackgroundSprite.gameObject.SetActive(false);
+			}
 		}
 	}
 
