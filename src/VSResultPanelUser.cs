@@ -51,6 +51,7 @@ public class VSResultPanelUser : MonoBehaviour {
 		
 		// The avatar stays hidden until UpdateUserInfo supplies this match's data.
 		AvatarTexture.gameObject.SetActive(false);
+		AvatarTexture.mainTexture = null;
 		
 		PlayerNameLabel.text = string.Empty;
 		ScoreLabel.text = string.Empty;
