@@ -113,6 +113,10 @@ public class VSUserUI : MonoBehaviour {
 			AvatarTexture.mainTexture = tex;
 			LeanTween.cancel(AvatarSprite.gameObject);
 			LeanTween.value(AvatarSprite.gameObject,AlphaCondition, 1.0f, 0.0f, 0.4f);
+		} else {
+			AvatarTexture.mainTexture = null;
+			LeanTween.cancel(AvatarSprite.gameObject);
+			AvatarSprite.alpha = 1.0f;
 		}
 		// Stops a pending lead fade that would otherwise undo the reset alpha of 0.
 		LeanTween.cancel(ContentRoot);
