@@ -334,6 +334,10 @@ public class ViewList : EventDispatcher ,IListView{
 			
 			item.gameObject.SetActive(false);
 		}
+		if(ItemVec.Count == 0 && count == 0){
+			this.ChangeListState(ListState.Idle) ;
+			DispatchEvent( new GameEvent(  CuePointChangedEvent.InitSlideComplete )) ;
+		}
 				
 		if(ItemVec.Count == 0){
 			yield break;
@@ -692,7 +696,7 @@ public class ViewList : EventDispatcher ,IListView{
 		this.isKeyFocus = isKeyFocus;
 		if(this.isKeyFocus){
 			//最初の値をセット
-			this.SelectedIndex = (int) this.TargetCuePoint ;
+			this.SelectedIndex = Mathf.Max(0, (int) -this.TargetCuePoint) * ( Orientation == ListOrientation.Vertical ? ColumnCount : RowCount ) ;
 		}else{
 			this.SelectedIndex = -1 ;
 		}
