@@ -1012,10 +1012,10 @@ public partial class BlockItemManager : EventDispatcher, IFeverHost
     #region p_Event
     void AddEvent()
     {
-        GameObjectHelper.MakeEventDelegate(this, RollbackItemButton, "OnClickItemBtnHandler", RollbackItemButton.it_buttonTag);//undo
-        GameObjectHelper.MakeEventDelegate(this, RemoveDisturbButton, "OnClickItemBtnHandler", RemoveDisturbButton.it_buttonTag);//방해블럭
-        GameObjectHelper.MakeEventDelegate(this, ShuffleItemButton, "OnClickItemBtnHandler", ShuffleItemButton.it_buttonTag);//블럭섞기
-        GameObjectHelper.MakeEventDelegate(this, RemoveTwoLineButton, "OnClickItemBtnHandler", RemoveTwoLineButton.it_buttonTag);//줄지우기
+        GameObjectHelper.MakeEventDelegate(this, RollbackItemButton, "OnClickItemBtnHandler", RollbackItemButton.onClick);//undo
+        GameObjectHelper.MakeEventDelegate(this, RemoveDisturbButton, "OnClickItemBtnHandler", RemoveDisturbButton.onClick);//방해블럭
+        GameObjectHelper.MakeEventDelegate(this, ShuffleItemButton, "OnClickItemBtnHandler", ShuffleItemButton.onClick);//블럭섞기
+        GameObjectHelper.MakeEventDelegate(this, RemoveTwoLineButton, "OnClickItemBtnHandler", RemoveTwoLineButton.onClick);//줄지우기
 
         MainPanelScript.Instance.AddEventListener(GameStateEvent.ChangeGameStateEventName, this.gameObject, "ChangeGameStateHandlerAtItemManager", 0, false, this.GetType().Name);
         UITopPanel.Instance.AddEventListener(UITopPanel.AddScoreEventName, gameObject, "OnAddScoreEventHandlerAtBlockItem");//점수증가

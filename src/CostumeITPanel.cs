@@ -127,7 +127,7 @@ public class CollectionListItem : ViewListItem
 	
 	private void AddEvent()
 	{
-		GameObjectHelper.MakeEventDelegate( this, RewardButton, "OnClickRewardBtnHandler" , RewardButton.mouseOrTouchEventLevel );
+		GameObjectHelper.MakeEventDelegate( this, RewardButton, "OnClickRewardBtnHandler" , RewardButton.onClick );
 	}
 	
 	public void UpdateCollectionOneList( int listIndex )

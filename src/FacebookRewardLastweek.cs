@@ -194,7 +194,7 @@ public class FacebookRewardLastweek : MonoBehaviour {
     }
     void AddEvent() {
 
-        GameObjectHelper.MakeEventDelegate(this , this.ConfirmButton , "OnClickBtnHandler" , this.ConfirmButton.curDeltaPos);
+        GameObjectHelper.MakeEventDelegate(this , this.ConfirmButton , "OnClickBtnHandler" , this.ConfirmButton.onClick);
 
     }
     void OnCompleteLaunchHandlerAtrewardRank() {

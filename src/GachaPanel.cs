@@ -98,7 +98,7 @@ public class GachaPanel : MonoBehaviour
 		{
 			mbIsShaking = false;
 			mbIsGacha = false;
-			CloseButton.OnEnableButton = true;
+			CloseButton.isEnabled = true;
 
 			gameObject.SetActive (true);
 			
@@ -172,7 +172,7 @@ public class GachaPanel : MonoBehaviour
 	void StartGacha ()
 	{
 		PlayButton.gameObject.SetActive (true);
-		if (PlayButton.OnEnableButton) 
+		if (PlayButton.isEnabled) 
 		{
 			PlayButton.transform.GetComponent<GarronixElasticScale> ().PlayButtonAni();
 		}
@@ -451,7 +451,7 @@ public class GachaPanel : MonoBehaviour
 		// Enabled only with enough currency and no draw running; -1 means read the current
 		// balance.
 		bool bActiveBtn = _nJellyCnt >= GachaCost && !mbIsGacha;
-		PlayButton.OnEnableButton = bActiveBtn;
+		PlayButton.isEnabled = bActiveBtn;
 		PriceLabel.EnableColor = bActiveBtn ? 1f : 0.5f;
 		return bActiveBtn;
 	}
@@ -521,10 +521,10 @@ public class GachaPanel : MonoBehaviour
 		yield return new WaitForSeconds (2f);
 		mbIsGacha = false;
 		PlayButton.gameObject.SetActive (true);
-		CloseButton.OnEnableButton = true;
+		CloseButton.isEnabled = true;
 		UpdatePlayBtnState ();
 		GarronixElasticScale playBtnScale = PlayButton.transform.GetComponent<GarronixElasticScale> ();
-		if (PlayButton.OnEnableButton)
+		if (PlayButton.isEnabled)
 		{
 			playBtnScale.PlayButtonAni ();
 		}
@@ -540,7 +540,7 @@ public class GachaPanel : MonoBehaviour
 	{
 		// A close request is refused while the close button is disabled, which keeps the panel
 		// open for the whole draw.
-		if (_bOnCloseRequest && !CloseButton.OnEnableButton) return false;
+		if (_bOnCloseRequest && !CloseButton.isEnabled) return false;
 
 		LaunchPanel (false);
 		return true;
@@ -551,13 +551,13 @@ public class GachaPanel : MonoBehaviour
 	private void AddEvent()
 	{
 
-		GameObjectHelper.MakeEventDelegate(this, CloseButton, "OnClickBtnHandlerAtGachaPanel", CloseButton.Param);
-		GameObjectHelper.MakeEventDelegate(this, PlayButton, "OnClickBtnHandlerAtGachaPanel", PlayButton.Param);
+		GameObjectHelper.MakeEventDelegate(this, CloseButton, "OnClickBtnHandlerAtGachaPanel", CloseButton.onClick);
+		GameObjectHelper.MakeEventDelegate(this, PlayButton, "OnClickBtnHandlerAtGachaPanel", PlayButton.onClick);
 		
 		PlayerSettings.GetInstance().AddEventListener(PlayerSettings.JellyDataChangedEventName, gameObject, "OnChangeJelatinDataHandler");
 		Ball.AddEventListener(AnimationEventListener.DispatchEventName, gameObject, "OnComeoutGachaBallHandler");
 		
-		GameObjectHelper.MakeEventDelegate(this, CollectionItem.RewardButton, "OnClickBtnHandlerAtGachaPanel", CollectionItem.RewardButton.Param);
+		GameObjectHelper.MakeEventDelegate(this, CollectionItem.RewardButton, "OnClickBtnHandlerAtGachaPanel", CollectionItem.RewardButton.onClick);
 	}
 	
 	private void OnClickBtnHandlerAtGachaPanel(UIWidgetContainer _evtTarget)
@@ -570,8 +570,8 @@ public class GachaPanel : MonoBehaviour
 		{
 			// Disables both buttons before the shake starts so a second tap cannot start another
 			// draw or close mid-draw.
-			PlayButton.OnEnableButton = false;
-			CloseButton.OnEnableButton = false;
+			PlayButton.isEnabled = false;
+			CloseButton.isEnabled = false;
 			PriceLabel.EnableColor = 0.5f;
 			
 			StartCoroutine (ShakeGachaBall ());

@@ -228,7 +228,7 @@ public class RewardAdverBtn : MonoBehaviour
     }
     private void AddEvent()
     {
-        GameObjectHelper.MakeEventDelegate(this, rewardButton, "OnClickBtnHandler", rewardButton.EventHandle);
+        GameObjectHelper.MakeEventDelegate(this, rewardButton, "OnClickBtnHandler", rewardButton.onClick);
     }
     private void OnClickBtnHandler(UIWidgetContainer go)
     {

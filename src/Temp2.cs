@@ -137,10 +137,10 @@ public class Temp2 : MonoBehaviour
 
     private void AddEvent()
     {
-        GameObjectHelper.MakeEventDelegate(this, PathButton, "OnClickBtnHandler", PathButton.tweenTarget);
-        GameObjectHelper.MakeEventDelegate(this, SecondButton, "OnClickBtnHandler", SecondButton.tweenTarget);
-        GameObjectHelper.MakeEventDelegate(this, ThirdButton, "OnClickBtnHandler", ThirdButton.tweenTarget);
-        GameObjectHelper.MakeEventDelegate(this, FourthButton, "OnClickBtnHandler", FourthButton.tweenTarget);
+        GameObjectHelper.MakeEventDelegate(this, PathButton, "OnClickBtnHandler", PathButton.onClick);
+        GameObjectHelper.MakeEventDelegate(this, SecondButton, "OnClickBtnHandler", SecondButton.onClick);
+        GameObjectHelper.MakeEventDelegate(this, ThirdButton, "OnClickBtnHandler", ThirdButton.onClick);
+        GameObjectHelper.MakeEventDelegate(this, FourthButton, "OnClickBtnHandler", FourthButton.onClick);
     }
 
     private void TestLeanTween()

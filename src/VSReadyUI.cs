@@ -195,13 +195,13 @@ public class VSReadyUI : MonoBehaviour
 
 	void AddEvent()
 	{
-		GameObjectHelper.MakeEventDelegate( this, this.BackButton, "OnClickBtnAtVSReadyUI", this.BackButton.BtnPressHandler);
-		GameObjectHelper.MakeEventDelegate( this, this.WorldVsButton, "OnClickBtnAtVSReadyUI", this.WorldVsButton.BtnPressHandler);
-		GameObjectHelper.MakeEventDelegate( this, this.FriendVsButton, "OnClickBtnAtVSReadyUI", this.FriendVsButton.BtnPressHandler);
-		GameObjectHelper.MakeEventDelegate( this, this.IntroButton, "OnClickBtnAtVSReadyUI", this.IntroButton.BtnPressHandler);
+		GameObjectHelper.MakeEventDelegate( this, this.BackButton, "OnClickBtnAtVSReadyUI", this.BackButton.onClick);
+		GameObjectHelper.MakeEventDelegate( this, this.WorldVsButton, "OnClickBtnAtVSReadyUI", this.WorldVsButton.onClick);
+		GameObjectHelper.MakeEventDelegate( this, this.FriendVsButton, "OnClickBtnAtVSReadyUI", this.FriendVsButton.onClick);
+		GameObjectHelper.MakeEventDelegate( this, this.IntroButton, "OnClickBtnAtVSReadyUI", this.IntroButton.onClick);
 
         GlobalConfig.GetInstance().AddEventListener( GlobalConfig.PayCoinEventName, this.gameObject, "OnCompletePayCoinHandlerAtReadyUI", 0, false);
-		GameObjectHelper.MakeEventDelegate( this, this.CoinDisplay.button, "OnClickBtnAtVSReadyUI", this.CoinDisplay.button.BtnPressHandler);
+		GameObjectHelper.MakeEventDelegate( this, this.CoinDisplay.button, "OnClickBtnAtVSReadyUI", this.CoinDisplay.button.onClick);
 	}
 
 	#region=====PROCESSING

@@ -35,16 +35,6 @@ public class UIButton : UIWidgetContainer
         }
     }
 
-    // Plain spellings callers use for the click list and for isEnabled.
-    public List<EventDelegate> tweenTarget { get { return onClick; } }
-    public List<EventDelegate> curDeltaPos { get { return onClick; } }
-    public List<EventDelegate> Param { get { return onClick; } }
-    public List<EventDelegate> BtnPressHandler { get { return onClick; } }
-    public List<EventDelegate> it_buttonTag { get { return onClick; } }
-    public List<EventDelegate> EventHandle { get { return onClick; } }
-    public List<EventDelegate> mouseOrTouchEventLevel { get { return onClick; } }
-    public bool OnEnableButton { get { return isEnabled; } set { isEnabled = value; } }
-
     void OnClick()
     {
         if (enabled && isEnabled) EventDelegate.Execute(onClick);
