@@ -55,12 +55,12 @@ public class BuyGoldPanel : EventDispatcher
 			}));
 			TitleLabel.text = LocalizeModule.GetValue("GoldShop", "GoldShop");
 			Font myFont = LocalizeModule.GetInstance().DefaultFont;
-			TitleLabel.ambientFont = myFont;
+			TitleLabel.trueTypeFont = myFont;
 			// Indexes BonusLabels by buyGoldInfo.Count, so the config may not list more packs than
 			// there are labels.
 			for (int i = 0, count = buyGoldInfo.Count; i < count; i++)
 			{
-				BonusLabels[i].ambientFont = myFont;
+				BonusLabels[i].trueTypeFont = myFont;
 			}
 		}
 		else

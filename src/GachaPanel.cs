@@ -53,7 +53,7 @@ public class GachaPanel : MonoBehaviour
 	
 	void SetInit()
 	{
-		PriceLabel.textstr = System.Convert.ToString(GachaCost);
+		PriceLabel.text = System.Convert.ToString(GachaCost);
 
 		mBalls = PanelRoot.transform.Find ("BodyArea/balls").GetComponentsInChildren<Rigidbody2D> ();
 		mBallScripts = new GachaBall[mBalls.Length];
@@ -452,7 +452,7 @@ public class GachaPanel : MonoBehaviour
 		// balance.
 		bool bActiveBtn = _nJellyCnt >= GachaCost && !mbIsGacha;
 		PlayButton.isEnabled = bActiveBtn;
-		PriceLabel.EnableColor = bActiveBtn ? 1f : 0.5f;
+		PriceLabel.alpha = bActiveBtn ? 1f : 0.5f;
 		return bActiveBtn;
 	}
 	
@@ -572,7 +572,7 @@ public class GachaPanel : MonoBehaviour
 			// draw or close mid-draw.
 			PlayButton.isEnabled = false;
 			CloseButton.isEnabled = false;
-			PriceLabel.EnableColor = 0.5f;
+			PriceLabel.alpha = 0.5f;
 			
 			StartCoroutine (ShakeGachaBall ());
 			// Deducting the cost fires the balance-changed event, which refreshes the display and

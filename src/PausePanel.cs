@@ -29,19 +29,19 @@ public class PausePanel : MonoBehaviour
 		BackgroundSprite.mAlignVerticalOffset = LayoutManager.UiScreenHeight;
 		if(LocalizeModule.GetInstance ().IsChineseSystem)
 		{
-			TitleLabel.textString = LocalizeModule.GetValue("Pause", "Pause");
-			TitleLabel.fontData = LocalizeModule.GetInstance ().DefaultFont;
+			TitleLabel.text = LocalizeModule.GetValue("Pause", "Pause");
+			TitleLabel.trueTypeFont = LocalizeModule.GetInstance ().DefaultFont;
 		}
 		if(LocalizeModule.GetInstance ().IsChineseSystem)
 		{
 			LocalizeModule localize = LocalizeModule.GetInstance ();
 			UILabel uilabel;
 			uilabel = ResumeButton.transform.Find ("label").GetComponent<UILabel> ();
-			uilabel.textString = LocalizeModule.GetValue ("Resume", "Resume");
-			uilabel.fontData = localize.DefaultFont;
+			uilabel.text = LocalizeModule.GetValue ("Resume", "Resume");
+			uilabel.trueTypeFont = localize.DefaultFont;
 			uilabel = MainMenuButton.transform.Find ("label").GetComponent<UILabel> ();
-			uilabel.textString = LocalizeModule.GetValue ("Main", "Main");
-			uilabel.fontData = localize.DefaultFont;
+			uilabel.text = LocalizeModule.GetValue ("Main", "Main");
+			uilabel.trueTypeFont = localize.DefaultFont;
 		}
 	}
 	
@@ -117,10 +117,10 @@ public class PausePanel : MonoBehaviour
 			
 			string sound_key = state ? "On" : "Off";
 			UILabel label = click_btn.transform.Find ("label").GetComponent<UILabel> ();
-			label.textString = LocalizeModule.GetValue ( sound_key, sound_key);
+			label.text = LocalizeModule.GetValue ( sound_key, sound_key);
 			if(LocalizeModule.GetInstance ().IsChineseSystem)
 			{
-				label.fontData = LocalizeModule.GetInstance ().DefaultFont;
+				label.trueTypeFont = LocalizeModule.GetInstance ().DefaultFont;
 			}
 		}
 	}

@@ -106,7 +106,7 @@ public class TutorialMessageBox : MonoBehaviour {
         UILayer = 1 << LayerMask.NameToLayer("NGUILayer");
 
         if (LocalizeModule.GetInstance().IsChineseSystem) {
-            MessageLabel.TrueTypeFont = LocalizeModule.GetInstance().DefaultFont;
+            MessageLabel.trueTypeFont = LocalizeModule.GetInstance().DefaultFont;
         }
     }
 
@@ -166,22 +166,22 @@ public class TutorialMessageBox : MonoBehaviour {
 
         MessageLabel.gameObject.SetActive(true);
         // 텍스트를 넣어 총 넓이를 구한 다음 배경 이미지의 스케일을 조정해준다
-        MessageLabel._htmlEncode = UILabel.Overflow.ResizeFreely;
-        MessageLabel.TextString = STR_MSG.Trim();
-        if (MessageLabel.Width > LABEL_MAX_WIDTH) {
-            MessageLabel._htmlEncode = UILabel.Overflow.ResizeHeight;
-            MessageLabel.Width = LABEL_MAX_WIDTH;
+        MessageLabel.overflowMethod = UILabel.Overflow.ResizeFreely;
+        MessageLabel.text = STR_MSG.Trim();
+        if (MessageLabel.width > LABEL_MAX_WIDTH) {
+            MessageLabel.overflowMethod = UILabel.Overflow.ResizeHeight;
+            MessageLabel.width = LABEL_MAX_WIDTH;
         }
         Vector3 msgAreaWidget = WidgetBounds.CalculateRelativeWidgetBounds(MessageLabel.transform).size;
         // If the measured height is zero, the font size is used instead, so the background never
         // collapses to 80.
         int msgLength = (int)msgAreaWidget.y != 0 ? (int)msgAreaWidget.y : MessageLabel._fontSize;
 
-        MessageLabel.transform.localPosition = Vector3.right * (-MessageLabel.Width * 0.5f);
+        MessageLabel.transform.localPosition = Vector3.right * (-MessageLabel.width * 0.5f);
         // The background is 80 units taller than the text and at least 70% of the screen wide, or
         // the label width plus 120 if that is wider.
         BackgroundSprite._fontSize = msgLength + 80;
-        BackgroundSprite.Width = Mathf.Max(MSGBG_MIN_WIDTH, (int)(MessageLabel.Width + 120));
+        BackgroundSprite.width = Mathf.Max(MSGBG_MIN_WIDTH, (int)(MessageLabel.width + 120));
 
         CharacterSprite.gameObject.SetActive(true);
         CharacterSprite.transform.localPosition = new Vector3(0, BackgroundSprite._fontSize * 0.5f + 68, 0);
@@ -211,7 +211,7 @@ public class TutorialMessageBox : MonoBehaviour {
         _onClickEvtParam = (arrEvtParam != null && arrEvtParam.Length > 0) ? arrEvtParam[0] : null;
 
         if (exceptCancel) {
-            ClickHandRoot.localPosition = Vector3.down * (BackgroundSprite._fontSize * 0.5f - 50) + Vector3.right * (BackgroundSprite.Width * 0.5f - 15);
+            ClickHandRoot.localPosition = Vector3.down * (BackgroundSprite._fontSize * 0.5f - 50) + Vector3.right * (BackgroundSprite.width * 0.5f - 15);
             StartCoroutine("ShowClickHandIndicate", 1.5f);
         }
 
@@ -306,7 +306,7 @@ public class TutorialMessageBox : MonoBehaviour {
             // The first frame is held for 0.7 to 1.8 seconds, and the second frame shows for 0.2
             // seconds.
             wait = showFrame ? UnityEngine.Random.Range(0.2F, 1.3F) + 0.5F : 0.2F;
-            CharacterSprite._spriteName = showFrame ? "TutorialCharac" : "TutorialCharac1";
+            CharacterSprite.spriteName = showFrame ? "TutorialCharac" : "TutorialCharac1";
             yield return new WaitForSeconds(wait);
 
             showFrame = !showFrame;

@@ -24,9 +24,6 @@ public class UIWidget : MonoBehaviour
         set { Color c = color; c.a = value; color = c; }
     }
 
-    // Plain spelling some callers use for width.
-    public int Width { get { return width; } set { width = value; } }
-
     // Sizes come from the art, which is not here: the size stays as set.
     public void MakePixelPerfect() { }
 }
@@ -54,8 +51,6 @@ public class UILabel : UIWidget
     public bool hasShadow;
     public bool isStaticWidth;
     public bool _hasKeyWordParsing;
-    public Overflow _htmlEncode;
-    public float EnableColor;
 
     public string DHOKCLIBBPF { get { return text; } set { text = value; } }
     public Font OBCMGAGLJNH;
@@ -63,14 +58,8 @@ public class UILabel : UIWidget
     public int FCDMHINBDGE;
     public NFKECNJMFKH JBEOIHOEBEE;
 
-    // Plain spellings callers use for text, font and font size.
-    public string TextString { get { return text; } set { text = value; } }
-    public string textString { get { return text; } set { text = value; } }
-    public string textstr { get { return text; } set { text = value; } }
+    // Plain spellings callers use for the font and the font size.
     public Font font { get { return trueTypeFont; } set { trueTypeFont = value; } }
-    public Font TrueTypeFont { get { return trueTypeFont; } set { trueTypeFont = value; } }
-    public Font fontData { get { return trueTypeFont; } set { trueTypeFont = value; } }
-    public Font ambientFont { get { return trueTypeFont; } set { trueTypeFont = value; } }
     public int _fontSize { get { return fontSize; } set { fontSize = value; } }
 
     // Either kind of font: a Font or a UIFont.
@@ -88,9 +77,6 @@ public class UISprite : UIWidget
     public int _fontSize;
     public int mAlignHorizontalOffset;
     public int mAlignVerticalOffset;
-
-    // Plain spelling a caller uses for spriteName.
-    public string _spriteName { get { return spriteName; } set { spriteName = value; } }
 }
 
 public class UITexture : UIWidget
