@@ -1721,7 +1721,7 @@ public class BlockManager : EventDispatcher, IFeverHost
 						// three different types. The draw needs ratio * tileLen >=
 						// newMakeBlockCount.
 						for (int i = 0; i < ratio; i++) {
-								typePool.AddRange (UniLinqEnumerable.Range (0, tileLen).ToList ());
+								typePool.AddRange (Enumerable.Range (0, tileLen).ToList ());
 						}
 						
 						for (int x = 0; x < newMakeBlockCount; x++) {
@@ -1761,10 +1761,10 @@ public class BlockManager : EventDispatcher, IFeverHost
 						List<BlockInfo[]> groupArrays = new List<BlockInfo[]> ();
 						int i;
 						for (i=0; i<groups.Count; i++) {
-								groupArrays.Add (UniLinqEnumerable.ToArray (groups [i]));
+								groupArrays.Add (Enumerable.ToArray (groups [i]));
 						}
 			  
-						int crashCount = UniLinqEnumerable.Sum (groupArrays, g => g.Length);
+						int crashCount = Enumerable.Sum (groupArrays, g => g.Length);
 						BlockCrashEvent crashEvent = new BlockCrashEvent (
 								BlockCrashEvent.JJAFGEJEOLH,
 								crashCount,
@@ -2084,7 +2084,7 @@ public class BlockManager : EventDispatcher, IFeverHost
 						(a, b) => -(a.Blocks.Count.CompareTo (b.Blocks.Count))
 				);
 				
-				CrashGroupCandidate best = UniLinqEnumerable.First (candidates);
+				CrashGroupCandidate best = Enumerable.First (candidates);
 				removeBlocks = new List<BlockInfo> ();
 		
 				if (best.Blocks.Count == 0)
@@ -2906,7 +2906,7 @@ public class BlockManager : EventDispatcher, IFeverHost
 				if (!GlobalConfig.GetInstance ().TutorialDone && TutorialManager.isTutorialActive)
 						return TutorialManager.Instance.GetShowForceAry ();
 				
-				List<int> indexPool = UniLinqEnumerable.Range (0, columnCount * columnCount).ToList ();
+				List<int> indexPool = Enumerable.Range (0, columnCount * columnCount).ToList ();
 				List<int[]> result = new List<int[]> ();
 				
 				int tileLen = MainPanelScript.Instance.PlayGuide.GetBlockTileLen ();

@@ -50,7 +50,7 @@ public class BuyGoldPanel : EventDispatcher
 			bonus.Add(300);
 			bonus.Add(2500);
 			bonus.Add(0);
-			bonusTexts = UniLinqEnumerable.ToArray<string>(UniLinqEnumerable.Select<int, string>(bonus, (amount) => {
+			bonusTexts = Enumerable.ToArray<string>(Enumerable.Select<int, string>(bonus, (amount) => {
 			return string.Format("{0} {1}", amount, coinWord);
 			}));
 			TitleLabel.text = LocalizeModule.GetValue("GoldShop", "GoldShop");

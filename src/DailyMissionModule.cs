@@ -134,8 +134,8 @@ public class DailyMissionModule : MonoBehaviour
 			{//업데이트 데이타 XML 문서가 null이 아닐 시
 				this.DataXml.LoadXml(UpdateModule.GetInstance().MissionInfoXml);
 				
-				okDailyMissionReward = UniLinq.UniLinqEnumerable.ToArray(UniLinq.UniLinqEnumerable.Select((this.DataXml.SelectSingleNode("/Data/DailyMission").Attributes["rewardGold"].Value).Split(new char[]{'/'}), value => Convert.ToInt32(value)));
-				okDailyMissionBonusReward = UniLinq.UniLinqEnumerable.ToArray(UniLinq.UniLinqEnumerable.Select((this.DataXml.SelectSingleNode("/Data/DailyMission").Attributes["topRewardGold"].Value).Split(new char[]{'/'}), value => Convert.ToInt32(value)));
+				okDailyMissionReward = UniLinq.Enumerable.ToArray(UniLinq.Enumerable.Select((this.DataXml.SelectSingleNode("/Data/DailyMission").Attributes["rewardGold"].Value).Split(new char[]{'/'}), value => Convert.ToInt32(value)));
+				okDailyMissionBonusReward = UniLinq.Enumerable.ToArray(UniLinq.Enumerable.Select((this.DataXml.SelectSingleNode("/Data/DailyMission").Attributes["topRewardGold"].Value).Split(new char[]{'/'}), value => Convert.ToInt32(value)));
 			
 				topDailyMissionListData = new PlayMissionModule.MissionListData(this.DataXml.SelectSingleNode("/Data/DailyMission/List[@dailyType='" + (-1) + "']"), LocalizeModule.Instance.LocalizeDocument.SelectSingleNode("/Data/Mission/DailyMission/List[@dailyType='" + (-1) + "']"));
 				this.topDailyMissionListData.SelectedPlayMission(0);
@@ -283,7 +283,7 @@ public class DailyMissionModule : MonoBehaviour
 			while(temp == this.oldSubRnd3); this.oldSubRnd3 = rnd;			
 			curDailyMissionList.Add(gemMissionListData[this.oldSubRnd3]);
 			
-			int[] rewardSrc = UniLinq.UniLinqEnumerable.ToArray(UniLinq.UniLinqEnumerable.Range(0, 3));
+			int[] rewardSrc = UniLinq.Enumerable.ToArray(UniLinq.Enumerable.Range(0, 3));
 			
 			ArrayHelper.ShuffleAry(rewardSrc);
 			
@@ -617,19 +617,19 @@ public class DailyMissionModule : MonoBehaviour
 		if(e.HIHBFJNFLDB > 0) this.IncreaseChkSubMission("combineCnt", e.HIHBFJNFLDB); //콤보 갯수 증가 수행.
 		
 		if(this.IsContainKeyMission("disturbCnt") == true) {//사용되는 키값만 체크
-			int i = UniLinq.UniLinqEnumerable.Sum(e.DABKOEILGMK, row => Array.FindAll(row, block => block.IsDisturbBlockBeforeExplorer()).Length);
+			int i = UniLinq.Enumerable.Sum(e.DABKOEILGMK, row => Array.FindAll(row, block => block.IsDisturbBlockBeforeExplorer()).Length);
 			if(i > 0) this.IncreaseChkSubMission("disturbCnt", i); //방해 블럭 터짐 갯수 증가 수행.
 		}
 		
 		if(this.IsContainKeyMission("specialCube") == true) {//사용되는 키값만 체크
-			int specialCubeCount = UniLinq.UniLinqEnumerable.Sum(e.DABKOEILGMK, row => Array.FindAll(row, block => !block.e_itemIndex.Equals(SpecialItemType.JKGKGBGBMFJ)).Length);
+			int specialCubeCount = UniLinq.Enumerable.Sum(e.DABKOEILGMK, row => Array.FindAll(row, block => !block.e_itemIndex.Equals(SpecialItemType.JKGKGBGBMFJ)).Length);
 			if(specialCubeCount > 0) this.IncreaseChkSubMission("specialCube", specialCubeCount);	
 		}		
 		
 		if(this.IsContainKeyMission("accCombo") && e.CIEDBGEBADL > 0) 
 			this.IncreaseChkSubMission("accCombo", e.CIEDBGEBADL);
 		if(this.IsContainKeyMission("4match")) {
-			int i = UniLinq.UniLinqEnumerable.Sum(e.DABKOEILGMK, row => row.Length < 4 ? 0 : 1);
+			int i = UniLinq.Enumerable.Sum(e.DABKOEILGMK, row => row.Length < 4 ? 0 : 1);
 			if(i > 0) this.IncreaseChkSubMission("4match", i);
 		}
 	}

@@ -118,7 +118,7 @@ public class FacebookCompetitionTarget : MonoBehaviour {
     private void UpdateCompetionTarget(int currentScore) {
 
         // Every RankedFriends entry must be a FriendScore, or this cast throws.
-        List<FriendScore>       friendList = UniLinq.UniLinqEnumerable.ToList (UniLinq.UniLinqEnumerable.Select (FacebookPanel.Instance.RankedFriends, (CollectionItemBase item ) => (FriendScore)item));
+        List<FriendScore>       friendList = UniLinq.Enumerable.ToList (UniLinq.Enumerable.Select (FacebookPanel.Instance.RankedFriends, (CollectionItemBase item ) => (FriendScore)item));
         FriendScore             target = null;
 
         List<FriendScore>       higherFriends = friendList.FindAll (delegate(FriendScore friend) {
@@ -126,7 +126,7 @@ public class FacebookCompetitionTarget : MonoBehaviour {
         });
 
         if( higherFriends != null && higherFriends.Count > 0 ) {
-            target = UniLinq.UniLinqEnumerable.First( UniLinq.UniLinqEnumerable.ToList( UniLinq.UniLinqEnumerable.OrderBy( higherFriends, (FriendScore friend)=>friend.Score ) ) );
+            target = UniLinq.Enumerable.First( UniLinq.Enumerable.ToList( UniLinq.Enumerable.OrderBy( higherFriends, (FriendScore friend)=>friend.Score ) ) );
         }
 
         // Nobody is ahead, so the player is shown as rank 1 with their own score. isTargetOpen is

@@ -47,7 +47,7 @@ public class IntroBlockAni : MonoBehaviour
         m_bInit = true;
         m_nTempBMove = 0;
         m_nPhase = 0;
-        m_aryRand = UniLinqEnumerable.Range(0, 5).ToList();
+        m_aryRand = Enumerable.Range(0, 5).ToList();
         m_vBlockInitScale = BlockContainer.transform.localScale;
 
         int dim = PlayerSettings.GetInstance().TileSize;

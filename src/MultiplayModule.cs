@@ -203,9 +203,9 @@ public class MultiplayModule : SimpleEventDispatcher, RealTimeMultiplayerListene
 
 				if (m_byteBuff.Length > 3)
 				{
-					byte[] reverseData = UniLinqEnumerable.ToArray<byte>(UniLinqEnumerable.Take<byte> (m_byteBuff, 4));
+					byte[] reverseData = Enumerable.ToArray<byte>(Enumerable.Take<byte> (m_byteBuff, 4));
 					m_packetType = BitConverter.ToInt32(reverseData,0);
-					m_byteBuff = UniLinqEnumerable.ToArray<byte>(UniLinqEnumerable.Skip<byte>(m_byteBuff , 4));
+					m_byteBuff = Enumerable.ToArray<byte>(Enumerable.Skip<byte>(m_byteBuff , 4));
 					m_parseStep = MultiplayModule.ParseStep.ReadLength;
 
 					this.ParsePacket (isReliable, senderId);
@@ -216,9 +216,9 @@ public class MultiplayModule : SimpleEventDispatcher, RealTimeMultiplayerListene
 
 				if (m_byteBuff.Length > 3)
 				{
-					byte[] reverseData = UniLinqEnumerable.ToArray<byte>(UniLinqEnumerable.Take<byte> (m_byteBuff, 4));
+					byte[] reverseData = Enumerable.ToArray<byte>(Enumerable.Take<byte> (m_byteBuff, 4));
 					m_packetLength = BitConverter.ToInt32(reverseData,0);
-					m_byteBuff = UniLinqEnumerable.ToArray<byte>(UniLinqEnumerable.Skip<byte>(m_byteBuff, 4));
+					m_byteBuff = Enumerable.ToArray<byte>(Enumerable.Skip<byte>(m_byteBuff, 4));
 					m_parseStep = MultiplayModule.ParseStep.ReadBody;
 
 					this.ParsePacket (isReliable, senderId);
@@ -229,11 +229,11 @@ public class MultiplayModule : SimpleEventDispatcher, RealTimeMultiplayerListene
 				if (m_byteBuff.Length >= m_packetLength)
 				{
 			
-					byte[] pdata = UniLinqEnumerable.ToArray<byte>(UniLinqEnumerable.Take<byte> (m_byteBuff, m_packetLength));
+					byte[] pdata = Enumerable.ToArray<byte>(Enumerable.Take<byte> (m_byteBuff, m_packetLength));
 
 					DispatchEvent(new DataResponseEvent
 					              (ReceiveRealtimeMsgEventName, isReliable, senderId, m_packetType, pdata));
-					m_byteBuff = UniLinqEnumerable.ToArray<byte>(UniLinqEnumerable.Skip<byte>(m_byteBuff, m_packetLength));
+					m_byteBuff = Enumerable.ToArray<byte>(Enumerable.Skip<byte>(m_byteBuff, m_packetLength));
 					m_parseStep = MultiplayModule.ParseStep.ReadType;
 
 				}

@@ -341,7 +341,7 @@ public class VSBlockManager : EventDispatcher
         for (int i = 0; i < count; i++) {
             if (typePool.Count == 0)
                 for (int r = 0; r < ratio; r++)
-                    typePool.AddRange(UniLinqEnumerable.Range(0, tileLen));
+                    typePool.AddRange(Enumerable.Range(0, tileLen));
 
             newBlockTypes[i] = typePool[Random.Range(0, typePool.Count)];
             typePool.Remove(newBlockTypes[i]);

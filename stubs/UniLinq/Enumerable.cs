@@ -1,4 +1,4 @@
-// Stand-in for UniLinq (namespace UniLinq, a LINQ for Unity): the UniLinqEnumerable methods that
+// Stand-in for UniLinq (namespace UniLinq, a LINQ for Unity): the Enumerable methods that
 // src calls, each handing on to System.Linq.Enumerable. OrderBy and OrderByDescending hand back
 // IOrderedEnumerable<T>, the ordered sequence type that src names.
 using System;
@@ -8,7 +8,7 @@ using Linq = System.Linq.Enumerable;
 
 namespace UniLinq
 {
-    public static class UniLinqEnumerable
+    public static class Enumerable
     {
         public static IEnumerable<int> Range(int start, int count) { return Linq.Range(start, count); }
 
@@ -34,12 +34,12 @@ namespace UniLinq
 
         public static IOrderedEnumerable<TSource> OrderBy<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
         {
-            return new OrderedHintResults<TSource>(Linq.OrderBy(source, keySelector));
+            return new OrderedEnumerable<TSource>(Linq.OrderBy(source, keySelector));
         }
 
         public static IOrderedEnumerable<TSource> OrderByDescending<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
         {
-            return new OrderedHintResults<TSource>(Linq.OrderByDescending(source, keySelector));
+            return new OrderedEnumerable<TSource>(Linq.OrderByDescending(source, keySelector));
         }
     }
 
@@ -48,11 +48,11 @@ namespace UniLinq
     {
     }
 
-    sealed class OrderedHintResults<T> : IOrderedEnumerable<T>
+    sealed class OrderedEnumerable<T> : IOrderedEnumerable<T>
     {
         readonly IEnumerable<T> items;
 
-        internal OrderedHintResults(IEnumerable<T> items) { this.items = items; }
+        internal OrderedEnumerable(IEnumerable<T> items) { this.items = items; }
 
         public IEnumerator<T> GetEnumerator() { return items.GetEnumerator(); }
 
