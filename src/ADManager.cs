@@ -80,15 +80,14 @@ public class ADManager : EventDispatcher
 		if( !Application.isEditor )
 		{
 			try{
-				string tmpStr = GlobalConfig.GetInstance().LocalPlayerName;
+				string tmpStr = GlobalConfig.GetInstance().AppVersion;
 				if(!string.IsNullOrEmpty(tmpStr))
 				{
 					this.VERSION_NAME = tmpStr ;
 					Debug.Log( string.Format("ADManager>SetStage  versionStr :{0}", VERSION_NAME) );
 				}
 
-				// Only the app name is passed as the version, so this overrides the default only
-				// when a player name is set.
+				// The app version from the native side overrides the default only when it is set.
 				advalueAdS					= new AdSdkClient (ADVERTISING_KEY, CHANNEL_NAME, VERSION_NAME);
 				
 				if( !Application.isEditor )

@@ -84,8 +84,8 @@ public class AndroidManagerScript : EventDispatcher
     void SetCurrentRevision(string s_receive)
     {
         string[] strArr = s_receive.Split('|');
-        GlobalConfig.GetInstance().LocalPlayerName = strArr[0];
-        GlobalConfig.GetInstance().SessionToken = strArr[1];
+        GlobalConfig.GetInstance().AppVersion = strArr[0];
+        GlobalConfig.GetInstance().AppPackage = strArr[1];
     }
 
     void ChkUpdateAPKToClient(string s_receive)

@@ -79,8 +79,8 @@ public class GlobalConfig : SimpleEventDispatcher {
 
 	public string PlayerIpAddress;
 
-	public string LocalPlayerName;
-	public string SessionToken;
+	public string AppVersion;
+	public string AppPackage;
 	private bool doneTutorial;
 
 	// 암호화

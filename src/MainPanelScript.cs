@@ -314,8 +314,8 @@ public class MainPanelScript : EventDispatcher
 
     private void GotoWriteReview(object sender)
     {
-        // The store page id comes from GlobalConfig's SessionToken.
-        string url = "https://play.google.com/store/apps/details?id=" + GlobalConfig.GetInstance().SessionToken;
+        // The store page id comes from GlobalConfig's AppPackage.
+        string url = "https://play.google.com/store/apps/details?id=" + GlobalConfig.GetInstance().AppPackage;
         // Set before leaving the app so that OnApplicationPause grants the reward on return.
         isWaitingReviewReward = true;
         Application.OpenURL(url);

@@ -136,7 +136,7 @@ public class SavePlayerDataModule : MonoBehaviour {
     
     
     AddJsonData("userID", PlayerSettings.GetInstance().UserName);
-    AddJsonData("revision", GlobalConfig.GetInstance().LocalPlayerName);
+    AddJsonData("revision", GlobalConfig.GetInstance().AppVersion);
     AddJsonData("continueGameFlag", MainPanelScript.Instance.ContinuePanel.ContinueUsed);
     // This is elapsed play time, not a clock time. The Hours field drops whole days, so 1 h 5 min
     // 3 s gives "01:05:03".

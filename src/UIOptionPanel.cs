@@ -67,7 +67,7 @@ public class UIOptionPanel : EventDispatcher
 		}
 
 		try{
-			InfoLabel.text = GlobalConfig.GetInstance().LocalPlayerName;
+			InfoLabel.text = GlobalConfig.GetInstance().AppVersion;
 		}catch(Exception ex){
 			Debug.Log("UIOptionPnael>SetINit Exception :"+ex.Message);
 		}

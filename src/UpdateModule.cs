@@ -158,7 +158,7 @@ public class UpdateModule : MonoBehaviour {
     /// </summary>
     public void ChkUpdateAPKVersion() {
         if( isPlayStore == true ) {
-            this.apkVersionUrl = GlobalConfig.ServerBaseUrl + "/store/apps/details?id=" + GlobalConfig.GetInstance().SessionToken;
+            this.apkVersionUrl = GlobalConfig.ServerBaseUrl + "/store/apps/details?id=" + GlobalConfig.GetInstance().AppPackage;
         } else {
             this.apkVersionUrl = this.versionCheckUrl;
         }
@@ -553,7 +553,7 @@ public class UpdateModule : MonoBehaviour {
 
             return version;
         } catch (Exception) {
-            return GlobalConfig.GetInstance().LocalPlayerName;
+            return GlobalConfig.GetInstance().AppVersion;
         }
     }
 
@@ -578,8 +578,8 @@ public class UpdateModule : MonoBehaviour {
                 ++i;
             }
 
-            int localVersion = StringUtil.ConvertVerToInt(GlobalConfig.GetInstance().LocalPlayerName, ".");
-            bool needUpdate = StringUtil.IsNeedUpdate(GlobalConfig.GetInstance().LocalPlayerName, serverVersion); //업데이트 필요
+            int localVersion = StringUtil.ConvertVerToInt(GlobalConfig.GetInstance().AppVersion, ".");
+            bool needUpdate = StringUtil.IsNeedUpdate(GlobalConfig.GetInstance().AppVersion, serverVersion); //업데이트 필요
             bool forceUpdate = false;
 
             if (needUpdate == true) {
@@ -587,7 +587,7 @@ public class UpdateModule : MonoBehaviour {
                 int j = 0, forceCount = forceUpdateVersions.Count;
 
                 while (j < forceCount) {
-                    if (!StringUtil.IsNeedUpdate(forceUpdateVersions[j], GlobalConfig.GetInstance().LocalPlayerName)) {
+                    if (!StringUtil.IsNeedUpdate(forceUpdateVersions[j], GlobalConfig.GetInstance().AppVersion)) {
                         forceUpdate = true; //강제 업데이트 필요
                         break;
                     }
@@ -612,7 +612,7 @@ public class UpdateModule : MonoBehaviour {
             string responseText = Encoding.UTF8.GetString( info.data );
 
             string serverVersion = this.GetServerVersion(responseText);
-            if (serverVersion.Equals(GlobalConfig.GetInstance().LocalPlayerName) == false) {
+            if (serverVersion.Equals(GlobalConfig.GetInstance().AppVersion) == false) {
 
                 this.LoadUpdateGuideFile( serverVersion, responseText );
             }
@@ -639,8 +639,8 @@ public class UpdateModule : MonoBehaviour {
                     ++i;
                 }
 
-                int localVersion = StringUtil.ConvertVerToInt(GlobalConfig.GetInstance().LocalPlayerName, ".");
-                bool needUpdate = StringUtil.IsNeedUpdate(GlobalConfig.GetInstance().LocalPlayerName, guideVersion); //업데이트 필요
+                int localVersion = StringUtil.ConvertVerToInt(GlobalConfig.GetInstance().AppVersion, ".");
+                bool needUpdate = StringUtil.IsNeedUpdate(GlobalConfig.GetInstance().AppVersion, guideVersion); //업데이트 필요
                 bool forceUpdate = false;
 
                 if (needUpdate == true) {
@@ -648,7 +648,7 @@ public class UpdateModule : MonoBehaviour {
                     int j = 0, forceCount = forceUpdateVersions.Count;
 
                     while (j < forceCount) {
-                        if (!StringUtil.IsNeedUpdate(forceUpdateVersions[j], GlobalConfig.GetInstance().LocalPlayerName)) {
+                        if (!StringUtil.IsNeedUpdate(forceUpdateVersions[j], GlobalConfig.GetInstance().AppVersion)) {
                             forceUpdate = true; //강제 업데이트 필요
                             break;
                         }

@@ -25,7 +25,7 @@ public class AndroidTests
     public void ANewerStoreVersionThanTheAppsOffersTheUpdateAndTheSameOneDoesNot()
     {
         Assert.Equal("Update", UpdatePopup("1.0.1").transform.Find("ConfirmButton/Label").GetComponent<UILabel>().text);
-        Assert.Equal("1.0.0", GlobalConfig.GetInstance().LocalPlayerName);
+        Assert.Equal("1.0.0", GlobalConfig.GetInstance().AppVersion);
         Assert.Null(UpdatePopup(Program.Revision.Split('|')[0]));
     }
 }
