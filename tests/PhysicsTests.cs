@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 16: the engine stand-in's physics in a challenge round. A tap raycasts to the block under
+// The engine stand-in's physics in a challenge round. A tap raycasts to the block under
 // the pointer; flying jellybeans count when their collider meets the top panel's icon.
 public class PhysicsTests
 {

@@ -43,7 +43,7 @@ public class RoundTests
         Assert.Equal(UITopPanel.Instance.Score, Score());
     }
 
-    // Issue 7: MainPanelScript's Start reaches the board, the items and the fever gauge; a crash
+    // MainPanelScript's Start reaches the board, the items and the fever gauge; a crash
     // that BlockManager dispatches reaches UITopPanel's score.
     [Fact]
     public void StartStateAndCrashEventsReachTheirHandlers()
@@ -80,7 +80,7 @@ public class RoundTests
         Assert.True(fever.IsFeverActive);
     }
 
-    // Issue 15: on an empty board three new blocks seldom match, so the placement help retries
+    // On an empty board three new blocks seldom match, so the placement help retries
     // with the empty cells put in a random order (up to five tries a spawn) before it hands back
     // cells; two hundred spawns' placements run that reorder many times.
     [Fact]
