@@ -44,8 +44,11 @@ public class AndroidManagerScript : EventDispatcher
 
     void Awake()
     {
-        UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        _androidObject = jc.GetStatic<UnityEngine.AndroidJavaObject>("currentActivity");
+        if (Application.platform == RuntimePlatform.Android)
+        {
+            UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            _androidObject = jc.GetStatic<UnityEngine.AndroidJavaObject>("currentActivity");
+        }
         DebugLogUI.GetInstnace().AddLogMsg("AndroidManagerScript>Awake  _activity :" + _androidObject, false, false);
 
         if (!LocalizeModule.GetInstance().HasEventListener(LocalizeModule.CompleteLocalizeEvent, gameObject, "OnCompleteLocalizeDataHandler"))
@@ -81,8 +84,8 @@ public class AndroidManagerScript : EventDispatcher
     void SetCurrentRevision(string s_receive)
     {
         string[] strArr = s_receive.Split('|');
-        GlobalConfig.GetInstance().LocalPlayerName = strArr[0];
-        GlobalConfig.GetInstance().SessionToken = strArr[1];
+        GlobalConfig.GetInstance().AppVersion = strArr[0];
+        GlobalConfig.GetInstance().AppPackage = strArr[1];
     }
 
     void ChkUpdateAPKToClient(string s_receive)
@@ -312,7 +315,7 @@ public class AndroidManagerScript : EventDispatcher
         {
             return true;
         }
-        else if (StringUtil.ConvertVerToInt(s_localVersion, ".") - StringUtil.ConvertVerToInt(s_serverVersion, ".") < 0)
+        else if (StringUtil.IsNeedUpdate(s_localVersion, s_serverVersion))
         {
             return true;
         }

@@ -107,6 +107,8 @@ public partial class BlockItemManager : EventDispatcher, IFeverHost
     int bucklerDecreaseCheck;
     int bucklerDecrease;
     int bucklerMinDecrease;
+
+    int[] configCreateValues;   // lock, once, twice, buckler create values as read from config
     #endregion
     Dictionary<SpecialItemType, int> specialBlockSinceScore;
     Dictionary<DisturbBlockType, int> disturbBlockAccTurn;
@@ -572,9 +574,9 @@ public partial class BlockItemManager : EventDispatcher, IFeverHost
                 case BlockItemKind.RemoveDistrubItem:
                 case BlockItemKind.RemoveTwolineItem:
                 case BlockItemKind.ShuffleItem:
-                    // itemPriceTable is filled in OnCompleteVersionDataHandler; before that this
-                    // lookup throws KeyNotFoundException.
-                    isEnough = (coinCount >= itemPriceTable[itemType]);
+                    // itemPrices is set in UpdateItemPriceFromGameMode; before that this lookup
+                    // throws.
+                    isEnough = (coinCount >= GetItemPrice(itemType));
                     break;
 
                 default:
@@ -1010,10 +1012,10 @@ public partial class BlockItemManager : EventDispatcher, IFeverHost
     #region p_Event
     void AddEvent()
     {
-        GameObjectHelper.MakeEventDelegate(this, RollbackItemButton, "OnClickItemBtnHandler", RollbackItemButton.it_buttonTag);//undo
-        GameObjectHelper.MakeEventDelegate(this, RemoveDisturbButton, "OnClickItemBtnHandler", RemoveDisturbButton.it_buttonTag);//방해블럭
-        GameObjectHelper.MakeEventDelegate(this, ShuffleItemButton, "OnClickItemBtnHandler", ShuffleItemButton.it_buttonTag);//블럭섞기
-        GameObjectHelper.MakeEventDelegate(this, RemoveTwoLineButton, "OnClickItemBtnHandler", RemoveTwoLineButton.it_buttonTag);//줄지우기
+        GameObjectHelper.MakeEventDelegate(this, RollbackItemButton, "OnClickItemBtnHandler", RollbackItemButton.onClick);//undo
+        GameObjectHelper.MakeEventDelegate(this, RemoveDisturbButton, "OnClickItemBtnHandler", RemoveDisturbButton.onClick);//방해블럭
+        GameObjectHelper.MakeEventDelegate(this, ShuffleItemButton, "OnClickItemBtnHandler", ShuffleItemButton.onClick);//블럭섞기
+        GameObjectHelper.MakeEventDelegate(this, RemoveTwoLineButton, "OnClickItemBtnHandler", RemoveTwoLineButton.onClick);//줄지우기
 
         MainPanelScript.Instance.AddEventListener(GameStateEvent.ChangeGameStateEventName, this.gameObject, "ChangeGameStateHandlerAtItemManager", 0, false, this.GetType().Name);
         UITopPanel.Instance.AddEventListener(UITopPanel.AddScoreEventName, gameObject, "OnAddScoreEventHandlerAtBlockItem");//점수증가
@@ -1090,7 +1092,13 @@ public partial class BlockItemManager : EventDispatcher, IFeverHost
         }
 
         if (specialBlockSinceScore != null)
+        {
+            lockCreate = configCreateValues[0];
+            onceCreate = configCreateValues[1];
+            twiceCreate = configCreateValues[2];
+            bucklerCreate = configCreateValues[3];
             return;
+        }
 
         System.Xml.XmlDocument configDoc = PlayerSettings.GetInstance().ConfData.confXmlDoc;
 
@@ -1134,6 +1142,7 @@ public partial class BlockItemManager : EventDispatcher, IFeverHost
         bucklerDecreaseCheck = Convert.ToInt32(bucklerAttr["decreaseChk"].Value);
         bucklerDecrease = Convert.ToInt32(bucklerAttr["decrease"].Value);
         bucklerMinDecrease = Convert.ToInt32(bucklerAttr["minDecrease"].Value);
+        configCreateValues = new int[] { lockCreate, onceCreate, twiceCreate, bucklerCreate };
 
 
         specialBlockSinceScore = new Dictionary<SpecialItemType, int>();

@@ -879,13 +879,14 @@ public class BlockManager : EventDispatcher, IFeverHost
 										BlockInfo groupBlock = group [j];
 				     
 										// A joker explodes as the colour of the first non-joker
-										// block in its group. A group made only of jokers would
-										// find no such block.
+										// block in its group; a group made only of jokers keeps
+										// the joker's own type.
 										if (groupBlock.e_itemIndex == SpecialItemType.AJNGFBGDHHA) {
 												hasJoker = true;
-												int jokerType = Array.Find (crashBlockGroups [i], (BlockInfo b) => {
+												BlockInfo colorBlock = Array.Find (crashBlockGroups [i], (BlockInfo b) => {
 														return b.e_itemIndex != SpecialItemType.AJNGFBGDHHA;
-												}).i_type;
+												});
+												int jokerType = colorBlock != null ? colorBlock.i_type : groupBlock.i_type;
 
 												groupBlock.block.ApplyJokerEffectPreExplode (
 														jokerWait, 
@@ -1664,7 +1665,7 @@ public class BlockManager : EventDispatcher, IFeverHost
 						if (!target.b_sameCombine)
 								return false;
 
-						if (IsOnlineOwnerMode) {
+						if (IsOnlineOwnerMode && !fromRemote) {
 								MultiplayModule multiplay = MultiplayModule.GetInstance ();
 								multiplay.SendPacketToOther (
 										8, BitConverter.GetBytes (target.i_index)
@@ -1720,7 +1721,7 @@ public class BlockManager : EventDispatcher, IFeverHost
 						// three different types. The draw needs ratio * tileLen >=
 						// newMakeBlockCount.
 						for (int i = 0; i < ratio; i++) {
-								typePool.AddRange (UniLinqEnumerable.Range (0, tileLen).ToList ());
+								typePool.AddRange (Enumerable.Range (0, tileLen).ToList ());
 						}
 						
 						for (int x = 0; x < newMakeBlockCount; x++) {
@@ -1760,10 +1761,10 @@ public class BlockManager : EventDispatcher, IFeverHost
 						List<BlockInfo[]> groupArrays = new List<BlockInfo[]> ();
 						int i;
 						for (i=0; i<groups.Count; i++) {
-								groupArrays.Add (UniLinqEnumerable.ToArray (groups [i]));
+								groupArrays.Add (Enumerable.ToArray (groups [i]));
 						}
 			  
-						int crashCount = UniLinqEnumerable.Sum (groupArrays, g => g.Length);
+						int crashCount = Enumerable.Sum (groupArrays, g => g.Length);
 						BlockCrashEvent crashEvent = new BlockCrashEvent (
 								BlockCrashEvent.JJAFGEJEOLH,
 								crashCount,
@@ -2083,7 +2084,7 @@ public class BlockManager : EventDispatcher, IFeverHost
 						(a, b) => -(a.Blocks.Count.CompareTo (b.Blocks.Count))
 				);
 				
-				CrashGroupCandidate best = UniLinqEnumerable.First (candidates);
+				CrashGroupCandidate best = Enumerable.First (candidates);
 				removeBlocks = new List<BlockInfo> ();
 		
 				if (best.Blocks.Count == 0)
@@ -2905,7 +2906,7 @@ public class BlockManager : EventDispatcher, IFeverHost
 				if (!GlobalConfig.GetInstance ().TutorialDone && TutorialManager.isTutorialActive)
 						return TutorialManager.Instance.GetShowForceAry ();
 				
-				List<int> indexPool = UniLinqEnumerable.Range (0, columnCount * columnCount).ToList ();
+				List<int> indexPool = Enumerable.Range (0, columnCount * columnCount).ToList ();
 				List<int[]> result = new List<int[]> ();
 				
 				int tileLen = MainPanelScript.Instance.PlayGuide.GetBlockTileLen ();

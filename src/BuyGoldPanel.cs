@@ -50,17 +50,17 @@ public class BuyGoldPanel : EventDispatcher
 			bonus.Add(300);
 			bonus.Add(2500);
 			bonus.Add(0);
-			bonusTexts = UniLinqEnumerable.ToArray<string>(UniLinqEnumerable.Select<int, string>(bonus, (amount) => {
+			bonusTexts = Enumerable.ToArray<string>(Enumerable.Select<int, string>(bonus, (amount) => {
 			return string.Format("{0} {1}", amount, coinWord);
 			}));
 			TitleLabel.text = LocalizeModule.GetValue("GoldShop", "GoldShop");
 			Font myFont = LocalizeModule.GetInstance().DefaultFont;
-			TitleLabel.ambientFont = myFont;
+			TitleLabel.trueTypeFont = myFont;
 			// Indexes BonusLabels by buyGoldInfo.Count, so the config may not list more packs than
 			// there are labels.
 			for (int i = 0, count = buyGoldInfo.Count; i < count; i++)
 			{
-				BonusLabels[i].ambientFont = myFont;
+				BonusLabels[i].trueTypeFont = myFont;
 			}
 		}
 		else

@@ -158,7 +158,7 @@ public class UpdateModule : MonoBehaviour {
     /// </summary>
     public void ChkUpdateAPKVersion() {
         if( isPlayStore == true ) {
-            this.apkVersionUrl = GlobalConfig.ServerBaseUrl + "/store/apps/details?id=" + GlobalConfig.GetInstance().SessionToken;
+            this.apkVersionUrl = GlobalConfig.ServerBaseUrl + "/store/apps/details?id=" + GlobalConfig.GetInstance().AppPackage;
         } else {
             this.apkVersionUrl = this.versionCheckUrl;
         }
@@ -240,10 +240,15 @@ public class UpdateModule : MonoBehaviour {
                     this.SaveConfDataAtPersistDisk(jelCubeConfData, jelCubeConfData.s_version);
                 }
             } else {
-                using (var filestream = new FileStream(this.confCachePath, System.IO.FileMode.Open)) {
-                    System.Runtime.Serialization.Formatters.Binary.BinaryFormatter instanceCrypt = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                try {
+                    using (var filestream = new FileStream(this.confCachePath, System.IO.FileMode.Open)) {
+                        System.Runtime.Serialization.Formatters.Binary.BinaryFormatter instanceCrypt = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 
-                    jelCubeConfData = (QuaviZoConfData)instanceCrypt.Deserialize(filestream);
+                        jelCubeConfData = (QuaviZoConfData)instanceCrypt.Deserialize(filestream);
+                    }
+                } catch (Exception ex) {
+                    jelCubeConfData = null;
+                    Debug.Log("UpdateModule>LoadConfigData Exception :" + ex.Message);
                 }
             }
 
@@ -292,6 +297,7 @@ public class UpdateModule : MonoBehaviour {
                         }
                     } else {
                         this.isCheckingConfData = false;
+                        this.OnCompleteCompareRemoteConfigData(confData, remoteConfUrl);
                     }
                 };
 
@@ -547,7 +553,7 @@ public class UpdateModule : MonoBehaviour {
 
             return version;
         } catch (Exception) {
-            return GlobalConfig.GetInstance().LocalPlayerName;
+            return GlobalConfig.GetInstance().AppVersion;
         }
     }
 
@@ -572,8 +578,8 @@ public class UpdateModule : MonoBehaviour {
                 ++i;
             }
 
-            int localVersion = StringUtil.ConvertVerToInt(GlobalConfig.GetInstance().LocalPlayerName, ".");
-            bool needUpdate = localVersion < StringUtil.ConvertVerToInt(serverVersion, "."); //업데이트 필요
+            int localVersion = StringUtil.ConvertVerToInt(GlobalConfig.GetInstance().AppVersion, ".");
+            bool needUpdate = StringUtil.IsNeedUpdate(GlobalConfig.GetInstance().AppVersion, serverVersion); //업데이트 필요
             bool forceUpdate = false;
 
             if (needUpdate == true) {
@@ -581,7 +587,7 @@ public class UpdateModule : MonoBehaviour {
                 int j = 0, forceCount = forceUpdateVersions.Count;
 
                 while (j < forceCount) {
-                    if (localVersion <= StringUtil.ConvertVerToInt(forceUpdateVersions[j], ".")) {
+                    if (!StringUtil.IsNeedUpdate(forceUpdateVersions[j], GlobalConfig.GetInstance().AppVersion)) {
                         forceUpdate = true; //강제 업데이트 필요
                         break;
                     }
@@ -606,7 +612,7 @@ public class UpdateModule : MonoBehaviour {
             string responseText = Encoding.UTF8.GetString( info.data );
 
             string serverVersion = this.GetServerVersion(responseText);
-            if (serverVersion.Equals(GlobalConfig.GetInstance().LocalPlayerName) == false) {
+            if (serverVersion.Equals(GlobalConfig.GetInstance().AppVersion) == false) {
 
                 this.LoadUpdateGuideFile( serverVersion, responseText );
             }
@@ -633,8 +639,8 @@ public class UpdateModule : MonoBehaviour {
                     ++i;
                 }
 
-                int localVersion = StringUtil.ConvertVerToInt(GlobalConfig.GetInstance().LocalPlayerName, ".");
-                bool needUpdate = localVersion < StringUtil.ConvertVerToInt(guideVersion, "."); //업데이트 필요
+                int localVersion = StringUtil.ConvertVerToInt(GlobalConfig.GetInstance().AppVersion, ".");
+                bool needUpdate = StringUtil.IsNeedUpdate(GlobalConfig.GetInstance().AppVersion, guideVersion); //업데이트 필요
                 bool forceUpdate = false;
 
                 if (needUpdate == true) {
@@ -642,7 +648,7 @@ public class UpdateModule : MonoBehaviour {
                     int j = 0, forceCount = forceUpdateVersions.Count;
 
                     while (j < forceCount) {
-                        if (localVersion <= StringUtil.ConvertVerToInt(forceUpdateVersions[j], ".")) {
+                        if (!StringUtil.IsNeedUpdate(forceUpdateVersions[j], GlobalConfig.GetInstance().AppVersion)) {
                             forceUpdate = true; //강제 업데이트 필요
                             break;
                         }
@@ -684,6 +690,7 @@ public class UpdateModule : MonoBehaviour {
         } else {
             string message = string.Format("UpdateModule>CompleteLoadingData Exception :{0}", info.errorMessage);
             Debug.Log(message);
+            this.LoadVersionData(false);
         }
     }
 
@@ -753,6 +760,11 @@ public class UpdateModule : MonoBehaviour {
             FileHelper.WriteFileContent(this.missionInfoPath, this.missionInfoXml);
         } else {
 			Debug.Log("UpdataModule>CompleteMissionLoadingData Exception  :" + info.errorMessage);
+			if (File.Exists(this.missionInfoPath) == true) {
+				this.missionInfoXml = FileHelper.ReadFileContent(this.missionInfoPath);
+			} else {
+				this.missionInfoXml = ((TextAsset)Resources.Load("Data/MissionInfo", typeof(TextAsset))).text;
+			}
 		}
 
         this.LoadFontResource();
