@@ -7,22 +7,19 @@ public class AndroidUtil : MonoBehaviour {
     private static AndroidUtil _instance;
 
     /// <summary>
-    /// The component made with AddComponent takes the singleton slot. The Android activity
-    /// reference is set on the object the constructor builds, and that object is the one
-    /// GetInstance returns.
+    /// The component made with AddComponent takes the singleton slot; its constructor, which
+    /// AddComponent runs, sets the Android activity reference.
     /// </summary>
     private AndroidUtil() {
-        GameObject obj = new GameObject();
-        obj.name = "AndroidutilObj";
-        _instance = obj.AddComponent<AndroidUtil>() as AndroidUtil;
-
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         mActivityContext = jc.GetStatic<AndroidJavaObject>("currentActivity");
     }
 
     public static AndroidUtil GetInstance() {
         if (_instance == null) {
-            _instance = new AndroidUtil();
+            GameObject obj = new GameObject();
+            obj.name = "AndroidutilObj";
+            _instance = obj.AddComponent<AndroidUtil>() as AndroidUtil;
         }
         return _instance;
     }
