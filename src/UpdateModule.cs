@@ -81,6 +81,16 @@ public class UpdateModule : MonoBehaviour {
     private string progressMessage = null;
 
     private string updateInfoFileName = "UpdateInfo_renewal2.xml";	//NDS 에 저장 된 Xml Data file 명
+
+    // The downloaded conf is read as the conf's own type only.
+    private sealed class ConfBinder : System.Runtime.Serialization.SerializationBinder {
+        public override Type BindToType(string assemblyName, string typeName) {
+            if (typeName != typeof(QuaviZoConfData).FullName) {
+                throw new System.Runtime.Serialization.SerializationException("Unexpected conf type: " + typeName);
+            }
+            return typeof(QuaviZoConfData);
+        }
+    }
     //--------------------------------------------------------------------------
     #region --------------------------------
     /// <summary>
@@ -280,6 +290,7 @@ public class UpdateModule : MonoBehaviour {
                             byte[] bytes = info.data;
                             using (MemoryStream stream = new MemoryStream(bytes)) {
                                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter instanceCrypt = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                                instanceCrypt.Binder = new ConfBinder();
                                 confData = (QuaviZoConfData)instanceCrypt.Deserialize(stream);
                             }
 
