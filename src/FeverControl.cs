@@ -133,7 +133,6 @@ public class FeverControl : EventDispatcher, IFeverHost
 		this.lastBlockCrashed	= false;
 		this.isPaused	= false;
 		this.feverCount		= 0;
-		this.feverActivationCount		= 0;
 
 		this.blockMaterial.shader		= this.blockShader;
 		this.blockMaterial.SetTexture("_MainTex", this.blockDefaultTexture);
@@ -559,6 +558,7 @@ public class FeverControl : EventDispatcher, IFeverHost
 			// Reads the threshold, initial count and time limit at each game start, before Reset
 			// redraws the gauge.
 			PlayerSettings.GetInstance().ConfData.GetFeverModeData(ref feverThreshold, ref initialFeverCount, ref feverTimeLimit);	// フィーバーモード情報取得
+			this.feverActivationCount		= 0;
 			this.Reset();
 			break;
 		case GameStateEvent.GameState.Pause:
