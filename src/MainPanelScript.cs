@@ -329,6 +329,7 @@ public class MainPanelScript : EventDispatcher
     private void RewardAsReview(object sender)
     {
         isWaitingReviewReward = false;
+        GlobalConfig.GetInstance().RewardCoin(reviewReward);
         // After the reward is given, review requests are switched off permanently.
         DontShowReview(null);
     }

@@ -64,6 +64,28 @@ public class MetaTests
         Assert.InRange(GlobalConfig.GetInstance().CoinCount, 90, 109);
     }
 
+    // The fifth round's return to the intro asks for a review; its OK opens the store page, and
+    // back from it, the thanks box's OK pays Conf.xml's reviewReward.
+    [Fact]
+    public void TheReviewRequestPaysItsRewardAfterTheStorePage()
+    {
+        Boot();
+        GlobalConfig.GetInstance().DoneTutorial();
+        for (int i = 0; i < 5; i++)
+        {
+            Program.Command("click IntroScript/TrainingButton");
+            Program.Command("wait 4");
+            Program.Command("key back");
+            Program.Command("click UICamera/MessageBoxSingletonObj/ConfirmButton");
+            Program.Command("wait 2");
+        }
+        Program.Command("click UICamera/MessageBoxSingletonObj/ConfirmButton");
+        Program.Command("wait 2");
+        Program.Command("click UICamera/MessageBoxSingletonObj/ConfirmButton");
+        Program.Command("wait 2");
+        Assert.Equal(50, GlobalConfig.GetInstance().CoinCount);
+    }
+
     [Fact]
     public void AScoreAchievementIsUnlockedOnPlayGames()
     {
