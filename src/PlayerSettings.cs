@@ -334,7 +334,7 @@ public class PlayerSettings : SimpleEventDispatcher
 
     public void AddJewelWeight(int jewelCnt)
     {
-        i_accumulJewelWeight += jewelCnt;
+        JewelWeight += jewelCnt;
     }
 
     public void SetPlayerPrefs(string _key, int _value)
