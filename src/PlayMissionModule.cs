@@ -66,6 +66,7 @@ public class PlayMissionModule : EventDispatcher
 			ClearIconMark.gameObject.SetActive(false);
 			RewardLabel.gameObject.SetActive(false);
 		}
+		_basePos = PanelObject.transform.localPosition;
 		PanelObject.SetActive(false);
 	}
 	#endregion // cs system method
@@ -485,6 +486,8 @@ public class PlayMissionModule : EventDispatcher
 	
 	void OnCompleteLaunchResultPanel(GameEvent e)
 	{
+		if(_curMission == null)
+			return ;
 		// Success is judged from the capped counter rather than b_achievement; _isFlyClearIcon
 		// lets the coin-fly callback grant the reward only once.
 		bool b = _curMission.i_challengeCurCnt >= _curMission.i_challengeCnt;
